@@ -1,0 +1,153 @@
+// Stand-in for Unity's Component, Behaviour and MonoBehaviour (UnityEngine): lifecycle state, coroutines and Invoke by name.
+using System;
+using System.Collections;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		internal GameObject owner;
+
+		public GameObject gameObject
+		{
+			get { return owner; }
+			internal set { owner = value; }
+		}
+
+		public Transform transform
+		{
+			get { return owner.transform; }
+		}
+
+		public override string name
+		{
+			get { return owner != null ? owner.name : base.name; }
+			set { if (owner != null) owner.name = value; else base.name = value; }
+		}
+
+		public string tag
+		{
+			get { return owner.tag; }
+			set { owner.tag = value; }
+		}
+
+		public bool CompareTag(string tag)
+		{
+			return owner.tag == tag;
+		}
+
+		public T GetComponent<T>() { return owner.GetComponent<T>(); }
+		public Component GetComponent(Type type) { return owner.GetComponent(type); }
+		public Component GetComponent(string type) { return owner.GetComponent(type); }
+		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
+		public T GetComponentInChildren<T>(bool includeInactive = false) { return owner.GetComponentInChildren<T>(includeInactive); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
+		public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
+
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			owner.SendMessage(methodName, value, options);
+		}
+
+		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			owner.BroadcastMessage(methodName, value, options);
+		}
+	}
+
+	public class Behaviour : Component
+	{
+		bool isEnabled = true;
+
+		public bool enabled
+		{
+			get { return isEnabled; }
+			set
+			{
+				if (isEnabled == value) return;
+				isEnabled = value;
+				PlayerLoop.EnabledChanged(this);
+			}
+		}
+
+		public bool isActiveAndEnabled
+		{
+			get { return isEnabled && owner != null && owner.activeInHierarchy; }
+		}
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		internal bool awoken;
+		internal bool started;
+		internal bool onEnableCalled;
+
+		public bool useGUILayout = true;
+
+		public Coroutine StartCoroutine(IEnumerator routine)
+		{
+			return PlayerLoop.StartCoroutine(this, routine, null);
+		}
+
+		public Coroutine StartCoroutine(string methodName, object value = null)
+		{
+			var routine = (IEnumerator)Messages.Call(this, methodName, value == null ? new object[0] : new[] { value });
+			return PlayerLoop.StartCoroutine(this, routine, methodName);
+		}
+
+		public void StopCoroutine(Coroutine routine)
+		{
+			PlayerLoop.StopCoroutines(this, c => c == routine);
+		}
+
+		public void StopCoroutine(IEnumerator routine)
+		{
+			PlayerLoop.StopCoroutines(this, c => c.routine == routine);
+		}
+
+		public void StopCoroutine(string methodName)
+		{
+			PlayerLoop.StopCoroutines(this, c => c.methodName == methodName);
+		}
+
+		public void StopAllCoroutines()
+		{
+			PlayerLoop.StopCoroutines(this, c => true);
+		}
+
+		public void Invoke(string methodName, float time)
+		{
+			PlayerLoop.AddInvoke(this, methodName, time, -1f);
+		}
+
+		public void InvokeRepeating(string methodName, float time, float repeatRate)
+		{
+			PlayerLoop.AddInvoke(this, methodName, time, repeatRate);
+		}
+
+		public void CancelInvoke()
+		{
+			PlayerLoop.CancelInvoke(this, null);
+		}
+
+		public void CancelInvoke(string methodName)
+		{
+			PlayerLoop.CancelInvoke(this, methodName);
+		}
+
+		public bool IsInvoking()
+		{
+			return PlayerLoop.IsInvoking(this, null);
+		}
+
+		public bool IsInvoking(string methodName)
+		{
+			return PlayerLoop.IsInvoking(this, methodName);
+		}
+
+		public static void print(object message)
+		{
+			Debug.Log(message);
+		}
+	}
+}

@@ -1,0 +1,279 @@
+// Stand-in for Unity's Transform and RectTransform (UnityEngine): the hierarchy and local/world placement as real math.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Transform : Component, IEnumerable
+	{
+		internal Transform parentTransform;
+		internal readonly List<Transform> children = new List<Transform>();
+
+		public Vector3 localPosition = Vector3.zero;
+		public Quaternion localRotation = Quaternion.identity;
+		public Vector3 localScale = Vector3.one;
+
+		public Transform parent
+		{
+			get { return parentTransform; }
+			set { SetParent(value, true); }
+		}
+
+		public void SetParent(Transform newParent)
+		{
+			SetParent(newParent, true);
+		}
+
+		public void SetParent(Transform newParent, bool worldPositionStays)
+		{
+			if (newParent == parentTransform) return;
+			for (Transform t = newParent; t != null; t = t.parentTransform)
+			{
+				if (t == this) throw new InvalidOperationException("A transform cannot be its own ancestor");
+			}
+			Vector3 worldPosition = position;
+			Quaternion worldRotation = rotation;
+			Vector3 worldScale = lossyScale;
+			bool wasActive = gameObject.activeInHierarchy;
+			if (parentTransform != null) parentTransform.children.Remove(this);
+			parentTransform = newParent;
+			if (newParent != null)
+			{
+				newParent.children.Add(this);
+			}
+			if (worldPositionStays)
+			{
+				position = worldPosition;
+				rotation = worldRotation;
+				Vector3 parentScale = newParent != null ? newParent.lossyScale : Vector3.one;
+				localScale = new Vector3(Div(worldScale.x, parentScale.x), Div(worldScale.y, parentScale.y), Div(worldScale.z, parentScale.z));
+			}
+			PlayerLoop.ActivationChanged(gameObject, wasActive);
+		}
+
+		static float Div(float a, float b)
+		{
+			return b == 0f ? a : a / b;
+		}
+
+		public Vector3 position
+		{
+			get { return parentTransform == null ? localPosition : parentTransform.TransformPoint(localPosition); }
+			set { localPosition = parentTransform == null ? value : parentTransform.InverseTransformPoint(value); }
+		}
+
+		public Quaternion rotation
+		{
+			get { return parentTransform == null ? localRotation : parentTransform.rotation * localRotation; }
+			set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
+		}
+
+		public Vector3 eulerAngles
+		{
+			get { return rotation.eulerAngles; }
+			set { rotation = Quaternion.Euler(value); }
+		}
+
+		public Vector3 localEulerAngles
+		{
+			get { return localRotation.eulerAngles; }
+			set { localRotation = Quaternion.Euler(value); }
+		}
+
+		public Vector3 lossyScale
+		{
+			get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); }
+		}
+
+		public Vector3 forward
+		{
+			get { return rotation * Vector3.forward; }
+			set { rotation = Quaternion.LookRotation(value); }
+		}
+
+		public Vector3 right
+		{
+			get { return rotation * Vector3.right; }
+		}
+
+		public Vector3 up
+		{
+			get { return rotation * Vector3.up; }
+		}
+
+		public Transform root
+		{
+			get
+			{
+				Transform t = this;
+				while (t.parentTransform != null) t = t.parentTransform;
+				return t;
+			}
+		}
+
+		public int childCount
+		{
+			get { return children.Count; }
+		}
+
+		public Transform GetChild(int index)
+		{
+			return children[index];
+		}
+
+		public int GetSiblingIndex()
+		{
+			return parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
+		}
+
+		public void SetSiblingIndex(int index)
+		{
+			if (parentTransform == null) return;
+			parentTransform.children.Remove(this);
+			parentTransform.children.Insert(Math.Max(0, Math.Min(index, parentTransform.children.Count)), this);
+		}
+
+		public void SetAsFirstSibling()
+		{
+			SetSiblingIndex(0);
+		}
+
+		public void SetAsLastSibling()
+		{
+			SetSiblingIndex(int.MaxValue);
+		}
+
+		public Transform Find(string n)
+		{
+			Transform current = this;
+			foreach (string part in n.Split('/'))
+			{
+				Transform next = null;
+				foreach (Transform child in current.children)
+				{
+					if (child.name == part)
+					{
+						next = child;
+						break;
+					}
+				}
+				if (next == null) return null;
+				current = next;
+			}
+			return current;
+		}
+
+		public bool IsChildOf(Transform other)
+		{
+			for (Transform t = this; t != null; t = t.parentTransform)
+			{
+				if (t == other) return true;
+			}
+			return false;
+		}
+
+		public Vector3 TransformPoint(Vector3 point)
+		{
+			Vector3 local = localPosition + localRotation * Vector3.Scale(localScale, point);
+			return parentTransform == null ? local : parentTransform.TransformPoint(local);
+		}
+
+		public Vector3 InverseTransformPoint(Vector3 point)
+		{
+			Vector3 inParent = parentTransform == null ? point : parentTransform.InverseTransformPoint(point);
+			Vector3 unrotated = Quaternion.Inverse(localRotation) * (inParent - localPosition);
+			return new Vector3(Div(unrotated.x, localScale.x), Div(unrotated.y, localScale.y), Div(unrotated.z, localScale.z));
+		}
+
+		public Vector3 TransformDirection(Vector3 direction)
+		{
+			return rotation * direction;
+		}
+
+		public Vector3 InverseTransformDirection(Vector3 direction)
+		{
+			return Quaternion.Inverse(rotation) * direction;
+		}
+
+		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
+		{
+			position += relativeTo == Space.Self ? rotation * translation : translation;
+		}
+
+		public void Translate(float x, float y, float z, Space relativeTo = Space.Self)
+		{
+			Translate(new Vector3(x, y, z), relativeTo);
+		}
+
+		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
+		{
+			Quaternion delta = Quaternion.Euler(eulers);
+			if (relativeTo == Space.Self) localRotation = localRotation * delta;
+			else rotation = delta * rotation;
+		}
+
+		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self)
+		{
+			Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
+		}
+
+		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
+		{
+			Quaternion delta = Quaternion.AngleAxis(angle, relativeTo == Space.Self ? rotation * axis : axis);
+			rotation = delta * rotation;
+		}
+
+		public void LookAt(Transform target)
+		{
+			LookAt(target.position);
+		}
+
+		public void LookAt(Vector3 worldPosition)
+		{
+			Vector3 direction = worldPosition - position;
+			if (direction != Vector3.zero) rotation = Quaternion.LookRotation(direction);
+		}
+
+		public void DetachChildren()
+		{
+			foreach (Transform child in children.ToArray()) child.SetParent(null, true);
+		}
+
+		public IEnumerator GetEnumerator()
+		{
+			return children.ToArray().GetEnumerator();
+		}
+	}
+
+	public class RectTransform : Transform
+	{
+		public Vector2 anchoredPosition
+		{
+			get { return new Vector2(localPosition.x, localPosition.y); }
+			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
+		}
+
+		public Vector2 sizeDelta = new Vector2(100f, 100f);
+		public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
+		public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
+		public Vector2 pivot = new Vector2(0.5f, 0.5f);
+		public Vector2 offsetMin;
+		public Vector2 offsetMax;
+
+		public Rect rect
+		{
+			get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); }
+		}
+
+		public void SetSizeWithCurrentAnchors(Axis axis, float size)
+		{
+			if (axis == Axis.Horizontal) sizeDelta = new Vector2(size, sizeDelta.y);
+			else sizeDelta = new Vector2(sizeDelta.x, size);
+		}
+
+		public enum Axis { Horizontal, Vertical }
+	}
+
+	public enum Space { World, Self }
+}

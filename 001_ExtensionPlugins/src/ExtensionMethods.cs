@@ -52,6 +52,11 @@ namespace ExtensionPlugins
 			Extension.WaitAndDo(time, onComplete, monoBehaviour, ignoreTimeScale);
 		}
 
+		public static object CloneObject(this object obj)
+		{
+			return Master.CloneObject(obj);
+		}
+
 		public static void Shuffle<T>(this IList<T> list)
 		{
 			for (int i = list.Count - 1; i > 0; i--)

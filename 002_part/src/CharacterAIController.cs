@@ -56,7 +56,7 @@ public class CharacterAIController : MonoBehaviour {
 
     void Start() {
         navMeshAgent = GetComponent<UnityEngine.AI.NavMeshAgent>();
-        characterController = GetComponent<CharacterControllerInMatchOffline>();
+        characterController = GetComponent<CharacterControllerInMatch>();
 
         canControl = true;
         characterController.Idle();
@@ -148,7 +148,7 @@ public class CharacterAIController : MonoBehaviour {
                         navMeshAgent.angularSpeed = isStartAttack ? 0 : 1000;
                     }
 
-                    characterController.Move(Vector3.zero);
+                    characterController.Move(Vector3.zero, false);
                 } else {
                     characterController.Idle();
                 }
@@ -535,7 +535,7 @@ public class CharacterAIController : MonoBehaviour {
     private Vector3 GetRandomPosition(System.Action onComplete = null) {
         var randomPosition = Vector3.zero;
 
-        if (Master.currentGameMode == Master.GameMode.PVP) {
+        if (Master.currentGameMode == Master.GameMode.Classic) {
             // In other game modes the x and z stay zero.
             randomPosition = MatchController.Instance.listSpawnPoint[Random.Range(0, MatchController.Instance.listSpawnPoint.Count)];
         } else if (Master.currentGameMode == Master.GameMode.Zombie) {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ExtensionPlugins;
-using Photon;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.UI;
@@ -165,7 +164,7 @@ public class CharacterControllerInMatch : MonoBehaviour
     {
         if (isMine)
         {
-            if (Master.currentGameMode == Master.GameMode.Multi)
+            if (Master.currentGameMode == Master.GameMode.Classic)
             {
                 Singleton<UIMatchController>.Instance.FirstSetListPlayers();
                 Singleton<UIMatchController>.Instance.SetMiniMap();
@@ -212,7 +211,7 @@ public class CharacterControllerInMatch : MonoBehaviour
         Vector2 ViewportPosition = Singleton<CameraPlayerController>.Instance.camera.WorldToViewportPoint(gameObject.transform.position);
         
         Vector2 uiPosition = Vector2.zero;
-        if (Master.currentGameMode == Master.GameMode.Multi)
+        if (Master.currentGameMode == Master.GameMode.Classic)
         {
             uiPosition = new Vector2(ViewportPosition.x * Singleton<UIMatchController>.Instance.assignObjects.uiRoot.sizeDelta.x - Singleton<UIMatchController>.Instance.assignObjects.uiRoot.sizeDelta.x * 0.5f,
                                     ViewportPosition.y * Singleton<UIMatchController>.Instance.assignObjects.uiRoot.sizeDelta.y - Singleton<UIMatchController>.Instance.assignObjects.uiRoot.sizeDelta.y * 0.5f);
@@ -246,7 +245,7 @@ public class CharacterControllerInMatch : MonoBehaviour
         photonView = GetComponent<PhotonView>();
         audioSource = GetComponent<AudioSource>();
 
-        if (Master.currentGameMode == Master.GameMode.Multi)
+        if (Master.currentGameMode == Master.GameMode.Classic)
         {
             uiRoot = Singleton<UIMatchController>.Instance.AddUIGameplayElement(
                     Resources.Load<GameObject>("CharacterUIGameplayElement"), gameObject)
@@ -610,7 +609,7 @@ public class CharacterControllerInMatch : MonoBehaviour
                 }
                 else if (useAI && !isMine)
                 {
-                    if (Master.currentGameMode == Master.GameMode.Multi)
+                    if (Master.currentGameMode == Master.GameMode.Classic)
                     {
                         isPressingAttackButton = GetComponent<CharacterAIController>().isStartAttack;
                     }
@@ -695,7 +694,7 @@ public class CharacterControllerInMatch : MonoBehaviour
                 }
                 else if (useAI && !isMine)
                 {
-                    if (Master.currentGameMode == Master.GameMode.Multi)
+                    if (Master.currentGameMode == Master.GameMode.Classic)
                     {
                         isPressingAttackButton = GetComponent<CharacterAIController>().isStartAttack;
                     }
@@ -990,7 +989,7 @@ public class CharacterControllerInMatch : MonoBehaviour
 
         if (isMine)
         {
-            if (Master.currentGameMode == Master.GameMode.Multi)
+            if (Master.currentGameMode == Master.GameMode.Classic)
             {
                 Singleton<UIMatchController>.Instance.ShowWereKilledByEnemyAlert(
                     MatchController.Instance.GetPlayerById(lastHitByPlayerID).data.Name);
@@ -999,7 +998,7 @@ public class CharacterControllerInMatch : MonoBehaviour
             Singleton<AudioController>.Instance.PlaySound("snd_dead", 2.5f);
         }
 
-        if (Master.currentGameMode == Master.GameMode.Multi)
+        if (Master.currentGameMode == Master.GameMode.Classic)
         {
             Singleton<UIMatchController>.Instance.SetMatchStats();
             MatchController.Instance.GetPlayerById(lastHitByPlayerID).KilledEnemy(data.ID);
@@ -1010,7 +1009,7 @@ public class CharacterControllerInMatch : MonoBehaviour
 
     public virtual void KilledEnemy(string enemyWereKilledID)
     {
-        if (Master.currentGameMode == Master.GameMode.Multi)
+        if (Master.currentGameMode == Master.GameMode.Classic)
         {
             CharacterControllerInMatch enemyWereKilled = MatchController.Instance.GetPlayerById(enemyWereKilledID);
 
@@ -1147,7 +1146,7 @@ public class CharacterControllerInMatch : MonoBehaviour
     public virtual void FireRocket(string targetPlayerID)
     {
         GameObject target = null;
-        if (Master.currentGameMode == Master.GameMode.Multi)
+        if (Master.currentGameMode == Master.GameMode.Classic)
         {
             target = MatchController.Instance.GetPlayerById(targetPlayerID).gameObject;
             target.GetComponent<CharacterControllerInMatch>().LockedTarget("LockedTargetByRocket");
@@ -1351,7 +1350,7 @@ public class CharacterControllerInMatch : MonoBehaviour
 
         if (isMine)
         {
-            if (Master.currentGameMode == Master.GameMode.Multi)
+            if (Master.currentGameMode == Master.GameMode.Classic)
             {
                 Singleton<UIMatchController>.Instance.ShowRespawning(false);
             }
@@ -1385,7 +1384,7 @@ public class CharacterControllerInMatch : MonoBehaviour
     {
         if (isMine)
         {
-            if (Master.currentGameMode == Master.GameMode.Multi)
+            if (Master.currentGameMode == Master.GameMode.Classic)
             {
                 Singleton<UIMatchController>.Instance.ShowRespawning();
             }
@@ -1397,7 +1396,7 @@ public class CharacterControllerInMatch : MonoBehaviour
 
         if (isMine || useAI)
         {
-            if (Master.currentGameMode == Master.GameMode.Multi)
+            if (Master.currentGameMode == Master.GameMode.Classic)
             {
                 Extension.WaitAndDo(Singleton<MatchDataController>.Instance.baseData.PlayerRespawnTime,
                     () =>
@@ -1531,7 +1530,7 @@ public class CharacterControllerInMatch : MonoBehaviour
     {
         data.Stats.Dead = deadCount;
 
-        if (Master.currentGameMode == Master.GameMode.Multi)
+        if (Master.currentGameMode == Master.GameMode.Classic)
         {
             if (FindObjectOfType<UIMatchController>() != null)
             {
@@ -1546,7 +1545,7 @@ public class CharacterControllerInMatch : MonoBehaviour
     {
         data.Stats.Kills = killCount;
 
-        if (Master.currentGameMode == Master.GameMode.Multi)
+        if (Master.currentGameMode == Master.GameMode.Classic)
         {
             if (FindObjectOfType<UIMatchController>() != null)
             {

@@ -1,7 +1,6 @@
 using CodeStage.AntiCheat.ObscuredTypes;
 using ExtensionPlugins;
 using I2.Loc;
-using Stores;
 using System;
 using System.Collections.Generic;
 using System.Linq;

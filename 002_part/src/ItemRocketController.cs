@@ -51,7 +51,7 @@ public class ItemRocketController : ItemInMatchController
 	public static void Fire(GameObject target, CharacterControllerInMatch player)
 	{
 		GameObject rocket = Extension.AddChild((GameObject)null, Resources.Load<GameObject>("Item_Rocket"), -1f, null).GetComponent<ItemRocketController>().gameObject;
-		rocket.transform.position = new Vector3(target.transform.position.x - 6, Master.currentGameMode != default(Enumerator.GameMode) ? ZombieMatchController.Instance.overHeadPosition.y : MatchController.Instance.overHeadPosition.y, target.transform.position.z);
+		rocket.transform.position = new Vector3(target.transform.position.x - 6, Master.currentGameMode == Master.GameMode.Zombie ? ZombieMatchController.Instance.overHeadPosition.y : MatchController.Instance.overHeadPosition.y, target.transform.position.z);
 		rocket.GetComponent<ItemRocketController>().itemID = "Item_Rocket";
 		rocket.GetComponent<ItemRocketController>().player = player;
 		rocket.GetComponent<ItemRocketController>().StartFire(target);

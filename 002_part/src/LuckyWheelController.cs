@@ -147,7 +147,7 @@ public class LuckyWheelController : MonoBehaviour {
 
 		List<RewardDataController.RewardData> listGotReward = new List<RewardDataController.RewardData> ();
 		listGotReward.Add(rewardItem.rewardData);
-		Singleton<RewardDataController> .Instance.GotRewards (listGotReward, showEffect: true);
+		Singleton<RewardDataController> .Instance.GotRewards (listGotReward, isShowCongratulationDialog: true);
 
 		listReward = Singleton<MiniGameDataController> .Instance.GetLuckyWheelRewards(true);
 		Set ();

@@ -13,7 +13,7 @@ public class MatchMatchingManager : Singleton<MatchMatchingManager>
 
     bool isStartedWaiting = false;
 
-    public static MatchController.GameMode gameModeSelected = MatchController.GameMode.Classic;
+    public static MatchController.GameMode gameModeSelected = MatchController.GameMode.Random;
 
     public static string mapSelected = "Random";
 
@@ -116,7 +116,7 @@ public class MatchMatchingManager : Singleton<MatchMatchingManager>
         MatchController.isCreateAIFromStartMatch = isCreateAIFromStartMatch;
 
         Master.currentGameMode = Master.GameMode.Classic;
-        PhotonNetwork.LoadLevel(MatchController.currentMapID, ScriptLocalization.Get("Maps/" + Singleton<MatchDataController>.Instance.GetMapBaseDataByID(MatchController.currentMapID).Name), ScriptLocalization.Get("Gamemodes/" + Singleton<MatchDataController>.Instance.GetGameModeBaseDataByID(MatchController.currentGameMode.ToString()).Name), "BG_" + MatchController.currentMapID);
+        LoadScene.Load(MatchController.currentMapID, ScriptLocalization.Get("Maps/" + Singleton<MatchDataController>.Instance.GetMapBaseDataByID(MatchController.currentMapID).Name), ScriptLocalization.Get("Gamemodes/" + Singleton<MatchDataController>.Instance.GetGameModeBaseDataByID(MatchController.currentGameMode.ToString()).Name), "BG_" + MatchController.currentMapID);
     }
 
     /// <summary>

@@ -220,7 +220,7 @@ public class MatchOverDialog : MonoBehaviour
     public void CheckVictory()
     {
         isVictory = false;
-        if (Master.currentGameMode == Master.GameMode.Battle)
+        if (Master.currentGameMode == Master.GameMode.Classic)
         {
             // In Battle mode a player with zero kills always loses, whatever the rank.
             if (MatchController.Instance.characterController.data.Stats.Kills > 0)
@@ -364,7 +364,7 @@ public class MatchOverDialog : MonoBehaviour
     {
         assignObjects.listPlayerLeftRoot.ClearAllChilds();
         assignObjects.listPlayerRightRoot.ClearAllChilds();
-        if (Master.currentGameMode == Master.GameMode.Battle)
+        if (Master.currentGameMode == Master.GameMode.Classic)
         {
             int listCountLeft = 0;
             int listCountRight = 0;
@@ -429,7 +429,7 @@ public class MatchOverDialog : MonoBehaviour
                 List<CharacterControllerInMatch> listPlayerLeft = MatchController.Instance.GetListPlayerByTeam(Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.Team);
                 // The own team always fills the left column and the other team the right,
                 // whichever side the team actually played on.
-                List<CharacterControllerInMatch> listPlayerRight = MatchController.Instance.GetListPlayerByTeam(Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.Team == TeamData.Team.Left ? TeamData.Team.Right : TeamData.Team.Left);
+                List<CharacterControllerInMatch> listPlayerRight = MatchController.Instance.GetListPlayerByTeam(Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.Team == 1 ? 2 : 1);
                 foreach (CharacterControllerInMatch characterController in listPlayerLeft)
                 {
                     listPlayerItem = assignObjects.listPlayerLeftRoot.AddChild(assignObjects.listPlayerItem).GetComponent<ListPlayerInMatchOverItem>();
@@ -512,7 +512,7 @@ public class MatchOverDialog : MonoBehaviour
         assignObjects.expEarn.text = ((int)Singleton<RewardDataController>.Instance.currentRewardInMatch.EXPEarned).ToString();
         assignObjects.goldEarn.text = ((int)Singleton<RewardDataController>.Instance.currentRewardInMatch.GoldEarned).ToString();
 
-        if (Master.currentGameMode == Master.GameMode.Battle)
+        if (Master.currentGameMode == Master.GameMode.Classic)
         {
             gemEarn = isVictory ? Singleton<RewardDataController>.Instance.baseData.rewardInMatch.GemWhenWin : Singleton<RewardDataController>.Instance.baseData.rewardInMatch.GemWhenLose;
         }
@@ -690,7 +690,7 @@ public class MatchOverDialog : MonoBehaviour
             }
         }
         //bonus EXP and Gold for victory in team mode in match battle
-        if(Master.currentGameMode == Master.GameMode.Battle)
+        if(Master.currentGameMode == Master.GameMode.Classic)
         {
             if(MatchController.currentGameMode == MatchController.GameMode.TeamDeathmatch)
             {

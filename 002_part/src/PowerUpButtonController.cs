@@ -54,9 +54,9 @@ public class PowerUpButtonController : MonoBehaviour {
 	}
 
 	void GetCharacter() {
-		// Team deathmatch takes the match controller's character. Every other mode takes the
-		// zombie controller's.
-		if (Master.currentGameMode == MatchController.GameMode.TeamDeathMatch) {
+		// A zombie match takes the zombie controller's character. Every other mode takes the
+		// match controller's.
+		if (Master.currentGameMode != Master.GameMode.Zombie) {
 			characterController = MatchController.Instance.characterController;
 		} else { // ZOMBIE
 			characterController = Singleton<ZombieMatchController>.Instance.characterController;

@@ -73,15 +73,15 @@ public class RandomBonusRewardItem : MonoBehaviour
 		assignObjects.effectRoot.SetActive (true);
 		assignObjects.soundRoot.SetActive (true);
 
-		// FreeKilling draws from the match-over table; every other mode draws from the zombie
+		// A PvP match draws from the match-over table; every other mode draws from the zombie
 		// level's table for the current difficulty. Only element 0 is used for this card.
-		List<RewardDataController.RewardData> listReward = (Master.currentGameMode == GameMode.FreeKilling) ? RewardDataController.Instance.GetRandomRewards (MatchDataController.Instance.baseData.bonusRewardsInMatchOver.RandomPickRewards, 0) : RewardDataController.Instance.GetRandomRewards (ZombieMatchController.Instance.levelData.ListDetailData [ZombieMatchController.difficultMode].bonusRewardsWhenComplete.RandomPickRewards, 0);
+		List<RewardDataController.RewardData> listReward = (Master.currentGameMode == Master.GameMode.Classic) ? RewardDataController.Instance.GetRandomRewards (MatchDataController.Instance.baseData.bonusRewardsInMatchOver.RandomPickRewards, 0) : RewardDataController.Instance.GetRandomRewards (ZombieMatchController.Instance.levelData.ListDetailData [(int)ZombieMatchController.difficultMode].bonusRewardsWhenComplete.RandomPickRewards, 0);
 
 		List<RewardDataController.RewardData> listRewardOpenByPlayer, listRewardRemaining;
-		if (Master.currentGameMode == GameMode.FreeKilling)
+		if (Master.currentGameMode == Master.GameMode.Classic)
 			listRewardRemaining = RewardDataController.Instance.GetRandomRewards (MatchDataController.Instance.baseData.bonusRewardsInMatchOver.RandomRemainingRewards, 0);
 		else {
-			listRewardRemaining = RewardDataController.Instance.GetRandomRewards (ZombieMatchController.Instance.levelData.ListDetailData [ZombieMatchController.difficultMode].bonusRewardsWhenComplete.RandomRemainingRewards, 0);
+			listRewardRemaining = RewardDataController.Instance.GetRandomRewards (ZombieMatchController.Instance.levelData.ListDetailData [(int)ZombieMatchController.difficultMode].bonusRewardsWhenComplete.RandomRemainingRewards, 0);
 			listRewardOpenByPlayer = listRewardRemaining;
 		}
 		// Remaining rewards are paired with unopened cards by index, so this list needs at least

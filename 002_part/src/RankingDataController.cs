@@ -140,7 +140,7 @@ public class RankingDataController : Singleton<RankingDataController>
         Debug.Log("Saved Data");
         Singleton<PlayFabManager>.Instance.SetPlayerData(KEYDATAONSERVER, dataOnServer.SerializeObject(),
             () => { onComplete?.Invoke(); },
-            (error) => { onFail?.Invoke(); });
+            () => { onFail?.Invoke(); });
     }
 
     #endregion

@@ -28,7 +28,7 @@ public class RankingPlayerItem : MonoBehaviour
 		this.data = data;
 		// A player with no kills, or no score, shows "N/A" instead of a rank position. Other
 		// ranking types leave rankIndex and value as they were.
-		if (rankingType == RankingDataController.RankingType.Kill) {
+		if (rankingType == RankingDataController.RankingType.TotalKills) {
 			if (data.Kills > 0) {
 				assignObjects.rankIndex.text = "#" + data.RankPosition;
 			} else {

@@ -130,7 +130,7 @@ public class ReadyDialog : MonoBehaviour
 			var ListTeam1 = MatchController.Instance.GetListPlayerByTeam (Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.Team);
 			// Team deathmatch: the local player's team is always on the left and the other team on
 			// the right. The local player's own row is appended to the left.
-			var ListTeam2 = MatchController.Instance.GetListPlayerByTeam (Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.Team == CharacterDataController.Team.Team1 ? CharacterDataController.Team.Team2 : CharacterDataController.Team.Team1);
+			var ListTeam2 = MatchController.Instance.GetListPlayerByTeam (Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.Team == 1 ? 2 : 1);
 			foreach(CharacterControllerInMatch playerController in ListTeam1)
 			{
 				item = assignObjects.listPlayerLeftRoot.AddChild (assignObjects.listPlayerItem).GetComponent<ListPlayerInMatchOverItem> ();

@@ -23,8 +23,8 @@ public class RewardItem : MonoBehaviour
 		txtQuantity.text = rewardData.Quantity.ToString ();
 
 		//Turn off all reward icons
-		foreach (Transform icon in ExtensionPlugins.Extension.GetChildByName (this.gameObject, "RewardIcon", true).transform)
-			icon.gameObject.SetActive (false);
+		foreach (Transform child in ExtensionPlugins.Extension.GetChildByName (this.gameObject, "RewardIcon", true).transform)
+			child.gameObject.SetActive (false);
 
 		bg.gameObject.SetActive (isShowBG);
 		txtQuantity.gameObject.SetActive (isShowQuantity);

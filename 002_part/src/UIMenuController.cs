@@ -650,7 +650,7 @@ public class UIMenuController : Singleton<UIMenuController>
 	public void SetDefautWeaponIcon()
 	{
 		if (Singleton<CharacterDataController>.Instance.currentCharacterData.DefaultWeapon
-			== CharacterDataController.DefaultWeapon.Gun)
+			== GameContrants.WeaponTypes.Gun)
 		{
 			assignObjects.changeDefaultWeaponGunIcon.SetActive(true);
 			assignObjects.changeDefaultWeaponSecondWeaponIcon.SetActive(false);

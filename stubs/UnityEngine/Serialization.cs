@@ -67,6 +67,8 @@ namespace UnityEngine
 				object value = f.GetValue(target);
 				if (value == null)
 				{
+					// A field hidden from the inspector could not have been wired in a scene.
+					if (typeof(Object).IsAssignableFrom(ft) && f.GetCustomAttribute<HideInInspector>() != null) continue;
 					value = Blank(ft, f.Name, owner, depth);
 					if (value != null) f.SetValue(target, value);
 				}
@@ -87,7 +89,10 @@ namespace UnityEngine
 			{
 				if (ft.Assembly != engine || ft.IsAbstract) return null;
 				GameObject child = BlankChild(name, owner);
-				return typeof(Transform).IsAssignableFrom(ft) ? child.transform : child.AddComponent(ft);
+				if (typeof(Transform).IsAssignableFrom(ft)) return child.transform;
+				Component blank = child.AddComponent(ft);
+				if (blank is Collider collider) collider.enabled = false;
+				return blank;
 			}
 			if (typeof(Object).IsAssignableFrom(ft))
 			{

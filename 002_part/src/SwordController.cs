@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// A sword: the shared melee behaviour, with sword attack sounds (its ID contains "sword").
+public class SwordController : SecondWeaponController
+{
+
+}

@@ -1,0 +1,108 @@
+// The Host's command reader: what a player's taps and the passing of time would do.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class Commands
+{
+	public const float FrameTime = 0.05f;
+
+	public void Run(string line)
+	{
+		try
+		{
+			string[] words = Split(line);
+			switch (words[0])
+			{
+				case "wait":
+					Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
+					break;
+				case "type":
+					TypeInto(words[1], string.Join(" ", words.Skip(2)));
+					break;
+				case "screen":
+					Console.Write(Screen());
+					break;
+				default:
+					Call(words[0], words.Skip(1).ToArray());
+					break;
+			}
+		}
+		catch (Exception e)
+		{
+			Console.WriteLine("Command failed: " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException : e));
+		}
+	}
+
+	static string[] Split(string line)
+	{
+		return Regex.Matches(line, "\"([^\"]*)\"|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).ToArray();
+	}
+
+	public void Wait(float seconds)
+	{
+		int frames = Math.Max(1, (int)Math.Round(seconds / FrameTime));
+		for (int i = 0; i < frames; i++) PlayerLoop.Tick(FrameTime);
+	}
+
+	public static void TypeInto(string objectName, string text)
+	{
+		InputField field = UnityEngine.Object.FindObjectsOfType<InputField>().FirstOrDefault(f => f.name == objectName);
+		if (field == null) throw new ArgumentException("No InputField named " + objectName);
+		field.text = text;
+	}
+
+	// <Type>.<Method> [args]: a public method on the active component of that type, or a static one.
+	public static object Call(string target, string[] args)
+	{
+		int dot = target.LastIndexOf('.');
+		string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
+		Type type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.Name == typeName || t.FullName == typeName);
+		if (type == null) throw new ArgumentException("No type " + typeName);
+		MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+			.Where(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length)
+			.OrderBy(m => m.GetParameters().Length).FirstOrDefault();
+		if (method == null) throw new ArgumentException("No method " + target + " taking " + args.Length + " arguments");
+		object instance = null;
+		if (!method.IsStatic)
+		{
+			instance = UnityEngine.Object.FindObjectOfType(type);
+			if (instance == null) throw new ArgumentException("No active " + typeName);
+		}
+		ParameterInfo[] parameters = method.GetParameters();
+		object[] values = parameters.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+		return method.Invoke(instance, values);
+	}
+
+	static object Convert(string text, Type type)
+	{
+		if (type.IsEnum) return Enum.Parse(type, text);
+		if (type == typeof(string)) return text;
+		if (type == typeof(float)) return float.Parse(text, CultureInfo.InvariantCulture);
+		MethodInfo fromString = type.GetMethod("op_Implicit", new[] { typeof(string) });
+		if (fromString != null) return fromString.Invoke(null, new object[] { text });
+		return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+	}
+
+	// What the player sees: active texts and fields, the GUI labels of the last frame, the open dialogs.
+	public static string Screen()
+	{
+		var lines = new List<string>();
+		foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
+		{
+			if (!string.IsNullOrEmpty(text.text)) lines.Add("Text " + text.name + ": " + text.text);
+		}
+		foreach (InputField field in UnityEngine.Object.FindObjectsOfType<InputField>())
+		{
+			lines.Add("InputField " + field.name + ": " + field.text);
+		}
+		foreach (string label in GUI.drawnLabels) lines.Add("GUI: " + label);
+		foreach (DialogController dialog in DialogController.OpenDialogs()) lines.Add("Dialog: " + dialog.name);
+		return string.Join(Environment.NewLine, lines) + Environment.NewLine;
+	}
+}

@@ -72,6 +72,9 @@ public class Commands
 		if (!method.IsStatic)
 		{
 			instance = UnityEngine.Object.FindObjectOfType(type);
+			// A manager nobody placed in the scene is reached as the game reaches it, through Instance.
+			PropertyInfo singleton = type.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy);
+			if (instance == null && singleton != null) instance = singleton.GetValue(null);
 			if (instance == null) throw new ArgumentException("No active " + typeName);
 		}
 		ParameterInfo[] parameters = method.GetParameters();

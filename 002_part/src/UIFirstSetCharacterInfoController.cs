@@ -37,6 +37,7 @@ public class UIFirstSetCharacterInfoController : Singleton<UIFirstSetCharacterIn
                         //Nếu chưa hoàn thành tutorial hoặc đã hoàn thành tutorial nhưng có sự thay đổi trong list tutorial
                         if (!Singleton<TutorialDataController>.Instance.IsTutorialDone(TutorialDataController.TutorialID.Tutorial_Training))
                         {
+                            Master.currentGameMode = Master.GameMode.Training;
                             SceneManager.LoadScene("Map_Training");
                         }
                         else

@@ -338,6 +338,7 @@ public class UILoginControllerNew : MonoBehaviour
 			}
 			else
 			{
+				Master.currentGameMode = Master.GameMode.Training;
 				SceneManager.LoadScene("Map_Training");
 			}
 		}

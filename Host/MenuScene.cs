@@ -32,10 +32,7 @@ public static partial class Scenes
 			menu.assignObjects.panels.character.AddComponent<CharacterPanelController>();
 			menu.assignObjects.energyButton = Add<ButtonController>("energyButton", menu.transform);
 			Add<GemstoneDialog>("GemstoneDialog", menu.transform);
-			Add<MiniGamePanel>("MiniGamePanel", menu.transform);
-			Add<FirstTopUpPanel>("FirstTopUpPanel", menu.transform);
-			Add<TodayPackPanel>("TodayPackPanel", menu.transform);
-			Add<OpenTreasureChestPanel>("OpenTreasureChestPanel", menu.transform);
+			AddRewardPanels(menu);
 		});
 	}
 

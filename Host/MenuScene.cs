@@ -1,12 +1,14 @@
 // The Menu scene and the prefabs its panels load.
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 public static partial class Scenes
 {
 	static void RegisterMenu()
 	{
 		RegisterWeapons();
+		RegisterMenuPrefabs();
 		Resources.RegisterPrefab("CharacterInMenu", () =>
 		{
 			var go = new GameObject("CharacterInMenu");
@@ -21,19 +23,136 @@ public static partial class Scenes
 			Common();
 			foreach (string root in new[] { "CharacterShowRoot", "GunShowRoot", "SecondWeaponShowRoot" })
 			{
-				var show = new GameObject(root);
+				var show = new GameObject(root, typeof(Animation));
 				Child(show, "ShowingObjectRoot");
 				Child(show, "Effect");
 				Child(show, "Spotlight").AddComponent<Light>();
 			}
 			var menu = Add<UIMenuController>("UIMenuController");
-			menu.assignObjects.panels.gun.AddComponent<GunPanelController>();
-			menu.assignObjects.panels.secondWeapon.AddComponent<SecondWeaponPanelController>();
-			menu.assignObjects.panels.character.AddComponent<CharacterPanelController>();
+			menu.assignObjects.camera.gameObject.AddComponent<Animator>();
+			menu.assignObjects.titlePanel.transform.SetParent(menu.assignObjects.titleRoot.transform, false);
+			var panels = menu.assignObjects.panels;
+			foreach (GameObject panel in new[] { panels.gun, panels.secondWeapon, panels.character }) panel.AddComponent<Animator>();
+			var gunPanel = panels.gun.AddComponent<GunPanelController>();
+			var gun = gunPanel.gunDetailInfoObjects;
+			WeaponPanel(panels.gun, "ListGunsGrid", gunPanel.txtStatus, gunPanel.goStatus, gun.buttons.btnBreakthrough, gun.blackPanel, gun.txtUnlockAtLevelVale, gun.txtUnlockAtLevelAlert);
+			gun.pfvalueItem = Resources.Load<GameObject>("GunPanel/GunValueItem");
+			gun.fragsRequireToUnlock = Require(gun.buttons.btnBuy, "fragsRequireToUnlock");
+			gun.fragsRequireToBreakthrough = Require(gun.buttons.fragsRequire, "fragsRequireToBreakthrough");
+			var secondPanel = panels.secondWeapon.AddComponent<SecondWeaponPanelController>();
+			var second = secondPanel.secondWeaponDetailInfoObjects;
+			WeaponPanel(panels.secondWeapon, "ListSecondWeaponsGrid", secondPanel.txtStatus, secondPanel.goStatus, second.buttons.btnBreakthrough, second.blackPanel, second.txtUnlockAtLevelVale, second.txtUnlockAtLevelAlert);
+			second.pfvalueItem = Resources.Load<GameObject>("SecondWeaponPanel/SecondWeaponValueItem");
+			second.fragsRequireToUnlock = Require(second.buttons.btnBuy, "fragsRequireToUnlock");
+			second.fragsRequireToBreakthrough = Require(second.buttons.fragsRequire, "fragsRequireToBreakthrough");
+			panels.character.AddComponent<CharacterPanelController>();
 			menu.assignObjects.energyButton = Add<ButtonController>("energyButton", menu.transform);
-			Add<GemstoneDialog>("GemstoneDialog", menu.transform);
+			var gunBoxes = Add<GetGunFragsPanel>("GetGunFragsPanel", menu.transform);
+			gunBoxes.gameObject.AddComponent<Animator>();
+			// The boxes scroll sideways and snap to whole cells.
+			GameObject grid = gunBoxes.assignObjects.listGunFragsBoxGrid;
+			grid.transform.SetParent(Child(gunBoxes.gameObject, "Scroll").AddComponent<ScrollRect>().transform, false);
+			grid.AddComponent<GridLayoutGroup>();
+			grid.AddComponent<GridSnap>();
+			Add<GetSecondWeaponFragsPanel>("GetSecondWeaponFragsPanel", menu.transform).gameObject.AddComponent<Animator>();
+			Add<GetGemstonePanel>("GetGemstonePanel", menu.transform).gameObject.AddComponent<Animator>();
+			// The box opens on the panel's clip: its events lift the box, open it, and then the rewards show.
+			var openBox = new AnimationClip { name = "OpenBoxPanel", length = 1f };
+			openBox.AddEvent(new AnimationEvent { time = 0.3f, functionName = "PrepairToOpenBox" });
+			openBox.AddEvent(new AnimationEvent { time = 0.8f, functionName = "OpenBox" });
+			var controller = new RuntimeAnimatorController { clips = { openBox }, emptyStates = { "CloseOpenBoxPanel" } };
+			Add<OpenBoxPanel>("OpenBoxPanel", menu.transform).gameObject.AddComponent<Animator>().runtimeAnimatorController = controller;
+			var gemstones = Add<GemstoneDialog>("GemstoneDialog", menu.transform).assignObjects;
+			gemstones.gemstoneDetail.transform.SetParent(gemstones.detailRoot.transform, false);
+			GemstoneDetail(gemstones.gemstoneDetail.AddComponent<GemstoneInDetailController>());
 			AddRewardPanels(menu);
 		});
+	}
+
+	// The prefabs the Menu's panels and dialogs put up.
+	static void RegisterMenuPrefabs()
+	{
+		Prefab<ListGunItem>("GunPanel/ListGunItem");
+		Prefab<ListSecondWeaponItem>("SecondWeaponPanel/ListSecondWeaponItem");
+		Prefab<GunValueItem>("GunPanel/GunValueItem", v =>
+		{
+			v.assignObjects.upgradeButton.AddComponent<ButtonController>();
+			Nest(v.assignObjects.upgradedTimes);
+		});
+		Prefab<SecondWeaponValueItem>("SecondWeaponPanel/SecondWeaponValueItem", v =>
+		{
+			v.assignObjects.upgradeButton = Add<ButtonController>("upgradeButton", v.transform);
+			Nest(v.assignObjects.upgradedTimes);
+		});
+		Prefab<GunFragsBoxController>("GunFragsBox");
+		Prefab<SecondWeaponFragsBoxController>("SecondWeaponFragsBox");
+		Prefab<FragsIcon>("FragsIcon");
+		Prefab<GemstoneChestSelect>("GemstoneChestSelect");
+		foreach (string box in new[] { "GunFragsBox_01", "GunFragsBox_02", "SecondWeaponFragsBox_01", "SecondWeaponFragsBox_02", "GemstoneChest_01", "GemstoneChest_02" })
+		{
+			Prefab<Animator>(box);
+		}
+		Prefab<GemstoneController>("GemstoneDialog/GemstoneController", g => g.gameObject.AddComponent<ButtonController>());
+		Prefab<GemstoneInDetailController>("GemstoneDialog/GemstoneInDetailController", GemstoneDetail);
+		foreach (string dialog in new[] { "BreakThroughGunCompletedDialog", "BreakThroughSecondWeaponCompletedDialog" })
+		{
+			Prefab<SecondWeaponValueItemAfterUpgraded>(dialog + "/SecondWeaponValueItemAfterUpgraded");
+		}
+		Prefab<BreakThroughGunCompletedDialog>("BreakThroughGunCompletedDialog");
+		Prefab<BreakThroughSecondWeaponCompletedDialog>("BreakThroughSecondWeaponCompletedDialog");
+		Prefab<DialogController>("BuyGunCompleteDialog");
+		Prefab<DialogController>("NotEnoughCurrencyDialog");
+		Prefab<ShopDialog>("ShopDialog");
+		Prefab<ItemItem>("ShopDialog/ItemItem");
+		Prefab<BuffItemItem>("ShopDialog/BuffItemItem");
+		Prefab<GoToBattleDialog>("GoToBattleDialog");
+		Prefab<ListMapItem>("GoToBattleDialog/ListMapItem");
+		Prefab<ListGameModeItem>("GoToBattleDialog/ListGameModeItem");
+		// The skins' meshes, by the names CharacterSkinDataController gives them.
+		Resources.RegisterPrefab("CharacterMesh", () =>
+		{
+			var go = new GameObject("CharacterMesh");
+			foreach (string mesh in new[] { "MicroMale_Smooth", "MicroFemale_Smooth", "MicroFemalJeans_Smooth", "MicroFemalJeansDoublePigtail_Smooth",
+				"MicroMaleElf_Smooth", "MicroMaleHalloween_Smooth", "MicroMaleSanta_Smooth", "MicroMaleSnowman_Smooth", "MicroMaleWizard_Smooth" })
+			{
+				Child(go, mesh).AddComponent<SkinnedMeshRenderer>().sharedMesh = new Mesh { name = mesh };
+			}
+			return go;
+		});
+	}
+
+	// What both weapon panels hold alike: the list grid, the status box, the breakthrough button and black panel, the level alert.
+	static void WeaponPanel(GameObject panel, string grid, Text status, GameObject statusRoot, GameObject breakthrough, GameObject blackPanel, Text level, Text levelAlert)
+	{
+		Child(panel, grid);
+		status.transform.SetParent(statusRoot.transform, false);
+		breakthrough.AddComponent<ButtonController>();
+		blackPanel.AddComponent<Animator>();
+		level.transform.SetParent(levelAlert.transform, false);
+	}
+
+	// A frags requirement with its icon, on the button that spends the frags.
+	static FragsRequire Require(GameObject parent, string name)
+	{
+		var require = Add<FragsRequire>(name, parent.transform);
+		require.fragsIcon = Add<FragsIcon>("fragsIcon", require.transform);
+		return require;
+	}
+
+	// A gemstone in detail: a button holding a gemstone cell for each layout.
+	static void GemstoneDetail(GemstoneInDetailController detail)
+	{
+		detail.gameObject.AddComponent<ButtonController>();
+		detail.assignObjects.horizontal.gemstoneController = Add<GemstoneController>("gemstone", detail.assignObjects.horizontal.root.transform);
+		detail.assignObjects.vertical.gemstoneController = Add<GemstoneController>("gemstone", detail.assignObjects.vertical.root.transform);
+		detail.assignObjects.horizontal.gemstoneController.gameObject.AddComponent<ButtonController>();
+		detail.assignObjects.vertical.gemstoneController.gameObject.AddComponent<ButtonController>();
+	}
+
+	// A text under a root of its own, which the row shows and hides.
+	static void Nest(Component component)
+	{
+		component.transform.SetParent(Child(component.transform.parent.gameObject, component.name + "Root").transform, false);
 	}
 
 	// The weapons by ID, as the data names them: a gun has a Body and its bullet spawns.

@@ -200,7 +200,6 @@ public class CharacterSkinDataController : Singleton<CharacterSkinDataController
         var isHaveEnoughMoney = (int)CurrencyController.Instance.Gem >= (int)characterSkinBaseData.Price;
         if (isHaveEnoughMoney)
         {
-            CurrencyController.Instance.Gem -= characterSkinBaseData.Price;
             UnlockCharacterSkin(characterSkinID, false);
             Singleton<CurrencyController>.Instance.SetGem((int)Singleton<CurrencyController>.Instance.Gem - (int)characterSkinBaseData.Price,
                 () =>

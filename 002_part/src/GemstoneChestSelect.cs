@@ -80,9 +80,9 @@ public class GemstoneChestSelect : MonoBehaviour
 
 	public void OpenChestFree()
 	{
-		// Outside the get-gemstone tutorial step, the free chest opens directly. Inside it, the
+		// Inside the get-gemstone tutorial step, the free chest opens directly. Outside it, the
 		// ads setting decides whether a rewarded video must finish first.
-		if (TutorialController.currentTutorialID != TutorialDataController.TutorialID.Tutorial_GetGemstone)
+		if (TutorialController.currentTutorialID == TutorialDataController.TutorialID.Tutorial_GetGemstone)
 		{
 			OpenChest(true);
 		}

@@ -234,6 +234,8 @@ public class GemstoneDataController : Singleton<GemstoneDataController>
                     if (onComplete != null)
                         onComplete();
                 }
+                else if (onFail != null)
+                    onFail();
             });
     }
 
@@ -501,7 +503,7 @@ public class GemstoneDataController : Singleton<GemstoneDataController>
     public void AddGemstone(string gemstoneID, int quantity = 1)
     {
         if (GetGemstoneDataOnServer(gemstoneID) != null)
-            GetGemstoneDataOnServer(gemstoneID).Quantity = quantity;
+            GetGemstoneDataOnServer(gemstoneID).Quantity += quantity;
         else
         {
             var gemstoneDataOnServer = new DataOnServer.Gemstone();

@@ -715,7 +715,7 @@ public class GunDataController : Singleton<GunDataController>
         }
         if (FindObjectOfType<GunPanelController>() != null)
         {
-            FindObjectOfType<GunPanelController>().Set();
+            FindObjectOfType<GunPanelController>().Set(false);
             FindObjectOfType<GunPanelController>().CheckAlert();
         }
         if (FindObjectOfType<UIMenuController>() != null && Singleton<UIMenuController>.Instance.assignObjects.panels.current == null
@@ -738,7 +738,7 @@ public class GunDataController : Singleton<GunDataController>
             }
             if (FindObjectOfType<GunPanelController>() != null)
             {
-                FindObjectOfType<GunPanelController>().Set();
+                FindObjectOfType<GunPanelController>().Set(false);
                 FindObjectOfType<GunPanelController>().CheckAlert();
             }
             if (FindObjectOfType<UIMenuController>() != null && Singleton<UIMenuController>.Instance.assignObjects.panels.current == null

@@ -243,7 +243,7 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
     {
         /// <summary>
         /// Base comes from base data. Upgrade is the upgrade bonus plus the gemstone bonus.
-        /// Breakthrough is the breakthrough bonus. Final is Base plus Upgrade. SetData rounds all
+        /// Breakthrough is the breakthrough bonus. Final is their sum. SetData rounds all
         /// of them except Base to two decimals.
         /// </summary>
         [Serializable]
@@ -573,7 +573,7 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
         valueDetail.Base = baseValue;
         valueDetail.Upgrade = (float)Math.Round((double)(baseValue * (percentIncrease / 100f) * upgradedTimes), 1);
         valueDetail.Breakthrough = (float)Math.Round((double)(baseValue * (percentIncreaseBreakthrough / 100f) * breakthroughTimes), 1);
-        valueDetail.Final = (float)Math.Round((double)((float)baseValue + (float)valueDetail.Upgrade), 2);
+        valueDetail.Final = (float)Math.Round((double)((float)baseValue + (float)valueDetail.Upgrade + (float)valueDetail.Breakthrough), 2);
         return valueDetail;
     }
 

@@ -105,7 +105,7 @@ public class SecondWeaponFragsBoxController : MonoBehaviour
 
     public void OpenFree()
     {
-        if (TutorialController.currentTutorialID != TutorialDataController.TutorialID.Tutorial_GetSecondWeaponFrags)
+        if (TutorialController.currentTutorialID == TutorialDataController.TutorialID.Tutorial_GetSecondWeaponFrags)
         {
             Open(true);
         }

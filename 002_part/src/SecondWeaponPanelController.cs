@@ -224,11 +224,9 @@ public class SecondWeaponPanelController : MonoBehaviour
             // A weapon at its breakthrough cap shows no alert even when it has enough frags.
             if (alerts.breakthroughAlert.activeSelf)
             {
-                // The cap here comes from GunDataController's baseData, while the detail panel and
-                // the breakthrough action use SecondWeaponDataController's.
-                if (Singleton<GunDataController>.Instance.baseData.MaxBreakthroughTimes != -1)
+                if (Singleton<SecondWeaponDataController>.Instance.baseData.MaxBreakthroughTimes != -1)
                 {
-                    if (currentSecondWeaponData.BreakthroughTimes >= Singleton<GunDataController>.Instance.baseData.MaxBreakthroughTimes)
+                    if (currentSecondWeaponData.BreakthroughTimes >= Singleton<SecondWeaponDataController>.Instance.baseData.MaxBreakthroughTimes)
                     {
                         alerts.breakthroughAlert.SetActive(false);
                     }
@@ -370,6 +368,7 @@ public class SecondWeaponPanelController : MonoBehaviour
         buyPrice = currentSecondWeaponData.Price;
         
         secondWeaponDetailInfoObjects.txtSecondWeaponName.text = currentSecondWeaponData.Name;
+        secondWeaponDetailInfoObjects.txtBreakthroughTimes.text = "+" + currentSecondWeaponData.BreakthroughTimes;
         // Every button is hidden first so only those set by the branch below end up visible.
         secondWeaponDetailInfoObjects.buttons.btnBuy.SetActive(false);
         secondWeaponDetailInfoObjects.buttons.btnEquip.SetActive(false);
@@ -515,7 +514,7 @@ public class SecondWeaponPanelController : MonoBehaviour
                         // This assumes the dialog object exists as soon as Show returns;
                         // FindObjectOfType returns null otherwise and the callback cannot be
                         // attached.
-                        FindObjectOfType<BreakThroughGunCompletedDialog>().onCloseComplete = () =>
+                        FindObjectOfType<BreakThroughSecondWeaponCompletedDialog>().onCloseComplete = () =>
                         {
                             TouchController.BlockTouch(false);
 
@@ -571,7 +570,7 @@ public class SecondWeaponPanelController : MonoBehaviour
         {
             Singleton<SecondWeaponDataController>.Instance.BuySecondWeapon(currentSecondWeaponData.ID);
 
-            listSecondWeaponItems[currentSecondWeaponData.ID].GetComponent<ListGunItem>().Set(currentSecondWeaponData.ID, true);
+            listSecondWeaponItems[currentSecondWeaponData.ID].GetComponent<ListSecondWeaponItem>().Set(currentSecondWeaponData.ID, true);
 
             EffectController.CreateEffect("Eff_Bought", Vector3.zero, Singleton<UIMenuController>.Instance.assignObjects.showRoot.SecondWeapon.EffectRoot, 1.3f);
             Singleton<AudioController>.Instance.PlaySound("snd_buy");

@@ -11,6 +11,7 @@ public static partial class Scenes
 	public static void RegisterAll()
 	{
 		RegisterDialogs();
+		RegisterRewards();
 		RegisterMenu();
 		RegisterTraining();
 		SceneManager.RegisterScene("Login", () => Login<UILoginController>());

@@ -421,18 +421,18 @@ public class AchievementDataController : Singleton<AchievementDataController>
     }
 
     /// <summary>
-    /// Rank 1 or lower gives no bonus. Rank r above 1 gives FirstValue * (r - 1); with FirstValue 2
-    /// at rank 4, that is 2 + 2 * 2 = 6. Results are stored on baseData, so they must be recomputed
-    /// after every definitions reload.
+    /// Rank 1 or lower gives no bonus. Rank r above 1 gives FirstValue + IncreaseValue * (r - 2); with
+    /// FirstValue 2 and IncreaseValue 1 at rank 4, that is 2 + 1 * 2 = 4. Results are stored on
+    /// baseData, so they must be recomputed after every definitions reload.
     /// </summary>
     public void SetBonusData()
     {
         if (dataOnServer.CurrentAchievementRank > 1)
         {
-            baseData.BonusBaseData.Health.FinalValue =baseData.BonusBaseData.Health.FirstValue + baseData.BonusBaseData.Health.FirstValue*(dataOnServer.CurrentAchievementRank-2);
-            baseData.BonusBaseData.Armor.FinalValue =baseData.BonusBaseData.Armor.FirstValue + baseData.BonusBaseData.Armor.FirstValue*(dataOnServer.CurrentAchievementRank-2);
-            baseData.BonusBaseData.MoveSpeed.FinalValue =baseData.BonusBaseData.MoveSpeed.FirstValue + baseData.BonusBaseData.MoveSpeed.FirstValue*(dataOnServer.CurrentAchievementRank-2);
-            baseData.BonusBaseData.Dodge.FinalValue =baseData.BonusBaseData.Dodge.FirstValue + baseData.BonusBaseData.Dodge.FirstValue*(dataOnServer.CurrentAchievementRank-2);
+            baseData.BonusBaseData.Health.FinalValue =baseData.BonusBaseData.Health.FirstValue + baseData.BonusBaseData.Health.IncreaseValue*(dataOnServer.CurrentAchievementRank-2);
+            baseData.BonusBaseData.Armor.FinalValue =baseData.BonusBaseData.Armor.FirstValue + baseData.BonusBaseData.Armor.IncreaseValue*(dataOnServer.CurrentAchievementRank-2);
+            baseData.BonusBaseData.MoveSpeed.FinalValue =baseData.BonusBaseData.MoveSpeed.FirstValue + baseData.BonusBaseData.MoveSpeed.IncreaseValue*(dataOnServer.CurrentAchievementRank-2);
+            baseData.BonusBaseData.Dodge.FinalValue =baseData.BonusBaseData.Dodge.FirstValue + baseData.BonusBaseData.Dodge.IncreaseValue*(dataOnServer.CurrentAchievementRank-2);
         }
         else
         {

@@ -34,9 +34,8 @@ public class FacebookGiftPanel : MonoBehaviour
 	public void Share ()
 	{
 		FacebookController.Instance.FeedShare (delegate {
-			// The claim day is stored as the local date in the current culture's short format, so
-			// it follows the device clock and locale.
-			GiftCenterDataController.Instance.dataOnServer.lastDayShareFacebook = System.DateTime.Now.ToShortDateString ();
+			// The claim day is the server's date, the day IsCanGetShareFacebookGift compares with.
+			GiftCenterDataController.Instance.dataOnServer.lastDayShareFacebook = Singleton<StatsDataController>.Instance.serverTime.ToShortDateString ();
 			GiftCenterDataController.Instance.SaveDataOnServer (null, null);
 
 			// Set runs after the date is recorded, so it re-reads eligibility and the buttons
@@ -52,7 +51,7 @@ public class FacebookGiftPanel : MonoBehaviour
 	public void InviteFriends ()
 	{
 		FacebookController.Instance.AppRequest (delegate {
-			GiftCenterDataController.Instance.dataOnServer.lastDayInviteFriend = System.DateTime.Now.ToShortDateString ();
+			GiftCenterDataController.Instance.dataOnServer.lastDayInviteFriend = Singleton<StatsDataController>.Instance.serverTime.ToShortDateString ();
 			GiftCenterDataController.Instance.SaveDataOnServer (null, null);
 
 			Set ();

@@ -183,14 +183,14 @@ public class RankingDataController : Singleton<RankingDataController>
                             thisPublisherData.Level = data.Level;
                             thisPublisherData.AchievementRank = data.AchievementRank;
                             thisPublisherData.Level = data.Level;
-                            // Kills holds the leaderboard statistic for whichever ranking was
-                            // asked for. For TotalScores that value is a score.
-                            thisPublisherData.Kills = leaderBoardInfo.StatValue;
+                            // The board's statistic goes where RankingPlayerItem reads that board:
+                            // Kills for TotalKills, Scores for TotalScores.
+                            thisPublisherData.Kills = rankingType == RankingType.TotalKills ? leaderBoardInfo.StatValue : data.Kills;
 
                             thisPublisherData.Dead = data.Dead;
                             thisPublisherData.Wins = data.Wins;
                             thisPublisherData.Losses = data.Losses;
-                            thisPublisherData.Scores = data.Scores;
+                            thisPublisherData.Scores = rankingType == RankingType.TotalScores ? leaderBoardInfo.StatValue : data.Scores;
 
                             currentListPlayerRankingData.Add(thisPublisherData);
 

@@ -436,15 +436,16 @@ public class RewardDataController : Singleton<RewardDataController> {
         var totalEXP = 0f;
         if (zombieLevel > 0)
         {
-            // EXP grows by EXPChangingPerKillPerDiffLevel percent of currentEXP per zombie level
-            // and is capped at MaxEXPChangingPerKillPerDiffLevel. With defaults 1 and 10,
+            // EXP grows by EXPChangingPerKillPerDiffLevel percent of currentEXP per zombie level,
+            // the growth capped at MaxEXPChangingPerKillPerDiffLevel. With defaults 1 and 10,
             // currentEXP 5 at level 20 gives 20·1/100·5 + 5 = 6. Level zero or below yields 0, not
             // currentEXP.
-            totalEXP = zombieLevel * (float)baseData.rewardInZombieMatch.EXPChangingPerKillPerDiffLevel / 100f * currentEXP + currentEXP;
+            totalEXP = zombieLevel * (float)baseData.rewardInZombieMatch.EXPChangingPerKillPerDiffLevel / 100f * currentEXP;
             if (totalEXP > (float)baseData.rewardInZombieMatch.MaxEXPChangingPerKillPerDiffLevel)
             {
                 totalEXP = (float)baseData.rewardInZombieMatch.MaxEXPChangingPerKillPerDiffLevel;
             }
+            totalEXP += currentEXP;
         }
         return (ObscuredFloat)totalEXP;
     }
@@ -489,15 +490,15 @@ public class RewardDataController : Singleton<RewardDataController> {
         List<RewardData> listReturn = new List<RewardData>();
         for (int i = 0; i < numberOfReward; i++)
         {
-            int random = UnityEngine.Random.Range(0, 101);
+            int random = UnityEngine.Random.Range(0, 100);
             int tempTotalRate = 0;
             float temp = 0;
             RandomRewardData.RewardDetail rewardDetail = new RandomRewardData.RewardDetail();
             for (int j = 0; j < randomRewardData.ListRewardDetail.Count; j++)
             {
                 // Bands are cumulative over RatePick. For rates 50, 30, 20 the roll 0–49 picks the
-                // first, 50–79 the second and 80–99 the third. The roll can reach 100 because the
-                // int Range is exclusive at the top.
+                // first, 50–79 the second and 80–99 the third. The int Range is exclusive at the
+                // top, so the roll stops at 99.
                 if (random >= temp && random < temp + (float)randomRewardData.ListRewardDetail[j].RatePick)
                 {
                     rewardDetail = randomRewardData.ListRewardDetail[j];
@@ -506,8 +507,8 @@ public class RewardDataController : Singleton<RewardDataController> {
                 temp += (float)randomRewardData.ListRewardDetail[j].RatePick;
             }
 
-            // The placeholder still has its default ID when no band was hit. That happens on a
-            // roll of 100 or when the rates sum below the roll. In that case one entry is picked
+            // The placeholder still has its default ID when no band was hit. That happens when
+            // the rates sum below the roll. In that case one entry is picked
             // uniformly instead.
             if (rewardDetail.RewardID == string.Empty)
             {

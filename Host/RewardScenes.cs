@@ -66,10 +66,8 @@ public static partial class Scenes
 		Prefab<RankingDialog>("RankingDialog", d => d.assignObjects.myRanking = Add<RankingPlayerItem>("myRanking", d.transform));
 		Prefab<NoticeDialog>("NoticeDialog");
 		Prefab<GetFreeGemDialog>("GetFreeGemDialog");
-		Prefab<ShopDialog>("ShopDialog");
 		Prefab<TopUpDialog>("TopUpDialog");
 		Prefab<VIPDialog>("VIPDialog");
-		Prefab<DialogController>("NotEnoughCurrencyDialog");
 		Prefab<SettingsDialog>("SettingsDialog", d =>
 		{
 			foreach (string[] language in new[] { new[] { "Vietnamese", "vi" }, new[] { "English", "en" } })

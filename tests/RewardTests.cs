@@ -117,7 +117,7 @@ public class RewardTests
 		NewPlayerInMenu();
 		var panel = GameRun.Find<OpenTreasureChestPanel>();
 		int gold = Gold, gem = Gem;
-		panel.Open();
+		panel.openButton.OnClick();
 		Assert.True(GameRun.Until(() => GameRun.Find<CongratulationDialog>() != null));
 		var rewards = GameRun.Find<CongratulationDialog>().listReward;
 		Assert.Equal(2, rewards.Count);
@@ -130,7 +130,7 @@ public class RewardTests
 		Restart();
 		GameRun.Wait(1f);
 		gold = Gold;
-		GameRun.Find<OpenTreasureChestPanel>().Open();
+		GameRun.Find<OpenTreasureChestPanel>().openButton.OnClick();
 		GameRun.Wait(3f);
 		Assert.Equal(gold, Gold);
 		Assert.Null(GameRun.Find<CongratulationDialog>());
@@ -138,7 +138,7 @@ public class RewardTests
 		SetServerClock(TimeSpan.FromMinutes(61));
 		Restart();
 		GameRun.Wait(1f);
-		GameRun.Find<OpenTreasureChestPanel>().Open();
+		GameRun.Find<OpenTreasureChestPanel>().openButton.OnClick();
 		Assert.True(GameRun.Until(() => GameRun.Find<CongratulationDialog>() != null));
 	}
 
@@ -151,7 +151,7 @@ public class RewardTests
 		int gold = Gold;
 		menu.MinigamesButtonOnClick();
 		GameRun.Wait(0.1f);
-		wheel.Spin();
+		wheel.assignObjects.spinButton.OnClick();
 		GameRun.Wait(15f);
 		Assert.Equal(LuckyWheelController.Status.Idle, wheel.status);
 		Assert.Equal(0, (int)Singleton<MiniGameDataController>.Instance.dataOnServer.MiniGameTickets);
@@ -161,7 +161,7 @@ public class RewardTests
 		Singleton<MiniGameDataController>.Instance.AddTicket(1);
 		menu.MinigamesButtonOnClick();
 		GameRun.Wait(0.1f);
-		wheel.Spin();
+		wheel.assignObjects.spinButton.OnClick();
 		Assert.Equal(LuckyWheelController.Status.Spining, wheel.status);
 		Assert.True(GameRun.Until(() => GameRun.Find<CongratulationDialog>() != null));
 		Assert.Equal(0, (int)Singleton<MiniGameDataController>.Instance.dataOnServer.MiniGameTickets);

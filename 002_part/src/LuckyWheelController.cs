@@ -98,8 +98,6 @@ public class LuckyWheelController : MonoBehaviour {
 	}
 
 	public void Spin(){
-		// A tap on the disabled button (no ticket, or spinning) does nothing.
-		if (!assignObjects.spinButton.IsClickable) return;
 		Singleton<AchievementDataController>.Instance.IncreaseProgressAchievement (AchievementDataController.AchievementID.Achievement_PlayMiniGame.ToString (), 1);
 		Singleton<DailyQuestDataController>.Instance.IncreaseProgressDailyQuest (DailyQuestDataController.DailyQuestID.DailyQuest_PlayMiniGame.ToString (), 1);
 

@@ -53,8 +53,6 @@ public class OpenTreasureChestPanel : MonoBehaviour {
 	}
 
 	public void Open() {
-		// A tap on the disabled button (counting down, or opening) does nothing.
-		if (!openButton.IsClickable) return;
 		// The chest opens only in the success callback of the rewarded video. The second callback
 		// handles a failed load.
 		Singleton<AdsController>.Instance.ShowRewardedVideo(() => {

@@ -102,13 +102,6 @@ namespace Facebook.Unity
 			return new AccessToken("standin-fb-token-" + userId, userId, DateTime.UtcNow.AddDays(60), permissions ?? new[] { "public_profile", "email", "user_friends" }, DateTime.UtcNow);
 		}
 
-		public static void LogOut()
-		{
-			AccessToken.CurrentAccessToken = null;
-			PlayerPrefs.DeleteKey(LoggedInKey);
-			Debug.Log("Facebook stand-in: logged out");
-		}
-
 		public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
 		{
 			Share("ShareLink " + contentURL, callback);

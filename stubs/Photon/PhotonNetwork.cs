@@ -247,7 +247,6 @@ public static class PhotonNetwork
 		if (runner == null)
 		{
 			var go = new GameObject("PhotonMono");
-			go.hideFlags = HideFlags.HideInHierarchy;
 			UnityEngine.Object.DontDestroyOnLoad(go);
 			runner = go.AddComponent<PhotonRunner>();
 		}

@@ -42,7 +42,6 @@ namespace PlayFab
 			if (instance == null)
 			{
 				var go = new GameObject("PlayFabHttp");
-				go.hideFlags = HideFlags.HideAndDontSave;
 				DontDestroyOnLoad(go);
 				instance = go.AddComponent<PlayFabRunner>();
 			}

@@ -7,12 +7,6 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static string version = "1.0";
-		public static int targetFrameRate = 30;
-		public static bool isEditor = false;
-		public static bool isMobilePlatform = false;
-		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
-		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static bool runInBackground;
 
 		// The game's shipped data: GAME_DATA_DIR, else the nearest "data" folder above the program.
 		public static string dataPath
@@ -57,19 +51,9 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RuntimePlatform { LinuxPlayer, Android, IPhonePlayer, WindowsEditor, OSXEditor }
-
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-
 	public static class Screen
 	{
 		public static int width = 1280;
 		public static int height = 720;
-		public static int sleepTimeout;
-	}
-
-	public static class SleepTimeout
-	{
-		public const int NeverSleep = -1;
 	}
 }

@@ -82,32 +82,9 @@ namespace UnityEngine
 		internal bool started;
 		internal bool onEnableCalled;
 
-		public bool useGUILayout = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
-			return PlayerLoop.StartCoroutine(this, routine, null);
-		}
-
-		public Coroutine StartCoroutine(string methodName, object value = null)
-		{
-			var routine = (IEnumerator)Messages.Call(this, methodName, value == null ? new object[0] : new[] { value });
-			return PlayerLoop.StartCoroutine(this, routine, methodName);
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			PlayerLoop.StopCoroutines(this, c => c == routine);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			PlayerLoop.StopCoroutines(this, c => c.routine == routine);
-		}
-
-		public void StopCoroutine(string methodName)
-		{
-			PlayerLoop.StopCoroutines(this, c => c.methodName == methodName);
+			return PlayerLoop.StartCoroutine(this, routine);
 		}
 
 		public void StopAllCoroutines()
@@ -133,11 +110,6 @@ namespace UnityEngine
 		public void CancelInvoke(string methodName)
 		{
 			PlayerLoop.CancelInvoke(this, methodName);
-		}
-
-		public bool IsInvoking()
-		{
-			return PlayerLoop.IsInvoking(this, null);
 		}
 
 		public bool IsInvoking(string methodName)

@@ -29,11 +29,6 @@ namespace UnityEngine
 			return found;
 		}
 
-		public static bool Has(MonoBehaviour mb, string name)
-		{
-			return Find(mb.GetType(), name).Length > 0;
-		}
-
 		// Calls a lifecycle message with no arguments; a thrown exception is logged and the loop goes on.
 		public static void Lifecycle(MonoBehaviour mb, string name)
 		{

@@ -18,8 +18,6 @@ namespace UnityEngine
 			set { objectName = value; }
 		}
 
-		public HideFlags hideFlags;
-
 		internal Object ShallowCopy()
 		{
 			var copy = (Object)MemberwiseClone();
@@ -74,12 +72,6 @@ namespace UnityEngine
 		{
 			if (IsNull(obj)) return;
 			PlayerLoop.ScheduleDestroy(obj, t);
-		}
-
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false)
-		{
-			if (IsNull(obj)) return;
-			PlayerLoop.DestroyNow(obj);
 		}
 
 		public static void DontDestroyOnLoad(Object target)
@@ -155,6 +147,4 @@ namespace UnityEngine
 		}
 	}
 
-	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 }

@@ -219,7 +219,7 @@ namespace UnityEngine
 			c.destroyed = true;
 		}
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) return null;
 			if (owner.destroyed || !owner.gameObject.activeInHierarchy)
@@ -227,7 +227,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			var coroutine = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+			var coroutine = new Coroutine { owner = owner, routine = routine };
 			coroutines.Add(coroutine);
 			Step(coroutine);
 			return coroutine;
@@ -261,7 +261,6 @@ namespace UnityEngine
 			c.resumeTime = -1f;
 			c.endOfFrame = false;
 			c.waitingOn = null;
-			c.custom = null;
 			if (instruction is WaitForSeconds wait)
 			{
 				c.resumeTime = Time.time + wait.seconds;
@@ -278,22 +277,14 @@ namespace UnityEngine
 					child.parent = c;
 				}
 			}
-			else if (instruction is CustomYieldInstruction customYield)
-			{
-				c.custom = () => !customYield.keepWaiting;
-			}
 			else if (instruction is IEnumerator nested)
 			{
-				Coroutine childRoutine = StartCoroutine(c.owner, nested, null);
+				Coroutine childRoutine = StartCoroutine(c.owner, nested);
 				if (childRoutine != null && !childRoutine.done)
 				{
 					c.waitingOn = childRoutine;
 					childRoutine.parent = c;
 				}
-			}
-			else if (instruction is AsyncOperation operation)
-			{
-				c.custom = () => operation.isDone;
 			}
 		}
 
@@ -372,7 +363,7 @@ namespace UnityEngine
 				foreach (Coroutine c in coroutines.ToList())
 				{
 					if (c.done || c.endOfFrame || c.waitingOn != null) continue;
-					bool ready = c.custom != null ? c.custom() : c.resumeTime >= 0f ? Time.time >= c.resumeTime : Time.frameCount >= c.resumeFrame;
+					bool ready = c.resumeTime >= 0f ? Time.time >= c.resumeTime : Time.frameCount >= c.resumeFrame;
 					if (ready) Step(c);
 				}
 				foreach (MonoBehaviour mb in Running()) Messages.Lifecycle(mb, "LateUpdate");
@@ -447,14 +438,12 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
-		internal string methodName;
 		internal bool done;
 		internal int resumeFrame;
 		internal float resumeTime = -1f;
 		internal bool endOfFrame;
 		internal Coroutine waitingOn;
 		internal Coroutine parent;
-		internal Func<bool> custom;
 	}
 
 	public sealed class WaitForSeconds : YieldInstruction
@@ -468,47 +457,4 @@ namespace UnityEngine
 	}
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public void Reset() { }
-	}
-
-	public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly float until;
-
-		public WaitForSecondsRealtime(float time)
-		{
-			until = Time.realtimeSinceStartup + time;
-		}
-
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return !predicate(); } }
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate(); } }
-	}
-
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation = true;
-	}
 }

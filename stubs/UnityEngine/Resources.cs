@@ -19,11 +19,6 @@ namespace UnityEngine
 			prefabs.Remove(path);
 		}
 
-		public static bool HasPrefab(string path)
-		{
-			return prefabBuilders.ContainsKey(path);
-		}
-
 		public static T Load<T>(string path) where T : Object
 		{
 			return (T)Load(path, typeof(T));
@@ -68,12 +63,6 @@ namespace UnityEngine
 			return prefab;
 		}
 
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			T one = Load<T>(path);
-			return one != null ? new[] { one } : new T[0];
-		}
-
 		public static T[] FindObjectsOfTypeAll<T>() where T : Object
 		{
 			return FindObjectsOfTypeAll(typeof(T)).Cast<T>().ToArray();
@@ -92,9 +81,5 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		public static AsyncOperation UnloadUnusedAssets()
-		{
-			return new AsyncOperation { isDone = true };
-		}
 	}
 }

@@ -8,11 +8,9 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 		public static int frameCount { get; private set; }
 		public static float timeScale = 1f;
 		public static float fixedDeltaTime = 0.02f;
-		static float levelLoadTime;
 
 		internal static void Advance(float dt)
 		{
@@ -24,14 +22,9 @@ namespace UnityEngine
 			frameCount++;
 		}
 
-		internal static void LevelLoaded()
-		{
-			levelLoadTime = time;
-		}
-
 		internal static void Reset()
 		{
-			deltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = levelLoadTime = 0f;
+			deltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = 0f;
 			frameCount = 0;
 			timeScale = 1f;
 		}

@@ -69,18 +69,6 @@ namespace UnityEngine
 			set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
-		public Vector3 localEulerAngles
-		{
-			get { return localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 lossyScale
 		{
 			get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); }
@@ -90,16 +78,6 @@ namespace UnityEngine
 		{
 			get { return rotation * Vector3.forward; }
 			set { rotation = Quaternion.LookRotation(value); }
-		}
-
-		public Vector3 right
-		{
-			get { return rotation * Vector3.right; }
-		}
-
-		public Vector3 up
-		{
-			get { return rotation * Vector3.up; }
 		}
 
 		public Transform root
@@ -122,21 +100,11 @@ namespace UnityEngine
 			return children[index];
 		}
 
-		public int GetSiblingIndex()
-		{
-			return parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
-		}
-
 		public void SetSiblingIndex(int index)
 		{
 			if (parentTransform == null) return;
 			parentTransform.children.Remove(this);
 			parentTransform.children.Insert(Math.Max(0, Math.Min(index, parentTransform.children.Count)), this);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
 		}
 
 		public void SetAsLastSibling()
@@ -164,15 +132,6 @@ namespace UnityEngine
 			return current;
 		}
 
-		public bool IsChildOf(Transform other)
-		{
-			for (Transform t = this; t != null; t = t.parentTransform)
-			{
-				if (t == other) return true;
-			}
-			return false;
-		}
-
 		public Vector3 TransformPoint(Vector3 point)
 		{
 			Vector3 local = localPosition + localRotation * Vector3.Scale(localScale, point);
@@ -184,16 +143,6 @@ namespace UnityEngine
 			Vector3 inParent = parentTransform == null ? point : parentTransform.InverseTransformPoint(point);
 			Vector3 unrotated = Quaternion.Inverse(localRotation) * (inParent - localPosition);
 			return new Vector3(Div(unrotated.x, localScale.x), Div(unrotated.y, localScale.y), Div(unrotated.z, localScale.z));
-		}
-
-		public Vector3 TransformDirection(Vector3 direction)
-		{
-			return rotation * direction;
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
 		}
 
 		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
@@ -213,17 +162,6 @@ namespace UnityEngine
 			else rotation = delta * rotation;
 		}
 
-		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self)
-		{
-			Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-		}
-
-		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-		{
-			Quaternion delta = Quaternion.AngleAxis(angle, relativeTo == Space.Self ? rotation * axis : axis);
-			rotation = delta * rotation;
-		}
-
 		public void LookAt(Transform target)
 		{
 			LookAt(target.position);
@@ -233,11 +171,6 @@ namespace UnityEngine
 		{
 			Vector3 direction = worldPosition - position;
 			if (direction != Vector3.zero) rotation = Quaternion.LookRotation(direction);
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform child in children.ToArray()) child.SetParent(null, true);
 		}
 
 		public IEnumerator GetEnumerator()
@@ -255,24 +188,13 @@ namespace UnityEngine
 		}
 
 		public Vector2 sizeDelta = new Vector2(100f, 100f);
-		public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
 		public Vector2 pivot = new Vector2(0.5f, 0.5f);
-		public Vector2 offsetMin;
-		public Vector2 offsetMax;
 
 		public Rect rect
 		{
 			get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); }
 		}
 
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			if (axis == Axis.Horizontal) sizeDelta = new Vector2(size, sizeDelta.y);
-			else sizeDelta = new Vector2(sizeDelta.x, size);
-		}
-
-		public enum Axis { Horizontal, Vertical }
 	}
 
 	public enum Space { World, Self }

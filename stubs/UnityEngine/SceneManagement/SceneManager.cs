@@ -20,15 +20,7 @@ namespace UnityEngine.SceneManagement
 		internal static readonly Scene DontDestroyOnLoadScene = new Scene(-1, "DontDestroyOnLoad");
 
 		public string name { get { return sceneName; } }
-		public bool isLoaded { get { return handle != 0; } }
-		public int buildIndex { get { return SceneManager.BuildIndex(sceneName); } }
 		public bool IsValid() { return handle != 0; }
-
-		public GameObject[] GetRootGameObjects()
-		{
-			int h = handle;
-			return PlayerLoop.RootGameObjects().Where(go => !go.dontDestroyOnLoad && go.sceneHandle == h).ToArray();
-		}
 
 		public static bool operator ==(Scene a, Scene b) { return a.handle == b.handle; }
 		public static bool operator !=(Scene a, Scene b) { return a.handle != b.handle; }
@@ -71,8 +63,6 @@ namespace UnityEngine.SceneManagement
 			return activeScene;
 		}
 
-		public static int sceneCountInBuildSettings { get { return builders.Count; } }
-
 		public static void LoadScene(string sceneName)
 		{
 			if (BuildIndex(sceneName) < 0)
@@ -83,30 +73,12 @@ namespace UnityEngine.SceneManagement
 			PlayerLoop.RequestSceneLoad(sceneName);
 		}
 
-		public static void LoadScene(int sceneBuildIndex)
-		{
-			LoadScene(builders[sceneBuildIndex].Key);
-		}
-
-		public static AsyncOperation LoadSceneAsync(string sceneName)
-		{
-			var operation = new AsyncOperation();
-			sceneLoadOperations.Add(operation);
-			LoadScene(sceneName);
-			return operation;
-		}
-
-		static readonly List<AsyncOperation> sceneLoadOperations = new List<AsyncOperation>();
-
 		internal static void Build(string sceneName)
 		{
 			activeScene = new Scene(++lastHandle, sceneName);
 			scenes.Add(activeScene);
-			Time.LevelLoaded();
 			Debug.Log("Scene loaded: " + sceneName);
 			builders.First(b => b.Key == sceneName).Value();
-			foreach (AsyncOperation operation in sceneLoadOperations) operation.isDone = true;
-			sceneLoadOperations.Clear();
 			sceneLoaded?.Invoke(activeScene, LoadSceneMode.Single);
 		}
 
@@ -114,7 +86,6 @@ namespace UnityEngine.SceneManagement
 		{
 			activeScene = new Scene(++lastHandle, "");
 			scenes.Clear();
-			sceneLoadOperations.Clear();
 		}
 	}
 }

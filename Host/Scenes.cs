@@ -13,6 +13,7 @@ public static partial class Scenes
 		RegisterDialogs();
 		RegisterMenu();
 		RegisterTraining();
+		RegisterMatch();
 		SceneManager.RegisterScene("Login", () => Login<UILoginController>());
 		SceneManager.RegisterScene("LoginNew", () => Login<UILoginControllerNew>());
 		SceneManager.RegisterScene("FirstSetCharacterInfo", () =>

@@ -1,4 +1,4 @@
-// The training map that new players start on.
+// The training map that new players start on: the player's character on open ground, with the training HUD.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -8,8 +8,9 @@ public static partial class Scenes
 	{
 		SceneManager.RegisterScene("Map_Training", () =>
 		{
-			Common();
+			CameraPlayerController camera = Arena();
 			Add<UITrainingController>("UITrainingController");
+			camera.character = Character("CharacterInTraining", typeof(CharacterControllerInTraining));
 		});
 	}
 }

@@ -236,7 +236,7 @@ public class CharacterAIController : MonoBehaviour {
         var magnetItemInBag = characterController.data.ItemsHaving.Find(x => x.ID == "Item_Magnet");
 
         //Use Health
-        if (healthItemInBag != null && healthItemInBag.Quantity > 0 && characterController.data.CurrentHealth <= (int)characterController.data.MaxEXP * 0.5f) {
+        if (healthItemInBag != null && healthItemInBag.Quantity > 0 && characterController.data.CurrentHealth <= (int)characterController.data.MaxHealth * 0.5f) {
             characterController.GetHeal(-1f);
 
             healthItemInBag.Quantity -= 1;

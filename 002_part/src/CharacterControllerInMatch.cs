@@ -785,7 +785,10 @@ public class CharacterControllerInMatch : MonoBehaviour
     public virtual void UnPowerUp()
     {
         status.UsingPowerUp = false;
-        data = (CharacterDataController.CharacterDataInMatch)Master.CloneObject(dataBeforePowerUp);
+        data.MaxHealth = dataBeforePowerUp.MaxHealth;
+        data.Armor = dataBeforePowerUp.Armor;
+        data.MoveSpeed = dataBeforePowerUp.MoveSpeed;
+        data.Dodge = dataBeforePowerUp.Dodge;
         ChangeHealth(data.MaxHealth);
 
         if (isMine)
@@ -1216,18 +1219,34 @@ public class CharacterControllerInMatch : MonoBehaviour
 
         if (bulletData.RandomNumberForCritical <= bulletData.Critical)
         {
-            bulletData.Damage = bulletData.Damage * 2;
+            damage = damage * 2;
         }
 
         float blockPercent = (100 - bulletData.Accuracy) + data.Dodge;
 
         if (bulletData.RandomNumberForDodge <= blockPercent)
         {
-            bulletData.Damage = bulletData.Damage * 0.5f;
+            damage = damage * 0.5f;
         }
 
 
-        GetHit(bulletData.Damage, bulletData.PlayerShotID, bulletData.PlayHitAnimationWhenHit);
+        GetHit(damage, bulletData.PlayerShotID, bulletData.PlayHitAnimationWhenHit);
+        MatchController.Instance.GetPlayerById(bulletData.PlayerShotID).AddEnergy(damage);
+    }
+
+    // The power-up's energy comes from the damage the character deals; none is gathered while it is powered up.
+    public virtual void AddEnergy(float amount)
+    {
+        if (status.UsingPowerUp)
+        {
+            return;
+        }
+
+        data.CurrentEnergy = Mathf.Min(data.CurrentEnergy + (int)amount, data.MaxEnergyToPowerUp);
+        if (isMine)
+        {
+            FindObjectOfType<PowerUpButtonController>().EnergyIncreased();
+        }
     }
 
     [PunRPC]
@@ -1238,8 +1257,7 @@ public class CharacterControllerInMatch : MonoBehaviour
             percentHeal = (float) Singleton<ItemDataController>.Instance.GetItemDataByID("Item_Health").Parameters[0];
         }
 
-        float healAmount = percentHeal / 100 * Singleton<CharacterDataController>.Instance
-                               .currentCharacterDataInMatch.MaxHealth;
+        float healAmount = percentHeal / 100 * data.MaxHealth;
 
 
         ChangeHealth(data.CurrentHealth + healAmount);

@@ -18,6 +18,11 @@ public class GoldDropController : MonoBehaviour
         }
     }
 
+    void OnTriggerEnter(Collider other)
+    {
+        CollisionEnter(other.gameObject);
+    }
+
     public void CollisionEnter(GameObject obj)
     {
         if (obj.tag == "Player")

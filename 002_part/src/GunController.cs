@@ -142,8 +142,8 @@ public class GunController : MonoBehaviour
             {
                 gunDataDamage = gunDataPowerUp.Damage.Final;
             }
-            gunData.Damage.Final = gunDataDamage;
             bullet.SetAndStart(characterController.data.ID, characterController.data.Team, this, characterController.status.UsingMagnet, randomNumberForCritical, randomNumberForDodge);
+            bullet.bulletData.Damage = gunDataDamage;
         }
 
     }

@@ -34,8 +34,7 @@ public class ItemBombController : ItemInMatchController
 					{
 						if (victimController.data.ID == player.data.ID || victimController.data.Team == player.data.Team)
 						{
-							Destroy(this.gameObject);
-							return;
+							continue;
 						}
 						hit.collider.gameObject.GetComponent<CharacterControllerInMatch>().GetHit((float)this.data.Parameters[0], (string)player.data.ID, false);
 					}

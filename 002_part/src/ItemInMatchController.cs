@@ -94,11 +94,12 @@ public class ItemInMatchController : MonoBehaviour
         middlePoint = (aPos - sPos) / 2 + offset;
         var mPos = sPos + middlePoint;
 
-        var x1 = startingPos.z;
+        // The arc is fitted over the steps of the throw, not over z, so a throw along x lands too.
+        var x1 = 0f;
         var y1 = startingPos.y;
-        var x2 = arrivingPos.z;
+        var x2 = (float)pointsCount;
         var y2 = arrivingPos.y;
-        var x3 = mPos.z;
+        var x3 = pointsCount / 2f;
         var y3 = mPos.y;
 
         var demo = (x1 - x2) * (x1 - x3) * (x2 - x3);
@@ -115,7 +116,7 @@ public class ItemInMatchController : MonoBehaviour
             x += unitX;
             z += unitZ;
 
-            var y = A * (x * x) + B * x + C;
+            var y = A * (i + 1) * (i + 1) + B * (i + 1) + C;
             result[i] = new Vector3(z, y, x);
         }
 

@@ -3,6 +3,7 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 public class Master : Singleton<Master>
 {
@@ -29,8 +30,34 @@ public class Master : Singleton<Master>
     static readonly JsonSerializerSettings typedJson = new JsonSerializerSettings
     {
         TypeNameHandling = TypeNameHandling.All,
-        ObjectCreationHandling = ObjectCreationHandling.Replace
+        ObjectCreationHandling = ObjectCreationHandling.Replace,
+        Converters = { new TypedEnumConverter() }
     };
+
+    // An enum keeps its type even where it is held as an object (an RPC's object[]), as the binary form kept it.
+    class TypedEnumConverter : JsonConverter
+    {
+        public override bool CanConvert(Type objectType)
+        {
+            return objectType.IsEnum;
+        }
+
+        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+        {
+            writer.WriteStartObject();
+            writer.WritePropertyName("$type");
+            writer.WriteValue(value.GetType().AssemblyQualifiedName);
+            writer.WritePropertyName("$value");
+            writer.WriteValue(Convert.ToInt64(value));
+            writer.WriteEndObject();
+        }
+
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+        {
+            JToken token = JToken.Load(reader);
+            return Enum.ToObject(objectType, (token is JObject typed ? typed["$value"] : token).Value<long>());
+        }
+    }
 
     public void GetBaseDataOnServer(Action onComplete = null, Action onFail = null)
     {

@@ -403,7 +403,7 @@ public class MatchController : PunBehaviour
 
         if (PhotonNetwork.connected && !PhotonNetwork.offlineMode && PhotonNetwork.isMasterClient)
         {
-            RoomManager.Instance.roomProperties.Status = status.ToString();
+            RoomManager.Instance.roomProperties.Status = RoomManager.RoomStatus.MatchOver;
             RoomManager.Instance.SetRoomProperties();
 
             photonView.RPC("MatchOver", PhotonTargets.Others);

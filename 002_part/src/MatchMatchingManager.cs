@@ -48,7 +48,7 @@ public class MatchMatchingManager : Singleton<MatchMatchingManager>
                     PhotonNetworkManager.Instance.Disconnect(() => {
                         PhotonNetwork.offlineMode = true;
 
-                        RoomManager.Instance.CreateRoom(MatchController.currentMapID, MatchController.currentGameMode, string.Empty, -1, (int)Singleton<MatchDataController>.Instance.baseData.MaxPlayers, true, () => {
+                        RoomManager.Instance.CreateRoom(MatchController.currentMapID, MatchController.currentGameMode, string.Empty, -1, 0, true, () => {
                             StartMatch(false);
 
                         });
@@ -67,7 +67,7 @@ public class MatchMatchingManager : Singleton<MatchMatchingManager>
                     PhotonNetworkManager.Instance.Disconnect(() => {
                         PhotonNetwork.offlineMode = true;
 
-                        RoomManager.Instance.CreateRoom(MatchController.currentMapID, MatchController.currentGameMode, string.Empty, -1, (int)Singleton<MatchDataController>.Instance.baseData.MaxPlayers, true, () => {
+                        RoomManager.Instance.CreateRoom(MatchController.currentMapID, MatchController.currentGameMode, string.Empty, -1, 0, true, () => {
                             StartMatch(false, true);
 
                         });
@@ -78,7 +78,7 @@ public class MatchMatchingManager : Singleton<MatchMatchingManager>
                 {
                     PhotonNetwork.offlineMode = true;
 
-                    RoomManager.Instance.CreateRoom(MatchController.currentMapID, MatchController.currentGameMode, string.Empty, -1, (int)Singleton<MatchDataController>.Instance.baseData.MaxPlayers, true, () => {
+                    RoomManager.Instance.CreateRoom(MatchController.currentMapID, MatchController.currentGameMode, string.Empty, -1, 0, true, () => {
                         StartMatch(false, true);
 
                     });

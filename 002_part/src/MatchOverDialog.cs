@@ -95,9 +95,9 @@ public class MatchOverDialog : MonoBehaviour
                 // The fill grows by 0.2 per second, so each full level takes five seconds of
                 // animation however much experience it holds.
                 assignObjects.expBar.fillAmount += Time.deltaTime * 0.2f;
-                // The numerator is the fill times GetMaxEXPAtLevel(-1), truncated to an int.
-                // Example: fill 0.5 against 200 shows 100.
-                assignObjects.expDetail.text = (int)(assignObjects.expBar.fillAmount * Singleton<CharacterDataController>.Instance.GetMaxEXPAtLevel(-1)) + "/" + Singleton<CharacterDataController>.Instance.GetMaxEXPAtLevel((int)currentLevel);
+                // Both figures are of the level the bar is filling, the numerator truncated to an
+                // int. Example: fill 0.5 against 200 shows 100/200.
+                assignObjects.expDetail.text = (int)(assignObjects.expBar.fillAmount * Singleton<CharacterDataController>.Instance.GetMaxEXPAtLevel((int)currentLevel)) + "/" + Singleton<CharacterDataController>.Instance.GetMaxEXPAtLevel((int)currentLevel);
                 // A full bar wraps to zero instead of carrying the overshoot, and each wrap counts
                 // as one level gained on screen.
                 if (assignObjects.expBar.fillAmount >= 1)
@@ -587,7 +587,7 @@ public class MatchOverDialog : MonoBehaviour
 
             if (hasEXPItemBonus)
             {
-                float percent = (float)Singleton<ItemDataController>.Instance.GetItemDataByID(itemID).Parameters[0];
+                float percent = (float)Singleton<ItemDataController>.Instance.GetBuffItemDataByID(itemID).Parameters[0];
                 assignObjects.expItemValueBonus.text = "+" + percent + "%";
                 // In Battle mode the item percent is only displayed; the amount is raised only in
                 // Zombie mode.
@@ -698,7 +698,7 @@ public class MatchOverDialog : MonoBehaviour
                 if (isVictory)
                 {
                     Singleton<RewardDataController>.Instance.currentRewardInMatch.EXPEarned += (int)((float)Singleton<RewardDataController>.Instance.baseData.rewardInMatch.PercentBonusEXPForVictory / 100 * Singleton<RewardDataController>.Instance.currentRewardInMatch.EXPEarned);
-                    Singleton<RewardDataController>.Instance.currentRewardInMatch.GoldEarned += (int)((float)Singleton<RewardDataController>.Instance.baseData.rewardInMatch.PercentBonusEXPForVictory / 100 * Singleton<RewardDataController>.Instance.currentRewardInMatch.GoldEarned);
+                    Singleton<RewardDataController>.Instance.currentRewardInMatch.GoldEarned += (int)((float)Singleton<RewardDataController>.Instance.baseData.rewardInMatch.PercentBonusGoldForVictory / 100 * Singleton<RewardDataController>.Instance.currentRewardInMatch.GoldEarned);
                 }
             }
         }

@@ -28,9 +28,9 @@ public class PowerUpButtonController : MonoBehaviour {
 	void doUpdate() {
 		if (isUsingPowerUp) { // Do decrease energy when using power up
 			if (energyProgressBar.fillAmount > 0) {
-				// Each tick removes deltaTime divided by PowerUpTime, with PowerUpTime truncated
-				// to int first. For example, PowerUpTime 5 and deltaTime 0.02 remove 0.004.
-				energyProgressBar.fillAmount -= 1 / ((int)Singleton<CharacterDataController>.Instance.baseData.PowerUpTime / Time.deltaTime);
+				// Each 0.1 s tick removes 0.1 divided by PowerUpTime (truncated to int), so the bar
+				// empties as the power-up ends. For example, PowerUpTime 5 removes 0.02 a tick.
+				energyProgressBar.fillAmount -= 1 / ((int)Singleton<CharacterDataController>.Instance.baseData.PowerUpTime / 0.1f);
 			}
 			// Once the bar is empty the drain stops until the next click.
 			if (energyProgressBar.fillAmount <= 0) {

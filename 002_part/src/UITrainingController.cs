@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using ExtensionPlugins;
 using UnityEngine;
 
-// The training map's HUD: the characters' head-up elements and the item buttons.
+// The training map's HUD: the characters' head-up elements, the item buttons and the finish button.
 public class UITrainingController : Singleton<UITrainingController>
 {
     public AssignObjects assignObjects = new AssignObjects();
@@ -30,6 +30,15 @@ public class UITrainingController : Singleton<UITrainingController>
             ItemInMatchUI itemInMatchUI = assignObjects.listItemInMatchRoot.AddChild(listItemInMatchObject).GetComponent<ItemInMatchUI>();
             itemInMatchUI.Set(item.ID.ToString(), false);
         }
+    }
+
+    // The HUD's finish button: the training is marked done (saved, so the next login opens the Menu), its
+    // rewards are handed over and the Menu follows.
+    public void FinishTraining()
+    {
+        Singleton<TutorialDataController>.Instance.DoneTutorial(TutorialDataController.TutorialID.Tutorial_Training);
+        Singleton<RewardDataController>.Instance.GotRewards(Singleton<RewardDataController>.Instance.baseData.trainingRewards);
+        LoadScene.Load("Menu");
     }
 
     public GameObject AddUIGameplayElement(GameObject ui, GameObject objectToFollow)

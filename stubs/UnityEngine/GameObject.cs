@@ -128,9 +128,11 @@ namespace UnityEngine
 			return components.Where(c => !c.destroyed).OfType<T>().ToArray();
 		}
 
+		// The object itself is searched whether it is active or not, as in Unity.
 		public T GetComponentInChildren<T>(bool includeInactive = false)
 		{
-			return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+			T own = GetComponent<T>();
+			return own != null ? own : GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 		}
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)

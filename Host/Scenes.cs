@@ -14,6 +14,7 @@ public static partial class Scenes
 		RegisterRewards();
 		RegisterMenu();
 		RegisterTraining();
+		RegisterMatch();
 		SceneManager.RegisterScene("Login", () => Login<UILoginController>());
 		SceneManager.RegisterScene("LoginNew", () => Login<UILoginControllerNew>());
 		SceneManager.RegisterScene("FirstSetCharacterInfo", () =>

@@ -105,20 +105,6 @@ public static partial class Scenes
 		Prefab<ShopDialog>("ShopDialog");
 		Prefab<ItemItem>("ShopDialog/ItemItem");
 		Prefab<BuffItemItem>("ShopDialog/BuffItemItem");
-		Prefab<GoToBattleDialog>("GoToBattleDialog");
-		Prefab<ListMapItem>("GoToBattleDialog/ListMapItem");
-		Prefab<ListGameModeItem>("GoToBattleDialog/ListGameModeItem");
-		// The skins' meshes, by the names CharacterSkinDataController gives them.
-		Resources.RegisterPrefab("CharacterMesh", () =>
-		{
-			var go = new GameObject("CharacterMesh");
-			foreach (string mesh in new[] { "MicroMale_Smooth", "MicroFemale_Smooth", "MicroFemalJeans_Smooth", "MicroFemalJeansDoublePigtail_Smooth",
-				"MicroMaleElf_Smooth", "MicroMaleHalloween_Smooth", "MicroMaleSanta_Smooth", "MicroMaleSnowman_Smooth", "MicroMaleWizard_Smooth" })
-			{
-				Child(go, mesh).AddComponent<SkinnedMeshRenderer>().sharedMesh = new Mesh { name = mesh };
-			}
-			return go;
-		});
 	}
 
 	// What both weapon panels hold alike: the list grid, the status box, the breakthrough button and black panel, the level alert.

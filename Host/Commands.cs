@@ -77,9 +77,22 @@ public class Commands
 			if (instance == null && singleton != null) instance = singleton.GetValue(null);
 			if (instance == null) throw new ArgumentException("No active " + typeName);
 		}
+		if (instance != null && IsBehindDisabledButton(instance, method.Name))
+		{
+			Console.WriteLine("(the button for " + target + " is disabled: nothing happens)");
+			return null;
+		}
 		ParameterInfo[] parameters = method.GetParameters();
 		object[] values = parameters.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
 		return method.Invoke(instance, values);
+	}
+
+	// A tap reaches the method through the buttons wired to it; when all of them are disabled, it does not.
+	static bool IsBehindDisabledButton(object instance, string methodName)
+	{
+		var wired = UnityEngine.Object.FindObjectsOfType<ButtonController>().Where(button => Enumerable.Range(0, button.onClick.GetPersistentEventCount())
+			.Any(i => button.onClick.GetPersistentTarget(i) == (UnityEngine.Object)instance && button.onClick.GetPersistentMethodName(i) == methodName)).ToList();
+		return wired.Count > 0 && !wired.Any(button => button.IsClickable);
 	}
 
 	static object Convert(string text, Type type)

@@ -16,6 +16,9 @@ namespace UnityEngine.Events
 		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
 		public void RemoveAllListeners() { listeners.Clear(); }
 		public void Invoke() { foreach (UnityAction call in listeners.ToArray()) call(); }
+		public int GetPersistentEventCount() { return listeners.Count; }
+		public Object GetPersistentTarget(int index) { return listeners[index].Target as Object; }
+		public string GetPersistentMethodName(int index) { return listeners[index].Method.Name; }
 	}
 
 	[Serializable]

@@ -164,8 +164,8 @@ public class RewardTests
 		wheel.assignObjects.spinButton.OnClick();
 		Assert.Equal(LuckyWheelController.Status.Spining, wheel.status);
 		Assert.True(GameRun.Until(() => GameRun.Find<CongratulationDialog>() != null));
-		Assert.Equal(0, (int)Singleton<MiniGameDataController>.Instance.dataOnServer.MiniGameTickets);
-		Assert.Single(GameRun.Find<CongratulationDialog>().listReward);
+		var prize = Assert.Single(GameRun.Find<CongratulationDialog>().listReward);
+		Assert.Equal(prize.RewardID == "MiniGameTicket" ? (int)prize.Quantity : 0, (int)Singleton<MiniGameDataController>.Instance.dataOnServer.MiniGameTickets);
 	}
 
 	[Fact]

@@ -75,13 +75,8 @@ public static partial class Scenes
 	// A map: its spawn area and marks, the HUD, the dialogs and the match.
 	static void MatchMap()
 	{
-		Arena();
-		new GameObject("CenterPoint");
+		MapGround();
 		new GameObject("OverHeadPosition").transform.position = new Vector3(0, 12, 0);
-		Add<AstarPath>("AstarPath").walkableArea = new Bounds(Vector3.zero, new Vector3(10, 1, 10));
-		Add<MapCanvasController>("MapCanvas");
-		Add<MiniMapGUI>("MiniMap");
-		Add<FPSDisplay>("FPSDisplay");
 
 		var hud = Add<UIMatchController>("UIMatchController");
 		hud.assignObjects.listPlayerInGameMatchItem = Resources.Load<GameObject>("Match/ListPlayerInGameMatchItem");
@@ -97,12 +92,29 @@ public static partial class Scenes
 		var ready = Add<ReadyDialog>("ReadyDialog");
 		ready.gameObject.AddComponent<Animator>();
 		ready.assignObjects.listPlayerItem = Resources.Load<GameObject>("Match/ListPlayerInMatchOverItem");
+		EndDialogs().assignObjects.listPlayerItem = ready.assignObjects.listPlayerItem;
+
+		new GameObject("MatchController", typeof(PhotonView), typeof(MatchController));
+	}
+
+	// What every match map holds: the arena, its centre and walkable area, the minimap.
+	static void MapGround(float size = 10)
+	{
+		Arena();
+		new GameObject("CenterPoint");
+		Add<AstarPath>("AstarPath").walkableArea = new Bounds(Vector3.zero, new Vector3(size, 1, size));
+		Add<MapCanvasController>("MapCanvas");
+		Add<MiniMapGUI>("MiniMap");
+		Add<FPSDisplay>("FPSDisplay");
+	}
+
+	// The bonus cards and the match-over dialog with the player's character.
+	static MatchOverDialog EndDialogs()
+	{
 		Add<PickRandomBonusRewardDialog>("PickRandomBonusRewardDialog").assignObjects.randomBonusRewardItem = Resources.Load<GameObject>("Match/RandomBonusRewardItem");
 		var matchOver = Add<MatchOverDialog>("MatchOverDialog");
 		matchOver.gameObject.AddComponent<Animator>();
-		matchOver.assignObjects.listPlayerItem = ready.assignObjects.listPlayerItem;
 		Object.Instantiate(Resources.Load<GameObject>("CharacterInMenu"), Child(matchOver.gameObject, "Main").transform);
-
-		new GameObject("MatchController", typeof(PhotonView), typeof(MatchController));
+		return matchOver;
 	}
 }

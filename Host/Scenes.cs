@@ -15,6 +15,7 @@ public static partial class Scenes
 		RegisterMenu();
 		RegisterTraining();
 		RegisterMatch();
+		RegisterZombie();
 		SceneManager.RegisterScene("Login", () => Login<UILoginController>());
 		SceneManager.RegisterScene("LoginNew", () => Login<UILoginControllerNew>());
 		SceneManager.RegisterScene("FirstSetCharacterInfo", () =>

@@ -130,7 +130,7 @@ public class ZombieController : MonoBehaviour
 
         assignObjects.otherObjects.SetActive(false);
 
-        animator = gameObject.GetChildByName("Model").GetComponent<Animator>();
+        animator = GetComponent<Animator>();
 
         navMeshAgent = GetComponent<NavMeshAgent>();
 
@@ -164,6 +164,7 @@ public class ZombieController : MonoBehaviour
 
         assignObjects.meleeAttackCollider = gameObject.GetChildByName("MeleeAttackCollider");
         assignObjects.meleeAttackCollider.SetActive(false);
+        assignObjects.meleeAttackCollider.GetComponent<DetectCollision>().onHit = AttackHitObject;
 
         assignObjects.healthLost = Resources.Load<GameObject>("HealthLost");
 
@@ -724,7 +725,7 @@ public class ZombieController : MonoBehaviour
         if (player.isMine)
         {
             GameObject healthLost = Instantiate(assignObjects.healthLost, assignObjects.healthLostRoot.transform) as GameObject;
-            healthLost.GetComponentInChildren<Text>().text = "-" + (int)damage;
+            healthLost.GetComponentInChildren<Text>(true).text = "-" + (int)damage;
 
             healthLost.GetComponent<Animation>().clip = healthLost.GetComponent<Animation>().GetClip("HealthLostZombie_" + Random.Range(1, 3));
             healthLost.GetComponent<Animation>().Play();
@@ -829,17 +830,17 @@ public class ZombieController : MonoBehaviour
         {
             // A critical doubles the damage and a dodge halves it, so a bullet that does both
             // deals its base damage.
-            bulletData.Damage = bulletData.Damage * 2;
+            hitDamge = hitDamge * 2;
         }
 
         //DeCalculate dodge
         float playerDodgeCalc = (100 - bulletData.Accuracy) + data.Dodge;
         if (bulletData.RandomNumberForDodge <= playerDodgeCalc)
         {
-            bulletData.Damage = bulletData.Damage * 0.5f;
+            hitDamge = hitDamge * 0.5f;
         }
 
-        GetHit(bulletData.Damage, bulletData.PlayerShotID, true);
+        GetHit(hitDamge, bulletData.PlayerShotID, true);
     }
 
     /// <summary>

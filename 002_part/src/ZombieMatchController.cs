@@ -48,6 +48,8 @@ public class ZombieMatchController : Singleton<ZombieMatchController>
         Singleton<ItemDataController>.Instance.ResetItem();
         Master.currentGameMode = Master.GameMode.Zombie;
         MatchController.status = MatchController.Status.Ready;
+        Singleton<RewardDataController>.Instance.currentRewardInMatch.EXPEarned = 0;
+        Singleton<RewardDataController>.Instance.currentRewardInMatch.GoldEarned = 0;
         overHeadPosition = Extension.GetChildByName((GameObject)null, "OverheadPosition", false).transform.position;
     }
 
@@ -222,7 +224,7 @@ public class ZombieMatchController : Singleton<ZombieMatchController>
             for (int i = 0; i < zombieWave.ListSequence.Count; i++)
             {
                 var sequence = zombieWave.ListSequence[i];
-                if (i == 0)
+                if (sequence.Time > timeWait)
                 {
                     timeWait = sequence.Time;
                 }
@@ -236,7 +238,7 @@ public class ZombieMatchController : Singleton<ZombieMatchController>
             }
 
             isCheckNextWave = true;
-            // Checking starts 5 s after the first sequence's time and then repeats every 3 s.
+            // Checking starts 5 s after the latest sequence's time and then repeats every 3 s.
             InvokeRepeating("CheckNextWave", timeWait + 5f, 3);
         }, this, false);
     }
@@ -357,7 +359,8 @@ public class ZombieMatchController : Singleton<ZombieMatchController>
         
         
         // Level IDs are matched by substring and the first match wins. Quests and achievements
-        // advance on a win and on a loss alike.
+        // advance only when the level was completed (time left).
+        if (currentTime > 0)
         if (levelData.LevelID.ToString().Contains("Forest"))
         {
             Singleton<DailyQuestDataController>.Instance.IncreaseProgressDailyQuest(DailyQuestDataController.DailyQuestID.DailyQuest_CompleteZombieLevelForest.ToString(), 1);

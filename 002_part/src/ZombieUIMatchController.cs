@@ -79,7 +79,7 @@ public class ZombieUIMatchController : Singleton<ZombieUIMatchController>
 
     public void SetCurrentWave()
     {
-        if (matchController == null || matchController.levelData == null) return;
+        if (matchController == null || matchController.levelData.ListDetailData.Count == 0) return;
         int totalWaves = matchController.levelData.ListDetailData[(int)ZombieMatchController.difficultMode].ListZombieWave.Count;
         assignObjects.currentWave.text = "Wave " + Mathf.Min((int)matchController.currentWaveIndex + 1, totalWaves) + "/" + totalWaves;
     }

@@ -49,7 +49,7 @@ namespace Facebook.Unity
 		// Initializes on the next frame; a login kept from an earlier start is restored, as the SDK does.
 		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
 		{
-			FacebookFrames.Later(() =>
+			PlayerLoop.Later(() =>
 			{
 				IsInitialized = true;
 				AccessToken.CurrentAccessToken = PlayerPrefs.GetInt(LoggedInKey, 0) == 1 ? MakeToken(null) : null;
@@ -75,7 +75,7 @@ namespace Facebook.Unity
 		static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
 			var granted = permissions == null ? new List<string>() : permissions.ToList();
-			FacebookFrames.Later(() =>
+			PlayerLoop.Later(() =>
 			{
 				if (!IsInitialized)
 				{
@@ -116,7 +116,7 @@ namespace Facebook.Unity
 		{
 			string postId = LocalUserId + "_" + DateTime.UtcNow.Ticks;
 			Debug.Log("Facebook stand-in: " + what);
-			FacebookFrames.Later(() => Report(callback, new FacebookResult(new Dictionary<string, object> { { "postId", postId } }) { PostId = postId }));
+			PlayerLoop.Later(() => Report(callback, new FacebookResult(new Dictionary<string, object> { { "postId", postId } }) { PostId = postId }));
 		}
 
 		public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
@@ -125,7 +125,7 @@ namespace Facebook.Unity
 			var recipients = to == null ? new List<string>() : to.ToList();
 			Debug.Log("Facebook stand-in: AppRequest " + message);
 			var result = new Dictionary<string, object> { { "request", requestId }, { "to", string.Join(",", recipients) } };
-			FacebookFrames.Later(() => Report(callback, new FacebookResult(result) { RequestID = requestId, To = recipients }));
+			PlayerLoop.Later(() => Report(callback, new FacebookResult(result) { RequestID = requestId, To = recipients }));
 		}
 
 		// The Graph API: "me" gives this user, a friends query an empty list, anything else an empty object.
@@ -139,7 +139,7 @@ namespace Facebook.Unity
 				data["id"] = LocalUserId;
 				data["name"] = "Facebook User";
 			}
-			FacebookFrames.Later(() => Report(callback, new FacebookResult(data)));
+			PlayerLoop.Later(() => Report(callback, new FacebookResult(data)));
 		}
 
 		static void Report<T>(FacebookDelegate<T> callback, FacebookResult result) where T : class, IResult
@@ -172,35 +172,6 @@ namespace Facebook.Unity
 			ExpirationTime = expirationTime;
 			Permissions = permissions.ToList();
 			LastRefresh = lastRefresh;
-		}
-	}
-
-	// Stand-in plumbing: a hidden object that runs the SDK's callbacks on a later frame, as the SDK answers asynchronously.
-	internal sealed class FacebookFrames : MonoBehaviour
-	{
-		static FacebookFrames runner;
-		static readonly List<KeyValuePair<int, Action>> queue = new List<KeyValuePair<int, Action>>();
-
-		internal static void Later(Action action)
-		{
-			if (runner == null)
-			{
-				queue.Clear();
-				var go = new GameObject("[Facebook stand-in]");
-				DontDestroyOnLoad(go);
-				runner = go.AddComponent<FacebookFrames>();
-			}
-			queue.Add(new KeyValuePair<int, Action>(Time.frameCount + 1, action));
-		}
-
-		void Update()
-		{
-			foreach (var entry in queue.Where(e => e.Key <= Time.frameCount).ToList())
-			{
-				queue.Remove(entry);
-				try { entry.Value(); }
-				catch (Exception e) { Debug.LogException(e); }
-			}
 		}
 	}
 }

@@ -30,44 +30,12 @@ public class AstarPath : MonoBehaviour
 			return;
 		}
 		path.started = true;
-		PathfindingFrames.Later(() =>
+		PlayerLoop.Later(() =>
 		{
 			AstarPath graph = active;
 			path.Calculate(graph != null && graph.walkableArea.size.x > 0f && graph.walkableArea.size.z > 0f ? graph.walkableArea : (Bounds?)null);
 			path.CompleteState = PathCompleteState.Complete;
 			if (path.callback != null) path.callback(path);
 		});
-	}
-}
-
-namespace Pathfinding
-{
-	// Stand-in plumbing: a hidden object that finishes started paths on a later frame.
-	internal sealed class PathfindingFrames : MonoBehaviour
-	{
-		static PathfindingFrames runner;
-		static readonly List<KeyValuePair<int, Action>> queue = new List<KeyValuePair<int, Action>>();
-
-		internal static void Later(Action action)
-		{
-			if (runner == null)
-			{
-				queue.Clear();
-				var go = new GameObject("[A* stand-in]");
-				DontDestroyOnLoad(go);
-				runner = go.AddComponent<PathfindingFrames>();
-			}
-			queue.Add(new KeyValuePair<int, Action>(Time.frameCount + 1, action));
-		}
-
-		void Update()
-		{
-			foreach (var entry in queue.Where(e => e.Key <= Time.frameCount).ToList())
-			{
-				queue.Remove(entry);
-				try { entry.Value(); }
-				catch (Exception e) { Debug.LogException(e); }
-			}
-		}
 	}
 }

@@ -20,7 +20,6 @@ public static class PhotonNetwork
 	static Room currentRoom;
 	static readonly PhotonPlayer localPlayer = new PhotonPlayer(1);
 	static Instantiation instantiating;
-	static PhotonRunner runner;
 
 	class Instantiation
 	{
@@ -124,7 +123,7 @@ public static class PhotonNetwork
 		session++;
 		online = connecting = joining = inLobby = offline = false;
 		currentRoom = null;
-		Enqueue(() => Send("OnDisconnectedFromPhoton"));
+		PlayerLoop.Later(() => Send("OnDisconnectedFromPhoton"));
 	}
 
 	public static RoomInfo[] GetRoomList()
@@ -176,7 +175,7 @@ public static class PhotonNetwork
 			return false;
 		}
 		currentRoom = null;
-		Enqueue(() => Send("OnLeftRoom"));
+		PlayerLoop.Later(() => Send("OnLeftRoom"));
 		return true;
 	}
 
@@ -236,21 +235,10 @@ public static class PhotonNetwork
 	static void Answer(Action answer)
 	{
 		int sent = session;
-		Enqueue(() =>
+		PlayerLoop.Later(() =>
 		{
 			if (sent == session) answer();
 		});
-	}
-
-	static void Enqueue(Action action)
-	{
-		if (runner == null)
-		{
-			var go = new GameObject("PhotonMono");
-			UnityEngine.Object.DontDestroyOnLoad(go);
-			runner = go.AddComponent<PhotonRunner>();
-		}
-		runner.Add(action);
 	}
 
 	// A callback goes to every MonoBehaviour of the active objects that has a method of that name.
@@ -260,26 +248,6 @@ public static class PhotonNetwork
 		{
 			var mb = (UnityEngine.MonoBehaviour)found;
 			if (mb) Messages.Send(mb, message, argument);
-		}
-	}
-
-	// The hidden object that delivers the server's answers, each on a frame after the one it was sent in.
-	sealed class PhotonRunner : UnityEngine.MonoBehaviour
-	{
-		readonly List<KeyValuePair<int, Action>> answers = new List<KeyValuePair<int, Action>>();
-
-		public void Add(Action action)
-		{
-			answers.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
-		}
-
-		void Update()
-		{
-			foreach (var answer in answers.Where(a => a.Key < Time.frameCount).ToList())
-			{
-				answers.Remove(answer);
-				answer.Value();
-			}
 		}
 	}
 }

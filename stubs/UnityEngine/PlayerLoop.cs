@@ -19,6 +19,7 @@ namespace UnityEngine
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
 		static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
+		static readonly List<KeyValuePair<int, Action>> later = new List<KeyValuePair<int, Action>>();
 		static string pendingScene;
 
 		class InvokeEntry
@@ -324,6 +325,22 @@ namespace UnityEngine
 			return invokes.Any(i => i.owner == (object)owner && (methodName == null || i.methodName == methodName));
 		}
 
+		// The services' stand-ins answer on a later frame, as a network answer would.
+		internal static void Later(Action answer)
+		{
+			later.Add(new KeyValuePair<int, Action>(Time.frameCount + 1, answer));
+		}
+
+		static void RunLater()
+		{
+			foreach (var entry in later.Where(e => e.Key <= Time.frameCount).ToList())
+			{
+				later.Remove(entry);
+				try { entry.Value(); }
+				catch (Exception e) { Debug.LogException(e); }
+			}
+		}
+
 		internal static void RequestSceneLoad(string sceneName)
 		{
 			if (inTick)
@@ -358,6 +375,7 @@ namespace UnityEngine
 				}
 				foreach (MonoBehaviour mb in Running()) Messages.Lifecycle(mb, "FixedUpdate");
 				Physics.Step(Time.deltaTime);
+				RunLater();
 				foreach (MonoBehaviour mb in Running()) Messages.Lifecycle(mb, "Update");
 				RunInvokes();
 				foreach (Coroutine c in coroutines.ToList())
@@ -425,6 +443,7 @@ namespace UnityEngine
 			coroutines.Clear();
 			invokes.Clear();
 			destroyQueue.Clear();
+			later.Clear();
 			pendingScene = null;
 			loadDepth = 0;
 			Time.Reset();

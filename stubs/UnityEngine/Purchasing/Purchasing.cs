@@ -155,7 +155,7 @@ namespace UnityEngine.Purchasing
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
 			var store = new StandInStore.Controller(listener, builder.products.Select(d => new Product(d)));
-			StoreFrames.Later(() =>
+			PlayerLoop.Later(() =>
 			{
 				if (store.products.all.Length == 0) listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
 				else listener.OnInitialized(store, store);
@@ -189,7 +189,7 @@ namespace UnityEngine.Purchasing
 				if (product == null)
 				{
 					Debug.Log("Billing stand-in: no product " + productId);
-					StoreFrames.Later(() => listener.OnPurchaseFailed(null, PurchaseFailureReason.ProductUnavailable));
+					PlayerLoop.Later(() => listener.OnPurchaseFailed(null, PurchaseFailureReason.ProductUnavailable));
 					return;
 				}
 				InitiatePurchase(product);
@@ -199,19 +199,19 @@ namespace UnityEngine.Purchasing
 			{
 				if (product == null || products.WithID(product.definition.id) != product)
 				{
-					StoreFrames.Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable));
+					PlayerLoop.Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable));
 					return;
 				}
 				if (inFlight != null || pending.Contains(product))
 				{
-					StoreFrames.Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.ExistingPurchasePending));
+					PlayerLoop.Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.ExistingPurchasePending));
 					return;
 				}
 				bool pays = payNextPurchase;
 				payNextPurchase = false;
 				inFlight = product;
 				Debug.Log("Billing stand-in: purchase of " + product.definition.id + (pays ? " paid" : " declined (no payment here)"));
-				StoreFrames.Later(() =>
+				PlayerLoop.Later(() =>
 				{
 					inFlight = null;
 					if (!pays)
@@ -233,35 +233,6 @@ namespace UnityEngine.Purchasing
 			public T GetExtension<T>() where T : IStoreExtension
 			{
 				return default(T);
-			}
-		}
-	}
-
-	// Stand-in plumbing: a hidden object that runs the store's answers on a later frame, as a real store answers asynchronously.
-	internal sealed class StoreFrames : MonoBehaviour
-	{
-		static StoreFrames runner;
-		static readonly List<KeyValuePair<int, Action>> queue = new List<KeyValuePair<int, Action>>();
-
-		internal static void Later(Action action)
-		{
-			if (runner == null)
-			{
-				queue.Clear();
-				var go = new GameObject("[Billing stand-in]");
-				DontDestroyOnLoad(go);
-				runner = go.AddComponent<StoreFrames>();
-			}
-			queue.Add(new KeyValuePair<int, Action>(Time.frameCount + 1, action));
-		}
-
-		void Update()
-		{
-			foreach (var entry in queue.Where(e => e.Key <= Time.frameCount).ToList())
-			{
-				queue.Remove(entry);
-				try { entry.Value(); }
-				catch (Exception e) { Debug.LogException(e); }
 			}
 		}
 	}

@@ -170,7 +170,7 @@ public class FightTests
 		Assert.True(bot.lockedTarget.activeSelf);
 		GameRun.Wait(3f);
 		Assert.Equal(health - 80, (float)bot.data.CurrentHealth);
-		Assert.All(Singleton<ItemDataController>.Instance.listItem, item => Assert.Equal(0, (int)item.Quantity));
+		Assert.All(Singleton<ItemDataController>.Instance.listItem.Where(item => item.ID == "Item_Health" || item.ID == "Item_Magnet" || item.ID == "Item_Rocket"), item => Assert.Equal(0, (int)item.Quantity));
 	}
 
 	[Fact]

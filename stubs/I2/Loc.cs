@@ -40,23 +40,13 @@ namespace I2.Loc
 			}
 		}
 
-		public static List<string> GetAllLanguages()
-		{
-			return Languages.Keys.ToList();
-		}
-
 		// A term with no translation shows as the term itself.
-		public static string GetTranslation(string term)
+		public static string GetTermTranslation(string term)
 		{
 			Dictionary<string, string> terms;
 			string text;
 			if (term != null && Languages.TryGetValue(CurrentLanguage, out terms) && terms.TryGetValue(term, out text)) return text;
 			return term;
-		}
-
-		public static string GetTermTranslation(string term)
-		{
-			return GetTranslation(term);
 		}
 	}
 
@@ -64,7 +54,7 @@ namespace I2.Loc
 	{
 		public static string Get(string term)
 		{
-			return LocalizationManager.GetTranslation(term);
+			return LocalizationManager.GetTermTranslation(term);
 		}
 	}
 

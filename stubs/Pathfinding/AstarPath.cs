@@ -1,7 +1,4 @@
 // Stand-in for the A* Pathfinding Project's AstarPath component: starts paths, which complete on a later frame as the real search is asynchronous.
-using System;
-using System.Collections.Generic;
-using System.Linq;
 using Pathfinding;
 using UnityEngine;
 
@@ -22,7 +19,7 @@ public class AstarPath : MonoBehaviour
 		if (active == this) active = null;
 	}
 
-	public static void StartPath(Path path, bool pushToFront = false)
+	public static void StartPath(Path path)
 	{
 		if (path.started)
 		{

@@ -9,12 +9,11 @@ namespace Pathfinding
 {
 	public delegate void OnPathDelegate(Path p);
 
-	public enum PathCompleteState { NotCalculated, Error, Complete, Partial }
+	public enum PathCompleteState { NotCalculated, Error, Complete }
 
 	// A position in thousandths of a world unit; path costs use the same scale (1000 per unit).
-	public struct Int3 : IEquatable<Int3>
+	public struct Int3
 	{
-		public const int Precision = 1000;
 		public const float FloatPrecision = 1000f;
 		public const float PrecisionFactor = 0.001f;
 
@@ -36,21 +35,11 @@ namespace Pathfinding
 		{
 			return new Int3((int)Math.Round(v.x * FloatPrecision), (int)Math.Round(v.y * FloatPrecision), (int)Math.Round(v.z * FloatPrecision));
 		}
-
-		public static Int3 operator +(Int3 a, Int3 b) { return new Int3(a.x + b.x, a.y + b.y, a.z + b.z); }
-		public static Int3 operator -(Int3 a, Int3 b) { return new Int3(a.x - b.x, a.y - b.y, a.z - b.z); }
-		public static bool operator ==(Int3 a, Int3 b) { return a.x == b.x && a.y == b.y && a.z == b.z; }
-		public static bool operator !=(Int3 a, Int3 b) { return !(a == b); }
-		public bool Equals(Int3 other) { return this == other; }
-		public override bool Equals(object obj) { return obj is Int3 other && this == other; }
-		public override int GetHashCode() { return x * 73856093 ^ y * 19349669 ^ z * 83492791; }
-		public override string ToString() { return "( " + x + ", " + y + ", " + z + ")"; }
 	}
 
 	public class GraphNode
 	{
 		public Int3 position;
-		public bool Walkable = true;
 
 		public GraphNode(Int3 position)
 		{
@@ -63,7 +52,6 @@ namespace Pathfinding
 		public OnPathDelegate callback;
 		public PathCompleteState CompleteState { get; internal set; }
 		public bool error { get { return CompleteState == PathCompleteState.Error; } }
-		public string errorLog = "";
 		internal bool started;
 
 		public bool IsDone()
@@ -89,13 +77,12 @@ namespace Pathfinding
 		const int DiagonalCost = 1414;
 
 		public Vector3 startPoint;
-		public Vector3 originalStartPoint;
 		public int maxGScore;
 		public List<GraphNode> allNodes = new List<GraphNode>();
 
 		public static ConstantPath Construct(Vector3 start, int maxGScore, OnPathDelegate callback = null)
 		{
-			return new ConstantPath { startPoint = start, originalStartPoint = start, maxGScore = maxGScore, callback = callback };
+			return new ConstantPath { startPoint = start, maxGScore = maxGScore, callback = callback };
 		}
 
 		internal override void Calculate(Bounds? walkableArea)

@@ -4,12 +4,9 @@ using System.Collections.Generic;
 
 namespace PlayFab.ClientModels
 {
-	public enum UserDataPermission { Private, Public }
-
 	[Serializable]
 	public class LoginWithCustomIDRequest
 	{
-		public string TitleId;
 		public string CustomId;
 		public bool? CreateAccount;
 	}
@@ -17,7 +14,6 @@ namespace PlayFab.ClientModels
 	[Serializable]
 	public class LoginWithFacebookRequest
 	{
-		public string TitleId;
 		public string AccessToken;
 		public bool? CreateAccount;
 	}
@@ -26,19 +22,13 @@ namespace PlayFab.ClientModels
 	public class LoginResult
 	{
 		public string PlayFabId;
-		public string SessionTicket;
-		public bool NewlyCreated;
-		public DateTime? LastLoginTime;
 	}
 
 	[Serializable]
 	public class PlayerProfileModel
 	{
 		public string PlayerId;
-		public string TitleId;
 		public string DisplayName;
-		public DateTime? Created;
-		public DateTime? LastLogin;
 	}
 
 	[Serializable]
@@ -58,7 +48,6 @@ namespace PlayFab.ClientModels
 	{
 		public string Value;
 		public DateTime LastUpdated;
-		public UserDataPermission? Permission;
 	}
 
 	[Serializable]
@@ -72,7 +61,6 @@ namespace PlayFab.ClientModels
 	public class GetUserDataResult
 	{
 		public Dictionary<string, UserDataRecord> Data;
-		public uint DataVersion;
 	}
 
 	[Serializable]
@@ -80,13 +68,11 @@ namespace PlayFab.ClientModels
 	{
 		public Dictionary<string, string> Data;
 		public List<string> KeysToRemove;
-		public UserDataPermission? Permission;
 	}
 
 	[Serializable]
 	public class UpdateUserDataResult
 	{
-		public uint DataVersion;
 	}
 
 	[Serializable]
@@ -106,7 +92,6 @@ namespace PlayFab.ClientModels
 	{
 		public string StatisticName;
 		public int Value;
-		public uint? Version;
 	}
 
 	[Serializable]
@@ -114,7 +99,6 @@ namespace PlayFab.ClientModels
 	{
 		public string StatisticName;
 		public int Value;
-		public uint Version;
 	}
 
 	[Serializable]
@@ -131,7 +115,6 @@ namespace PlayFab.ClientModels
 	[Serializable]
 	public class GetPlayerStatisticsRequest
 	{
-		public List<string> StatisticNames;
 	}
 
 	[Serializable]
@@ -144,10 +127,8 @@ namespace PlayFab.ClientModels
 	public class PlayerLeaderboardEntry
 	{
 		public string PlayFabId;
-		public string DisplayName;
 		public int StatValue;
 		public int Position;
-		public PlayerProfileModel Profile;
 	}
 
 	[Serializable]
@@ -162,7 +143,6 @@ namespace PlayFab.ClientModels
 	public class GetLeaderboardAroundPlayerRequest
 	{
 		public string StatisticName;
-		public string PlayFabId;
 		public int? MaxResultsCount;
 	}
 
@@ -170,27 +150,17 @@ namespace PlayFab.ClientModels
 	public class GetLeaderboardResult
 	{
 		public List<PlayerLeaderboardEntry> Leaderboard;
-		public int Version;
 	}
 
 	[Serializable]
 	public class GetLeaderboardAroundPlayerResult
 	{
 		public List<PlayerLeaderboardEntry> Leaderboard;
-		public int Version;
 	}
 
 	[Serializable]
 	public class ItemInstance
 	{
-		public string ItemId;
-		public string ItemInstanceId;
-		public string ItemClass;
-		public string CatalogVersion;
-		public string DisplayName;
-		public DateTime? PurchaseDate;
-		public int? RemainingUses;
-		public Dictionary<string, string> CustomData;
 	}
 
 	[Serializable]
@@ -222,9 +192,6 @@ namespace PlayFab.ClientModels
 	[Serializable]
 	public class ModifyUserVirtualCurrencyResult
 	{
-		public string PlayFabId;
-		public string VirtualCurrency;
-		public int BalanceChange;
 		public int Balance;
 	}
 

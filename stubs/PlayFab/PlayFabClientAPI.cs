@@ -6,21 +6,16 @@ namespace PlayFab
 {
 	public enum PlayFabErrorCode
 	{
-		Success,
-		Unknown,
 		InvalidParams,
 		AccountNotFound,
 		InvalidFacebookToken,
 		NotAuthenticated,
 		InsufficientFunds,
-		NameNotAvailable,
-		ServiceUnavailable
+		NameNotAvailable
 	}
 
 	public class PlayFabError
 	{
-		public int HttpCode;
-		public string HttpStatus;
 		public PlayFabErrorCode Error;
 		public string ErrorMessage;
 
@@ -43,11 +38,6 @@ namespace PlayFab
 		{
 			Code = code;
 		}
-	}
-
-	public static class PlayFabSettings
-	{
-		public static string TitleId = "LOCAL";
 	}
 
 	public static class PlayFabClientAPI
@@ -109,7 +99,7 @@ namespace PlayFab
 
 		public static void GetPlayerStatistics(GetPlayerStatisticsRequest request, Action<GetPlayerStatisticsResult> resultCallback, Action<PlayFabError> errorCallback)
 		{
-			PlayFabRunner.Send(() => Server.GetPlayerStatistics(request), resultCallback, errorCallback);
+			PlayFabRunner.Send(() => Server.GetPlayerStatistics(), resultCallback, errorCallback);
 		}
 
 		public static void GetLeaderboard(GetLeaderboardRequest request, Action<GetLeaderboardResult> resultCallback, Action<PlayFabError> errorCallback)

@@ -18,9 +18,6 @@ namespace PlayFab
 			public string CustomId;
 			public string FacebookId;
 			public string DisplayName;
-			public DateTime Created;
-			public DateTime? LastLogin;
-			public uint DataVersion;
 			public Dictionary<string, UserDataRecord> Data = new Dictionary<string, UserDataRecord>();
 			public Dictionary<string, UserDataRecord> PublisherData = new Dictionary<string, UserDataRecord>();
 			public Dictionary<string, StatisticValue> Statistics = new Dictionary<string, StatisticValue>();
@@ -130,22 +127,18 @@ namespace PlayFab
 		LoginResult Login(Func<Player, bool> match, bool create, Action<Player> link)
 		{
 			Player player = state.Players.Find(p => match(p));
-			bool created = false;
 			if (player == null)
 			{
 				if (!create) Fail(PlayFabErrorCode.AccountNotFound, "User not found");
 				string id;
 				do id = Guid.NewGuid().ToString("N").Substring(0, 16).ToUpperInvariant(); while (Find(id) != null);
-				player = new Player { PlayFabId = id, Created = Now };
+				player = new Player { PlayFabId = id };
 				link(player);
 				state.Players.Add(player);
-				created = true;
 			}
-			var result = new LoginResult { PlayFabId = player.PlayFabId, SessionTicket = player.PlayFabId + "-" + Guid.NewGuid().ToString("N"), NewlyCreated = created, LastLoginTime = player.LastLogin };
-			player.LastLogin = Now;
 			SessionPlayFabId = player.PlayFabId;
 			Save();
-			return result;
+			return new LoginResult { PlayFabId = player.PlayFabId };
 		}
 
 		public LoginResult LoginWithCustomID(LoginWithCustomIDRequest request)
@@ -166,35 +159,21 @@ namespace PlayFab
 			return Login(p => p.FacebookId == facebookId, request.CreateAccount == true, p => p.FacebookId = facebookId);
 		}
 
-		PlayerProfileModel Profile(Player player)
-		{
-			return new PlayerProfileModel { PlayerId = player.PlayFabId, TitleId = PlayFabSettings.TitleId, DisplayName = player.DisplayName, Created = player.Created, LastLogin = player.LastLogin };
-		}
-
 		public GetPlayerProfileResult GetPlayerProfile(GetPlayerProfileRequest request)
 		{
-			return new GetPlayerProfileResult { PlayerProfile = Profile(FindOrMe(request.PlayFabId)) };
+			Player player = FindOrMe(request.PlayFabId);
+			return new GetPlayerProfileResult { PlayerProfile = new PlayerProfileModel { PlayerId = player.PlayFabId, DisplayName = player.DisplayName } };
 		}
 
 		public ServerModels.GetUserAccountInfoResult GetUserAccountInfo(ServerModels.GetUserAccountInfoRequest request)
 		{
 			Player player = Find(request.PlayFabId ?? "");
 			if (player == null) Fail(PlayFabErrorCode.AccountNotFound, "User not found");
-			return new ServerModels.GetUserAccountInfoResult
-			{
-				UserInfo = new ServerModels.UserAccountInfo
-				{
-					PlayFabId = player.PlayFabId,
-					Created = player.Created,
-					TitleInfo = new ServerModels.UserTitleInfo { DisplayName = player.DisplayName, Created = player.Created, FirstLogin = player.Created, LastLogin = player.LastLogin },
-					CustomIdInfo = player.CustomId == null ? null : new ServerModels.UserCustomIdInfo { CustomId = player.CustomId },
-					FacebookInfo = player.FacebookId == null ? null : new ServerModels.UserFacebookInfo { FacebookId = player.FacebookId }
-				}
-			};
+			return new ServerModels.GetUserAccountInfoResult { UserInfo = new ServerModels.UserAccountInfo() };
 		}
 
-		// Player data (publisher: false) or publisher data (true). Another player's records are readable only where public;
-		// publisher data is readable for any player.
+		// Player data (publisher: false) or publisher data (true). Player data is private (the game writes it so), so another
+		// player's is not readable; publisher data is readable for any player.
 		public GetUserDataResult GetUserData(GetUserDataRequest request, bool publisher)
 		{
 			Player me = Me();
@@ -203,10 +182,10 @@ namespace PlayFab
 			foreach (var pair in publisher ? player.PublisherData : player.Data)
 			{
 				if (request.Keys != null && request.Keys.Count > 0 && !request.Keys.Contains(pair.Key)) continue;
-				if (!publisher && player != me && pair.Value.Permission != UserDataPermission.Public) continue;
-				data[pair.Key] = new UserDataRecord { Value = pair.Value.Value, LastUpdated = pair.Value.LastUpdated, Permission = pair.Value.Permission };
+				if (!publisher && player != me) continue;
+				data[pair.Key] = new UserDataRecord { Value = pair.Value.Value, LastUpdated = pair.Value.LastUpdated };
 			}
-			return new GetUserDataResult { Data = data, DataVersion = player.DataVersion };
+			return new GetUserDataResult { Data = data };
 		}
 
 		// A null value removes its key, as KeysToRemove does.
@@ -224,16 +203,15 @@ namespace PlayFab
 				foreach (var pair in request.Data)
 				{
 					if (pair.Value == null) records.Remove(pair.Key);
-					else records[pair.Key] = new UserDataRecord { Value = pair.Value, LastUpdated = now, Permission = request.Permission ?? UserDataPermission.Private };
+					else records[pair.Key] = new UserDataRecord { Value = pair.Value, LastUpdated = now };
 				}
 			}
 			if (request.KeysToRemove != null)
 			{
 				foreach (string key in request.KeysToRemove) records.Remove(key);
 			}
-			me.DataVersion++;
 			Save();
-			return new UpdateUserDataResult { DataVersion = me.DataVersion };
+			return new UpdateUserDataResult();
 		}
 
 		public UpdateUserTitleDisplayNameResult UpdateUserTitleDisplayName(UpdateUserTitleDisplayNameRequest request)
@@ -258,19 +236,16 @@ namespace PlayFab
 			foreach (StatisticUpdate update in request.Statistics)
 			{
 				if (string.IsNullOrEmpty(update.StatisticName)) Fail(PlayFabErrorCode.InvalidParams, "Invalid input parameters: StatisticName is required");
-				me.Statistics[update.StatisticName] = new StatisticValue { StatisticName = update.StatisticName, Value = update.Value, Version = 0 };
+				me.Statistics[update.StatisticName] = new StatisticValue { StatisticName = update.StatisticName, Value = update.Value };
 			}
 			Save();
 			return new UpdatePlayerStatisticsResult();
 		}
 
-		public GetPlayerStatisticsResult GetPlayerStatistics(GetPlayerStatisticsRequest request)
+		public GetPlayerStatisticsResult GetPlayerStatistics()
 		{
 			Player me = Me();
-			var list = me.Statistics.Values
-				.Where(s => request.StatisticNames == null || request.StatisticNames.Count == 0 || request.StatisticNames.Contains(s.StatisticName))
-				.Select(s => new StatisticValue { StatisticName = s.StatisticName, Value = s.Value, Version = s.Version })
-				.ToList();
+			var list = me.Statistics.Values.Select(s => new StatisticValue { StatisticName = s.StatisticName, Value = s.Value }).ToList();
 			return new GetPlayerStatisticsResult { Statistics = list };
 		}
 
@@ -288,7 +263,7 @@ namespace PlayFab
 		{
 			StatisticValue value;
 			player.Statistics.TryGetValue(statisticName, out value);
-			return new PlayerLeaderboardEntry { PlayFabId = player.PlayFabId, DisplayName = player.DisplayName, StatValue = value == null ? 0 : value.Value, Position = position, Profile = Profile(player) };
+			return new PlayerLeaderboardEntry { PlayFabId = player.PlayFabId, StatValue = value == null ? 0 : value.Value, Position = position };
 		}
 
 		static int Count(int? maxResultsCount)
@@ -312,7 +287,7 @@ namespace PlayFab
 		// The window of entries around the player; a player without the statistic stands last, at 0.
 		public GetLeaderboardAroundPlayerResult GetLeaderboardAroundPlayer(GetLeaderboardAroundPlayerRequest request)
 		{
-			Player player = FindOrMe(request.PlayFabId);
+			Player player = Me();
 			int count = Count(request.MaxResultsCount);
 			List<Player> ranked = Ranked(request.StatisticName);
 			if (!ranked.Contains(player)) ranked.Add(player);
@@ -343,7 +318,7 @@ namespace PlayFab
 			if (balance + change < 0) Fail(PlayFabErrorCode.InsufficientFunds, "Insufficient funds");
 			me.VirtualCurrency[code] = balance + change;
 			Save();
-			return new ModifyUserVirtualCurrencyResult { PlayFabId = me.PlayFabId, VirtualCurrency = code, BalanceChange = change, Balance = balance + change };
+			return new ModifyUserVirtualCurrencyResult { Balance = balance + change };
 		}
 
 		// Title data: one file per key, data/TitleData/<key>.json. A key without a file is left out of the result.

@@ -1,13 +1,11 @@
 // Stand-in for PlayFab's HTTP layer (PlayFab): each answer reaches its callback on a later frame.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace PlayFab
 {
 	internal static class PlayFabRunner
 	{
-
 		// Runs the request on the server now; the answer reaches its callback on a later frame.
 		internal static void Send<TResult>(Func<TResult> handle, Action<TResult> resultCallback, Action<PlayFabError> errorCallback)
 		{
@@ -21,8 +19,6 @@ namespace PlayFab
 			{
 				var error = new PlayFabError
 				{
-					HttpCode = e.Code == PlayFabErrorCode.NotAuthenticated ? 401 : 400,
-					HttpStatus = e.Code == PlayFabErrorCode.NotAuthenticated ? "Unauthorized" : "BadRequest",
 					Error = e.Code,
 					ErrorMessage = e.Message
 				};

@@ -1,4 +1,4 @@
-// Stand-in for PlayFab's server SDK models (PlayFab.ServerModels): the account info the game reads.
+// Stand-in for PlayFab's server SDK models (PlayFab.ServerModels): the account-info call the game makes; it reads none of the account's fields.
 using System;
 
 namespace PlayFab.ServerModels
@@ -18,34 +18,5 @@ namespace PlayFab.ServerModels
 	[Serializable]
 	public class UserAccountInfo
 	{
-		public string PlayFabId;
-		public DateTime Created;
-		public string Username;
-		public UserTitleInfo TitleInfo;
-		public UserCustomIdInfo CustomIdInfo;
-		public UserFacebookInfo FacebookInfo;
-	}
-
-	[Serializable]
-	public class UserTitleInfo
-	{
-		public string DisplayName;
-		public DateTime Created;
-		public DateTime? FirstLogin;
-		public DateTime? LastLogin;
-		public bool? isBanned;
-	}
-
-	[Serializable]
-	public class UserCustomIdInfo
-	{
-		public string CustomId;
-	}
-
-	[Serializable]
-	public class UserFacebookInfo
-	{
-		public string FacebookId;
-		public string FullName;
 	}
 }

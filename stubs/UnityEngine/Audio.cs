@@ -5,7 +5,6 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public bool loop;
-		public bool mute;
 		[SerializeField] float m_Volume = 1f;
 		bool playing;
 		float startTime;
@@ -30,10 +29,6 @@ namespace UnityEngine
 		public void Stop()
 		{
 			playing = false;
-		}
-
-		public void PlayOneShot(AudioClip clip)
-		{
 		}
 
 		public void PlayOneShot(AudioClip clip, float volumeScale)

@@ -1,7 +1,7 @@
 // Stand-in for Unity's Canvas and RectTransformUtility (UnityEngine): the canvas keeps its settings; screen points meet a rectangle's plane by plain math.
 namespace UnityEngine
 {
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera }
 
 	public class Canvas : Behaviour
 	{

@@ -15,41 +15,18 @@ namespace UnityEngine
 	{
 		static readonly JsonSerializerSettings settings = new JsonSerializerSettings
 		{
-			ContractResolver = new UnityFieldResolver(),
-			ObjectCreationHandling = ObjectCreationHandling.Replace
+			ContractResolver = new UnityFieldResolver()
 		};
 
 		public static string ToJson(object obj)
 		{
-			return ToJson(obj, false);
-		}
-
-		public static string ToJson(object obj, bool prettyPrint)
-		{
 			if (obj == null) return "";
 			var text = new StringWriter(CultureInfo.InvariantCulture);
-			using (var writer = new JsonTextWriter(text) { Formatting = prettyPrint ? Formatting.Indented : Formatting.None, Indentation = 4 })
+			using (var writer = new JsonTextWriter(text))
 			{
 				JsonSerializer.Create(settings).Serialize(writer, obj);
 			}
 			return text.ToString();
-		}
-
-		public static T FromJson<T>(string json)
-		{
-			return (T)FromJson(json, typeof(T));
-		}
-
-		public static object FromJson(string json, Type type)
-		{
-			if (string.IsNullOrEmpty(json)) return type.IsValueType ? Activator.CreateInstance(type) : null;
-			return JsonConvert.DeserializeObject(json, type, settings);
-		}
-
-		public static void FromJsonOverwrite(string json, object objectToOverwrite)
-		{
-			if (string.IsNullOrEmpty(json)) return;
-			JsonConvert.PopulateObject(json, objectToOverwrite, settings);
 		}
 
 		class UnityFieldResolver : DefaultContractResolver
@@ -77,7 +54,6 @@ namespace UnityEngine
 				JsonProperty property = base.CreateProperty(member, memberSerialization);
 				var field = (FieldInfo)member;
 				property.Readable = true;
-				property.Writable = true;
 				property.Ignored = false;
 				property.ValueProvider = new BlankingValueProvider(field);
 				return property;

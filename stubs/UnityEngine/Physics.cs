@@ -11,26 +11,10 @@ namespace UnityEngine
 		// The built-in layers and the ones the scripts name; a Host object joins a layer through gameObject.layer = NameToLayer(...).
 		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Zombie" };
 
-		public int value;
-
-		public static implicit operator int(LayerMask mask) { return mask.value; }
-		public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
-
 		public static int NameToLayer(string layerName)
 		{
 			if (string.IsNullOrEmpty(layerName)) return -1;
 			return Array.IndexOf(names, layerName);
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string n in layerNames)
-			{
-				int layer = NameToLayer(n);
-				if (layer >= 0) mask |= 1 << layer;
-			}
-			return mask;
 		}
 	}
 
@@ -45,8 +29,8 @@ namespace UnityEngine
 			rayDirection = direction.normalized;
 		}
 
-		public Vector3 origin { get { return rayOrigin; } set { rayOrigin = value; } }
-		public Vector3 direction { get { return rayDirection; } set { rayDirection = value.normalized; } }
+		public Vector3 origin { get { return rayOrigin; } }
+		public Vector3 direction { get { return rayDirection; } }
 	}
 
 	public struct RaycastHit
@@ -54,8 +38,6 @@ namespace UnityEngine
 		public Vector3 point;
 		public float distance;
 		public Collider collider;
-
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public class Collision
@@ -64,7 +46,6 @@ namespace UnityEngine
 		public Rigidbody rigidbody;
 
 		public GameObject gameObject { get { return rigidbody != null ? rigidbody.gameObject : collider.gameObject; } }
-		public Transform transform { get { return gameObject.transform; } }
 	}
 
 	public static class Physics
@@ -88,24 +69,24 @@ namespace UnityEngine
 			return found;
 		}
 
-		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
+		public static Collider[] OverlapSphere(Vector3 position, float radius)
 		{
-			return Colliders(layerMask).Where(c => c.Distance(position) <= radius).ToArray();
+			return Colliders(AllLayers).Where(c => c.Distance(position) <= radius).ToArray();
 		}
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo)
 		{
-			RaycastHit[] hits = RaycastAll(new Ray(origin, direction), maxDistance, layerMask);
+			RaycastHit[] hits = RaycastAll(new Ray(origin, direction));
 			hitInfo = hits.Length > 0 ? hits[0] : default(RaycastHit);
 			return hits.Length > 0;
 		}
 
 		// Sorted nearest first; a collider the ray starts inside is not hit (as in Unity).
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity)
 		{
 			var hits = new List<RaycastHit>();
 			if (ray.direction == Vector3.zero) return hits.ToArray();
-			foreach (Collider c in Colliders(layerMask))
+			foreach (Collider c in Colliders(DefaultRaycastLayers))
 			{
 				float t;
 				if (c.RayEntry(ray.origin, ray.direction, out t) && t <= maxDistance)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's renderers, lights, particles and Graphics (UnityEngine): they keep their state; nothing is drawn.
+// Stand-in for Unity's renderers, lights, particles and Graphics (UnityEngine): renderers and lights keep their state, particles keep none; nothing is drawn.
 namespace UnityEngine
 {
 	public class Renderer : Component
@@ -28,27 +28,16 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		bool playing;
-
-		public bool isPlaying
-		{
-			get { return playing; }
-		}
-
 		public void Play()
 		{
-			playing = true;
 		}
 
 		public void Stop()
 		{
-			playing = false;
 		}
 
-		// Sets the system to t seconds in and leaves it paused.
 		public void Simulate(float t, bool withChildren, bool restart)
 		{
-			playing = false;
 		}
 	}
 
@@ -59,7 +48,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum EventType { MouseDown, MouseUp, MouseDrag, KeyDown, KeyUp, ScrollWheel, Repaint, Layout }
+	public enum EventType { Repaint }
 
 	// The immediate-mode GUI event: the stand-in runs OnGUI once a frame, as its repaint.
 	public class Event

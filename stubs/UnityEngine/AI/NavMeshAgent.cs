@@ -5,7 +5,6 @@ namespace UnityEngine.AI
 	{
 		public float speed = 3.5f;
 		public float angularSpeed = 120f;
-		public float stoppingDistance;
 		internal bool hasPath;
 		internal Vector3 target;
 
@@ -47,12 +46,12 @@ namespace UnityEngine.AI
 			Vector3 position = transform.position;
 			Vector3 toTarget = target - position;
 			float distance = toTarget.magnitude;
-			if (distance <= stoppingDistance || distance < 1e-4f)
+			if (distance < 1e-4f)
 			{
 				hasPath = false;
 				return;
 			}
-			float step = Mathf.Min(speed * dt, distance - stoppingDistance);
+			float step = Mathf.Min(speed * dt, distance);
 			transform.position = position + toTarget / distance * step;
 			var flat = new Vector3(toTarget.x, 0f, toTarget.z);
 			if (angularSpeed > 0f && flat.sqrMagnitude > 1e-8f)

@@ -12,7 +12,7 @@ namespace UnityEngine
 
         public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
 
-        public Vector3 size { get => extents * 2f; set => extents = value * 0.5f; }
+        public Vector3 size => extents * 2f;
 
         public override string ToString()
             => string.Format(CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", center, extents);

@@ -31,40 +31,6 @@ namespace UnityEngine
             => AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
         public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
 
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                // Rotation matrix entries, then decomposed as R = Ry * Rx * Rz.
-                double m01 = 2 * (x * y - w * z), m00 = 1 - 2 * (y * y + z * z);
-                double m02 = 2 * (x * z + w * y), m22 = 1 - 2 * (x * x + y * y);
-                double m10 = 2 * (x * y + w * z), m11 = 1 - 2 * (x * x + z * z);
-                double m12 = 2 * (y * z - w * x), m20 = 2 * (x * z - w * y);
-                double ex, ey, ez;
-                if (Math.Abs(m12) < 0.999999)
-                {
-                    ex = Math.Asin(-m12);
-                    ey = Math.Atan2(m02, m22);
-                    ez = Math.Atan2(m10, m11);
-                }
-                else
-                {
-                    ex = m12 < 0 ? Math.PI / 2 : -Math.PI / 2;
-                    ey = Math.Atan2(-m20, m00);
-                    ez = 0;
-                }
-                return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
-            }
-            set => this = Euler(value);
-        }
-
-        static float Wrap(double radians)
-        {
-            float d = (float)(radians * (180.0 / Math.PI)) % 360f;
-            if (d <= 0f) d += 360f;
-            return d >= 360f ? 0f : d;
-        }
-
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
@@ -128,9 +94,6 @@ namespace UnityEngine
             Vector3 t = Vector3.Cross(u, v) * 2f;
             return v + t * q.w + Vector3.Cross(u, t);
         }
-
-        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
 
         public override bool Equals(object other) => other is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
         public override int GetHashCode() => HashCode.Combine(x, y, z, w);

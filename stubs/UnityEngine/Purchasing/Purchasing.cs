@@ -1,17 +1,16 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): a store that knows the products it was given and answers unpaid; only a test may make it pay.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-	public enum ProductType { Consumable, NonConsumable, Subscription }
+	public enum ProductType { Consumable }
 
-	public enum PurchaseProcessingResult { Complete, Pending }
+	public enum PurchaseProcessingResult { Complete }
 
-	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+	public enum PurchaseFailureReason { ExistingPurchasePending, ProductUnavailable, PaymentDeclined }
 
-	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+	public enum InitializationFailureReason { NoProductsAvailable }
 
 	public interface IStoreListener
 	{
@@ -25,15 +24,10 @@ namespace UnityEngine.Purchasing
 	{
 		ProductCollection products { get; }
 		void InitiatePurchase(Product product);
-		void InitiatePurchase(string productId);
-		void ConfirmPendingPurchase(Product product);
 	}
-
-	public interface IStoreExtension { }
 
 	public interface IExtensionProvider
 	{
-		T GetExtension<T>() where T : IStoreExtension;
 	}
 
 	public interface IPurchasingModule { }
@@ -51,41 +45,21 @@ namespace UnityEngine.Purchasing
 	public class ProductDefinition
 	{
 		public string id { get; private set; }
-		public string storeSpecificId { get; private set; }
-		public ProductType type { get; private set; }
 
-		public ProductDefinition(string id, string storeSpecificId, ProductType type)
+		public ProductDefinition(string id)
 		{
 			this.id = id;
-			this.storeSpecificId = storeSpecificId;
-			this.type = type;
 		}
-
-		public ProductDefinition(string id, ProductType type) : this(id, id, type) { }
-	}
-
-	public class ProductMetadata
-	{
-		public string localizedPriceString = "";
-		public string localizedTitle = "";
-		public string localizedDescription = "";
-		public string isoCurrencyCode = "USD";
-		public decimal localizedPrice;
 	}
 
 	public class Product
 	{
 		public ProductDefinition definition { get; private set; }
-		public ProductMetadata metadata { get; private set; }
 		public bool availableToPurchase { get { return true; } }
-		public string transactionID { get; internal set; }
-		public string receipt { get; internal set; }
-		public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
 
 		internal Product(ProductDefinition definition)
 		{
 			this.definition = definition;
-			metadata = new ProductMetadata { localizedTitle = definition.id };
 		}
 	}
 
@@ -99,16 +73,10 @@ namespace UnityEngine.Purchasing
 		}
 
 		public Product[] all { get { return list.ToArray(); } }
-		public HashSet<Product> set { get { return new HashSet<Product>(list); } }
 
 		public Product WithID(string id)
 		{
 			return list.FirstOrDefault(p => p.definition.id == id);
-		}
-
-		public Product WithStoreSpecificID(string id)
-		{
-			return list.FirstOrDefault(p => p.definition.storeSpecificId == id);
 		}
 	}
 
@@ -128,23 +96,18 @@ namespace UnityEngine.Purchasing
 
 		ConfigurationBuilder() { }
 
-		public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest)
+		public static ConfigurationBuilder Instance(IPurchasingModule first)
 		{
 			return new ConfigurationBuilder();
 		}
 
 		public HashSet<ProductDefinition> products { get { return new HashSet<ProductDefinition>(definitions); } }
 
+		// Every product sells the same way here, so its type is not kept.
 		public ConfigurationBuilder AddProduct(string id, ProductType type)
 		{
 			definitions.RemoveAll(d => d.id == id);
-			definitions.Add(new ProductDefinition(id, type));
-			return this;
-		}
-
-		public ConfigurationBuilder AddProducts(IEnumerable<ProductDefinition> products)
-		{
-			foreach (ProductDefinition d in products) AddProduct(d.id, d.type);
+			definitions.Add(new ProductDefinition(id));
 			return this;
 		}
 	}
@@ -172,7 +135,6 @@ namespace UnityEngine.Purchasing
 		internal class Controller : IStoreController, IExtensionProvider
 		{
 			readonly IStoreListener listener;
-			readonly List<Product> pending = new List<Product>();
 			Product inFlight;
 
 			public ProductCollection products { get; private set; }
@@ -183,18 +145,6 @@ namespace UnityEngine.Purchasing
 				this.products = new ProductCollection(products);
 			}
 
-			public void InitiatePurchase(string productId)
-			{
-				Product product = products.WithID(productId);
-				if (product == null)
-				{
-					Debug.Log("Billing stand-in: no product " + productId);
-					PlayerLoop.Later(() => listener.OnPurchaseFailed(null, PurchaseFailureReason.ProductUnavailable));
-					return;
-				}
-				InitiatePurchase(product);
-			}
-
 			public void InitiatePurchase(Product product)
 			{
 				if (product == null || products.WithID(product.definition.id) != product)
@@ -202,7 +152,7 @@ namespace UnityEngine.Purchasing
 					PlayerLoop.Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable));
 					return;
 				}
-				if (inFlight != null || pending.Contains(product))
+				if (inFlight != null)
 				{
 					PlayerLoop.Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.ExistingPurchasePending));
 					return;
@@ -219,20 +169,8 @@ namespace UnityEngine.Purchasing
 						listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
 						return;
 					}
-					product.transactionID = "standin-" + Guid.NewGuid().ToString("N");
-					product.receipt = "{\"Store\":\"StandInStore\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"\"}";
-					if (listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Pending) pending.Add(product);
+					listener.ProcessPurchase(new PurchaseEventArgs(product));
 				});
-			}
-
-			public void ConfirmPendingPurchase(Product product)
-			{
-				pending.Remove(product);
-			}
-
-			public T GetExtension<T>() where T : IStoreExtension
-			{
-				return default(T);
 			}
 		}
 	}

@@ -22,7 +22,6 @@ namespace UnityEngine.UI
 		public ButtonClickedEvent onClick
 		{
 			get { return m_OnClick; }
-			set { m_OnClick = value; }
 		}
 
 		[System.Serializable]

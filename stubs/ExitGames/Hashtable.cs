@@ -5,10 +5,6 @@ namespace ExitGames.Client.Photon
 {
 	public class Hashtable : Dictionary<object, object>
 	{
-		public Hashtable() { }
-
-		public Hashtable(IDictionary<object, object> other) : base(other) { }
-
 		public new object this[object key]
 		{
 			get

@@ -9,7 +9,7 @@ using UnityEngine;
 [AttributeUsage(AttributeTargets.Method)]
 public class PunRPC : Attribute { }
 
-public enum PhotonTargets { All, Others, AllBuffered, AllViaServer }
+public enum PhotonTargets { All, Others }
 
 public class PhotonView : UnityEngine.MonoBehaviour
 {

@@ -9,10 +9,7 @@ namespace UnityEngine
 	{
 		public float time;
 		public string functionName = "";
-		public float floatParameter;
-		public int intParameter;
 		public string stringParameter = "";
-		public Object objectReferenceParameter;
 	}
 
 	public class AnimationClip : Object
@@ -20,16 +17,6 @@ namespace UnityEngine
 		public float length;
 		public bool isLooping;
 		readonly List<AnimationEvent> eventList = new List<AnimationEvent>();
-
-		public AnimationEvent[] events
-		{
-			get { return eventList.ToArray(); }
-			set
-			{
-				eventList.Clear();
-				if (value != null) eventList.AddRange(value);
-			}
-		}
 
 		public void AddEvent(AnimationEvent evt)
 		{
@@ -124,7 +111,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in target.GetComponents<MonoBehaviour>())
 			{
 				string f = e.functionName;
-				received |= Messages.Send(mb, f, e) || Messages.Send(mb, f, e.floatParameter) || Messages.Send(mb, f, e.intParameter) || Messages.Send(mb, f, e.stringParameter) || Messages.Send(mb, f, e.objectReferenceParameter);
+				received |= Messages.Send(mb, f, e) || Messages.Send(mb, f, e.stringParameter);
 			}
 			if (!received) Debug.LogError("AnimationEvent '" + e.functionName + "' on animation '" + clip.name + "' on object '" + target.name + "' has no receiver! Are you missing a component?");
 		}

@@ -9,36 +9,16 @@ namespace UnityEngine
 		public string text { get { return content; } }
 	}
 
-	public class Sprite : Object
-	{
-		public Texture2D texture;
-		public Rect rect;
-	}
+	public class Sprite : Object { }
 
-	public class Texture : Object
-	{
-		public int width;
-		public int height;
-	}
+	public class RenderTexture : Object { }
 
-	public class Texture2D : Texture { }
-
-	public class RenderTexture : Texture { }
-
-	public class Material : Object
-	{
-		public Color color = Color.white;
-		public Texture mainTexture;
-		public Material() { }
-		public Material(Material source) { color = source.color; mainTexture = source.mainTexture; }
-	}
+	public class Material : Object { }
 
 	public class AudioClip : Object
 	{
 		public float length;
 	}
-
-	public class Font : Object { }
 
 	public class Mesh : Object { }
 }

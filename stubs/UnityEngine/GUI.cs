@@ -14,11 +14,6 @@ namespace UnityEngine
 			labels.Clear();
 		}
 
-		public static void Label(Rect position, string text)
-		{
-			labels.Add(text);
-		}
-
 		public static void Label(Rect position, string text, GUIStyle style)
 		{
 			labels.Add(text);
@@ -37,5 +32,5 @@ namespace UnityEngine
 		public Color textColor;
 	}
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextAnchor { UpperLeft }
 }

@@ -70,11 +70,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool CompareTag(string tag)
-		{
-			return this.tag == tag;
-		}
-
 		public void SetActive(bool value)
 		{
 			if (active == value) return;
@@ -116,11 +111,6 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
-		}
-
-		public Component GetComponent(string type)
-		{
-			return components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed);
 		}
 
 		public T[] GetComponents<T>()
@@ -181,21 +171,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
-		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			return FindGameObjectsWithTag(tag).FirstOrDefault();
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return PlayerLoop.LiveGameObjects().Where(go => go.activeInHierarchy && go.tag == tag).ToArray();
-		}
-
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			bool received = false;
@@ -209,20 +184,6 @@ namespace UnityEngine
 			if (!received && options == SendMessageOptions.RequireReceiver)
 			{
 				Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
-			}
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
-		}
-
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-			foreach (Transform child in transform.children.ToList())
-			{
-				child.gameObject.BroadcastMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
 			}
 		}
 	}

@@ -91,11 +91,6 @@ namespace UnityEngine
 			return (T)Cloner.Instantiate(original, parent, null, null, false);
 		}
 
-		public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
-		{
-			return (T)Cloner.Instantiate(original, parent, null, null, instantiateInWorldSpace);
-		}
-
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
 			return (T)Cloner.Instantiate(original, null, position, rotation, true);
@@ -104,16 +99,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
 		{
 			return (T)Cloner.Instantiate(original, parent, position, rotation, true);
-		}
-
-		public static Object Instantiate(Object original)
-		{
-			return Cloner.Instantiate(original, null, null, null, false);
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			return Cloner.Instantiate(original, null, position, rotation, true);
 		}
 
 		public static T FindObjectOfType<T>() where T : Object

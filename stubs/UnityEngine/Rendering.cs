@@ -43,7 +43,7 @@ namespace UnityEngine
 
 	public static class Graphics
 	{
-		public static void DrawTexture(Rect screenRect, Texture texture, Material mat)
+		public static void DrawTexture(Rect screenRect, RenderTexture texture, Material mat)
 		{
 		}
 	}

@@ -24,11 +24,6 @@ namespace UnityEngine
 			return (T)Load(path, typeof(T));
 		}
 
-		public static Object Load(string path)
-		{
-			return Load(path, typeof(GameObject));
-		}
-
 		public static Object Load(string path, Type type)
 		{
 			if (type == typeof(GameObject)) return LoadPrefab(path);
@@ -61,11 +56,6 @@ namespace UnityEngine
 			prefab = PlayerLoop.BuildAsset(build);
 			prefabs[path] = prefab;
 			return prefab;
-		}
-
-		public static T[] FindObjectsOfTypeAll<T>() where T : Object
-		{
-			return FindObjectsOfTypeAll(typeof(T)).Cast<T>().ToArray();
 		}
 
 		public static Object[] FindObjectsOfTypeAll(Type type)

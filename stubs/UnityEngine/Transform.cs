@@ -20,11 +20,6 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
-		public void SetParent(Transform newParent)
-		{
-			SetParent(newParent, true);
-		}
-
 		public void SetParent(Transform newParent, bool worldPositionStays)
 		{
 			if (newParent == parentTransform) return;
@@ -150,27 +145,11 @@ namespace UnityEngine
 			position += relativeTo == Space.Self ? rotation * translation : translation;
 		}
 
-		public void Translate(float x, float y, float z, Space relativeTo = Space.Self)
-		{
-			Translate(new Vector3(x, y, z), relativeTo);
-		}
-
 		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
 		{
 			Quaternion delta = Quaternion.Euler(eulers);
 			if (relativeTo == Space.Self) localRotation = localRotation * delta;
 			else rotation = delta * rotation;
-		}
-
-		public void LookAt(Transform target)
-		{
-			LookAt(target.position);
-		}
-
-		public void LookAt(Vector3 worldPosition)
-		{
-			Vector3 direction = worldPosition - position;
-			if (direction != Vector3.zero) rotation = Quaternion.LookRotation(direction);
 		}
 
 		public IEnumerator GetEnumerator()

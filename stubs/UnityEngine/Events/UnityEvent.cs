@@ -5,7 +5,6 @@ using System.Collections.Generic;
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 	[Serializable]
@@ -13,21 +12,10 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction> listeners = new List<UnityAction>();
 		public void AddListener(UnityAction call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
 		public void RemoveAllListeners() { listeners.Clear(); }
 		public void Invoke() { foreach (UnityAction call in listeners.ToArray()) call(); }
 		public int GetPersistentEventCount() { return listeners.Count; }
 		public Object GetPersistentTarget(int index) { return listeners[index].Target as Object; }
 		public string GetPersistentMethodName(int index) { return listeners[index].Method.Name; }
-	}
-
-	[Serializable]
-	public class UnityEvent<T0>
-	{
-		readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
-		public void RemoveAllListeners() { listeners.Clear(); }
-		public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in listeners.ToArray()) call(arg0); }
 	}
 }

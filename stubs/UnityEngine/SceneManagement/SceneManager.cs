@@ -28,7 +28,7 @@ namespace UnityEngine.SceneManagement
 		public override int GetHashCode() { return handle; }
 	}
 
-	public enum LoadSceneMode { Single, Additive }
+	public enum LoadSceneMode { Single }
 
 	public static class SceneManager
 	{

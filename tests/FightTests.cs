@@ -35,6 +35,22 @@ public class FightTests
 	}
 
 	[Fact]
+	public void WeaponSwitchInAMatchKeepsKillsHealthAndEnergy()
+	{
+		MatchController match = MatchRun.QuickMatch();
+		CharacterControllerInMatch me = match.characterController;
+		MatchRun.ShootDead(MatchRun.StillBot(match));
+		me.data.CurrentHealth = 160;
+		me.data.CurrentEnergy = 37;
+
+		GameRun.Find<UIMatchController>().ChangeDefaultWeaponButtonOnClick();
+		Assert.Equal(GameContrants.WeaponTypes.SecondWeapon, me.data.DefaultWeapon);
+		Assert.Equal(1, (int)me.data.Stats.Kills);
+		Assert.Equal(160f, (float)me.data.CurrentHealth);
+		Assert.Equal(37, (int)me.data.CurrentEnergy);
+	}
+
+	[Fact]
 	public void DamageIsCutByArmourThenCriticalAndDodgeActOnThatHitAlone()
 	{
 		MatchController match = MatchRun.QuickMatch();

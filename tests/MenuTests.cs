@@ -11,6 +11,7 @@ public class MenuTests
 	static SecondWeaponDataController Seconds { get { return Singleton<SecondWeaponDataController>.Instance; } }
 	static GemstoneDataController Gemstones { get { return Singleton<GemstoneDataController>.Instance; } }
 	static CurrencyController Currency { get { return Singleton<CurrencyController>.Instance; } }
+	static EnergyDataController Energy { get { return Singleton<EnergyDataController>.Instance; } }
 
 	public MenuTests()
 	{
@@ -323,6 +324,20 @@ public class MenuTests
 		Assert.False(menu.assignObjects.titleRoot.activeSelf);
 		Restart();
 		Assert.Equal(GameContrants.WeaponTypes.SecondWeapon, Singleton<CharacterDataController>.Instance.currentCharacterData.DefaultWeapon);
+	}
+
+	[Fact]
+	public void AnEnergyRechargeInTheSessionIsSavedWithTheTimeToTheNext()
+	{
+		InMenu();
+		Energy.UpdateEnergy(-10);
+		GameRun.Wait(605f);
+		Assert.Equal(45, (int)Energy.dataOnServer.CurrentEnegies);
+		int remaining = Energy.dataOnServer.TimeRemainingToTheNextRecharge;
+
+		Restart();
+		Assert.Equal(45, (int)Energy.dataOnServer.CurrentEnegies);
+		Assert.InRange((int)Energy.dataOnServer.TimeRemainingToTheNextRecharge, remaining - 5, remaining + 5);
 	}
 
 	[Fact]

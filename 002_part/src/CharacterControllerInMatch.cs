@@ -453,7 +453,7 @@ public class CharacterControllerInMatch : MonoBehaviour
 
     public virtual void ChangeDefaultWeapon()
     {
-        data.DefaultWeapon = Singleton<CharacterDataController>.Instance.ChangeDefaultWeapon(false);
+        data.DefaultWeapon = Singleton<CharacterDataController>.Instance.ChangeDefaultWeapon(false, false);
         SetWeapon(Singleton<CharacterDataController>.Instance.dataOnServer.DefaultWeapon);
     }
 

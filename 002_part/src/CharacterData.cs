@@ -171,7 +171,8 @@ public class CharacterDataController : Singleton<CharacterDataController>
         currentCharacterDataInMatch.Level = currentCharacterData.Level;
         currentCharacterDataInMatch.CurrentEXP = currentCharacterData.CurrentEXP;
         currentCharacterDataInMatch.MaxEXP = currentCharacterData.MaxEXP;
-        currentCharacterDataInMatch.CurrentEnergy = currentCharacterData.CurrentEnergy;
+        if (isFromBegining)
+            currentCharacterDataInMatch.CurrentEnergy = currentCharacterData.CurrentEnergy;
         currentCharacterDataInMatch.MaxEnergyToPowerUp = currentCharacterData.MaxEnergyToPowerUp;
         currentCharacterDataInMatch.MaxHealth = currentCharacterData.MaxHealth;
         if (isFromBegining)

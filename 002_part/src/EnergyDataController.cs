@@ -191,7 +191,7 @@ public class EnergyDataController : Singleton<EnergyDataController>
             if(dataOnServer.CurrentEnegies < baseData.MaxEnergies)
             {
                 Singleton<StatsDataController>.Instance.GetDateTimeOnServer((dateTime) => {
-                    SetDateTimeToRecharge(-1, false);
+                    SetDateTimeToRecharge(-1, true);
                     SetData();
                 });
             }

@@ -105,6 +105,7 @@ public static partial class Scenes
 		Prefab<ShopDialog>("ShopDialog");
 		Prefab<ItemItem>("ShopDialog/ItemItem");
 		Prefab<BuffItemItem>("ShopDialog/BuffItemItem");
+		Prefab<DailyQuestsDialog>("DailyQuestsDialog");
 	}
 
 	// What both weapon panels hold alike: the list grid, the status box, the breakthrough button and black panel, the level alert.

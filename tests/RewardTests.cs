@@ -143,6 +143,29 @@ public class RewardTests
 	}
 
 	[Fact]
+	public void DailyQuestFinishedByATreasureChestIsClaimedOnce()
+	{
+		NewPlayerInMenu();
+		GameRun.Find<OpenTreasureChestPanel>().openButton.OnClick();
+		Assert.True(GameRun.Until(() => GameRun.Find<CongratulationDialog>() != null));
+		DialogController.CloseAllDialogs();
+		int gold = Gold, gem = Gem;
+		GameRun.Find<UIMenuController>().DailyQuestButtonOnClick();
+		var dialog = GameRun.Find<DailyQuestsDialog>();
+		Assert.Contains("DailyQuest_OpenTreasurechest Open the treasure chest 1/1 Gem 3", dialog.assignObjects.listDailyQuest.text);
+
+		dialog.Claim("DailyQuest_PlayMiniGame");
+		dialog.Claim("DailyQuest_OpenTreasurechest");
+		dialog.Claim("DailyQuest_OpenTreasurechest");
+		GameRun.Wait(1f);
+		Assert.Equal(gold, Gold);
+		Assert.Equal(gem + 3, Gem);
+		Restart();
+		Assert.Equal(gem + 3, Gem);
+		Assert.True(Singleton<DailyQuestDataController>.Instance.dataOnServer.ListDailyQuest.Find(x => x.ID == "DailyQuest_OpenTreasurechest").IsClaimed);
+	}
+
+	[Fact]
 	public void LuckyWheelSpendsATicketAndGrantsThePrizeItStopsOn()
 	{
 		NewPlayerInMenu();

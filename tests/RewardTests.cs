@@ -192,6 +192,23 @@ public class RewardTests
 	}
 
 	[Fact]
+	public void GoldAndGemEarnedRaiseTheirAchievementsButSpendingAndTheInitialAmountsDoNot()
+	{
+		NewPlayerInMenu();
+		Func<string, int> progress = id => (int)(Singleton<AchievementDataController>.Instance.GetAchievementItemDataOnServer(id)?.ProgressValue ?? 0);
+		Assert.Equal(0, progress("Achievement_EarnGold"));
+		Assert.Equal(0, progress("Achievement_EarnGem"));
+
+		Singleton<RewardDataController>.Instance.GotRewards(new System.Collections.Generic.List<RewardDataController.RewardData> {
+			new RewardDataController.RewardData { RewardID = "Gold", Quantity = 250 }, new RewardDataController.RewardData { RewardID = "Gem", Quantity = 7 } });
+		Singleton<CurrencyController>.Instance.UpdateCurrencyByCode(CurrencyController.GOLDCODE, -100);
+		GameRun.Wait(0.5f);
+		Restart();
+		Assert.Equal(250, progress("Achievement_EarnGold"));
+		Assert.Equal(7, progress("Achievement_EarnGem"));
+	}
+
+	[Fact]
 	public void AchievementStepIsClaimedOnceCompletedAndRanksBringTheirBonuses()
 	{
 		NewPlayerInMenu();

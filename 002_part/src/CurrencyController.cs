@@ -92,10 +92,10 @@ public class CurrencyController : Singleton<CurrencyController>
             {
                 gold = 0;
                 gem = 0;
-                SetGold(baseData.InitialGold, () =>
+                ChangeCurrency(GOLDCODE, baseData.InitialGold, () =>
                 {
-                    SetGem(baseData.InitialGem, onComplete, onFail);
-                }, onFail);
+                    ChangeCurrency(GEMCODE, baseData.InitialGem, onComplete, onFail, false);
+                }, onFail, false);
                 return;
             }
 
@@ -144,7 +144,8 @@ public class CurrencyController : Singleton<CurrencyController>
     }
 
     // The new total shows at once; the server gets the difference, and a refused change puts the server's balance back.
-    void ChangeCurrency(string currencyCode, int newTotal, Action onComplete, Action onFail)
+    // What is earned (all but a new player's initial amounts) counts toward the earn gold and gem achievements.
+    void ChangeCurrency(string currencyCode, int newTotal, Action onComplete, Action onFail, bool isEarned = true)
     {
         if (currencyCode != GOLDCODE && currencyCode != GEMCODE)
         {
@@ -170,6 +171,12 @@ public class CurrencyController : Singleton<CurrencyController>
             gem = newTotal;
         }
         RefreshCurrencyTexts();
+
+        if (change > 0 && isEarned)
+        {
+            AchievementDataController.AchievementID achievementID = currencyCode == GOLDCODE ? AchievementDataController.AchievementID.Achievement_EarnGold : AchievementDataController.AchievementID.Achievement_EarnGem;
+            Singleton<AchievementDataController>.Instance.IncreaseProgressAchievement(achievementID.ToString(), change);
+        }
 
         if (change == 0)
         {

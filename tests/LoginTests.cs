@@ -26,6 +26,17 @@ public class LoginTests
 	}
 
 	[Fact]
+	public void SecondLoginScreenLoadsWhatTheMenuNeeds()
+	{
+		GameRun.Start("LoginNew");
+		GameRun.Wait(0.2f);
+		GameRun.Find<UILoginControllerNew>().LoginWithCustomID();
+		Assert.True(GameRun.Until(() => GameRun.InScene("FirstSetCharacterInfo")));
+		Assert.Equal(50, (int)Singleton<EnergyDataController>.Instance.dataOnServer.CurrentEnegies);
+		Assert.NotEmpty(Singleton<ZombieMatchDataController>.Instance.baseData.ListLevelData);
+	}
+
+	[Fact]
 	public void NameRulesRefuseEmptyTooLongAndTaken()
 	{
 		GameRun.NewGuest();

@@ -32,10 +32,10 @@ public class UILoginControllerNew : MonoBehaviour
 	private static Action onLoginFailed;
 
 	/// <summary>
-	/// One flag per independent load started in LoadData, indices 0 to 12. Go waits until every
+	/// One flag per independent load started in LoadData, indices 0 to 19. Go waits until every
 	/// flag is true.
 	/// </summary>
-	private bool[] separateLoaded = new bool[13];
+	private bool[] separateLoaded = new bool[20];
 
 	private void Start()
 	{
@@ -178,14 +178,14 @@ public class UILoginControllerNew : MonoBehaviour
 
 	private void LoadData()
 	{
-		separateLoaded = new bool[13];
+		separateLoaded = new bool[20];
 		Singleton<PlayFabManager>.Instance.GetPlayerProfile(delegate(GetPlayerProfileResult res)
 		{
 			IncreaseProgress();
 			Singleton<PlayFabManager>.Instance.GetUserAccountInfo(delegate(PlayFab.ServerModels.GetUserAccountInfoResult res1)
 			{
 				IncreaseProgress();
-				// These thirteen loads run in parallel and only set their flag. The progress chain
+				// These twenty loads run in parallel and only set their flag. The progress chain
 				// below runs one step after another.
 				Singleton<StatsDataController>.Instance.GetDataOnServer(delegate
 				{
@@ -238,6 +238,34 @@ public class UILoginControllerNew : MonoBehaviour
 				Singleton<CurrencyController>.Instance.GetAndSetData(delegate
 				{
 					separateLoaded[12] = true;
+				});
+				Singleton<RankingDataController>.Instance.GetAndSetData(delegate
+				{
+					separateLoaded[13] = true;
+				});
+				Singleton<NoticeDataController>.Instance.GetBaseDataOnServer(delegate
+				{
+					separateLoaded[14] = true;
+				});
+				Singleton<AdsController>.Instance.GetBaseDataOnServer(delegate
+				{
+					separateLoaded[15] = true;
+				});
+				Singleton<ZombieMatchDataController>.Instance.GetAndSetData(delegate
+				{
+					separateLoaded[16] = true;
+				});
+				Singleton<ZombieDataController>.Instance.GetAndSetData(delegate
+				{
+					separateLoaded[17] = true;
+				});
+				Singleton<GemstoneDataController>.Instance.GetAndSetData(delegate
+				{
+					separateLoaded[18] = true;
+				});
+				Singleton<EnergyDataController>.Instance.GetAndSetData(delegate
+				{
+					separateLoaded[19] = true;
 				});
 				Singleton<ItemDataController>.Instance.GetAndSetData(delegate
 				{

@@ -122,7 +122,7 @@ public class FightTests
 
 		CharacterControllerInMatch hurt = victim.GetComponent<CharacterControllerInMatch>();
 		float myHealth = me.data.CurrentHealth, victimHealth = hurt.data.CurrentHealth;
-		ItemInMatchUI.Press("Item_Bomb", 720, 360);
+		ItemButton.Press("Item_Bomb", 720, 360);
 		GameRun.Wait(0.5f);
 		Assert.All(GameRun.Find<ItemBombController>().forThrowableItem.throwMovementPoints, point => Assert.InRange(point.y, -0.1f, 3.1f));
 		GameRun.Wait(3f);
@@ -161,12 +161,12 @@ public class FightTests
 			GameRun.Wait(0.1f);
 		}
 		me.data.CurrentHealth = 50;
-		ItemInMatchUI.Press("Item_Health");
+		ItemButton.Press("Item_Health");
 		Assert.Equal(110f, (float)me.data.CurrentHealth);
-		ItemInMatchUI.Press("Item_Magnet");
+		ItemButton.Press("Item_Magnet");
 		Assert.True(me.status.UsingMagnet);
 		float health = bot.data.CurrentHealth;
-		ItemInMatchUI.Press("Item_Rocket", 640, 250);
+		ItemButton.Press("Item_Rocket", 640, 250);
 		Assert.True(bot.lockedTarget.activeSelf);
 		GameRun.Wait(3f);
 		Assert.Equal(health - 80, (float)bot.data.CurrentHealth);

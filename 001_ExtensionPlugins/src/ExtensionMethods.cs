@@ -27,11 +27,6 @@ namespace ExtensionPlugins
 			return Extension.AddChild(parent, child, scale, position);
 		}
 
-		public static void RemoveAllChild(this GameObject parent)
-		{
-			Extension.RemoveAllChild(parent);
-		}
-
 		public static void ClearAllChilds(this GameObject go)
 		{
 			Extension.ClearAllChilds(go);

@@ -19,8 +19,6 @@ public class AntiCheatController : Singleton<AntiCheatController>
         "localiapstore"
     };
 
-    public bool isDetectedIAPHackingApp;
-
     public void DetectIAPHackingApp()
     {
         string hackingApp = FindRunningIAPHackingApp();
@@ -29,7 +27,6 @@ public class AntiCheatController : Singleton<AntiCheatController>
             return;
         }
 
-        isDetectedIAPHackingApp = true;
         Debug.LogWarning("IAP hacking app running: " + hackingApp);
         DialogController.ShowConfirmAlertDialog(ScriptLocalization.Get("Warning"), ScriptLocalization.Get("IAPHackingAppDetected") + " (" + hackingApp + ")", true, false, () =>
         {

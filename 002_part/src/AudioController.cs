@@ -13,7 +13,6 @@ public class AudioController : Singleton<AudioController>
     AudioSource soundSource;
     AudioSource musicSource;
     public string currentMusic = string.Empty;
-    public string lastSound = string.Empty;
 
     public bool isSoundOn
     {
@@ -76,7 +75,6 @@ public class AudioController : Singleton<AudioController>
             volume = defaultSoundVolume;
         }
 
-        lastSound = soundName;
         if (isOneShot)
         {
             soundSource.PlayOneShot(clip, volume);

@@ -26,12 +26,10 @@ public class CongratulationDialog : DialogController
 	}
 	public AssignObjects assignObjects = new AssignObjects();
 
-	public Type type;
 	public List<RewardDataController.RewardData> listReward = new List<RewardDataController.RewardData>();
 
 	public void Set(Type type, List<RewardDataController.RewardData> listReward = null)
 	{
-		this.type = type;
 		this.listReward = listReward ?? new List<RewardDataController.RewardData>();
 
 		bool isLevelUp = type == Type.LevelUp;

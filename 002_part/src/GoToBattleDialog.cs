@@ -25,9 +25,6 @@ public class GoToBattleDialog : DialogController
 	Dictionary<string, ListMapItem> listMapItems = new Dictionary<string, ListMapItem>();
 	Dictionary<string, ListGameModeItem> listGameModeItems = new Dictionary<string, ListGameModeItem>();
 
-	public string selectedMapID = "Random";
-	public string selectedGameModeID = "Random";
-
 	public override void OnShowDialog()
 	{
 		SetListMaps();
@@ -89,7 +86,6 @@ public class GoToBattleDialog : DialogController
 		{
 			mapID = new List<string>(listMapItems.Keys)[0];
 		}
-		selectedMapID = mapID;
 		MatchMatchingManager.mapSelected = mapID;
 		foreach (KeyValuePair<string, ListMapItem> item in listMapItems)
 		{
@@ -112,7 +108,6 @@ public class GoToBattleDialog : DialogController
 			gameMode = MatchController.GameMode.Random;
 			gameModeID = gameMode.ToString();
 		}
-		selectedGameModeID = gameModeID;
 		MatchMatchingManager.gameModeSelected = gameMode;
 		foreach (KeyValuePair<string, ListGameModeItem> item in listGameModeItems)
 		{

@@ -94,7 +94,7 @@ public class ItemInMatchController : MonoBehaviour
         middlePoint = (aPos - sPos) / 2 + offset;
         var mPos = sPos + middlePoint;
 
-        // The arc is fitted over the steps of the throw, not over z, so a throw along x lands too.
+        // The height is a parabola over the step of the throw (0 to pointsCount) through the start, the top and the landing.
         var x1 = 0f;
         var y1 = startingPos.y;
         var x2 = (float)pointsCount;

@@ -95,18 +95,6 @@ public class ItemInMatchUI : MonoBehaviour
 	}
 
 	#region Main Methods
-	// What the EventSystem hands the button of that item: the pointer goes down on it, is dragged to the
-	// screen point (x, y) and let go there.
-	public static void Press(string itemID, float x = 0f, float y = 0f)
-	{
-		ItemInMatchUI button = Array.Find(FindObjectsOfType<ItemInMatchUI>(), item => (string)item.itemID == itemID);
-		PointerEventData pointer = new PointerEventData(EventSystem.current);
-		pointer.position = new Vector2(x, y);
-		button.OnPointerDown(pointer);
-		button.OnPointerDrag(pointer);
-		button.OnPointerUp(pointer);
-	}
-
 	public void Set(string itemID = "", bool alertAnimation = false)
 	{
 		// An empty ID re-reads the current item. This is used after consuming to refresh the

@@ -20,15 +20,7 @@ public class PlayFabManager : Singleton<PlayFabManager>
 
     public string playFabId;
     public PlayerProfileModel playerProfile = new PlayerProfileModel();
-    public PlayFab.ServerModels.UserAccountInfo accountInfo;
-    public Dictionary<string, UserDataRecord> playerData = new Dictionary<string, UserDataRecord>();
-    public List<ItemInstance> inventory = new List<ItemInstance>();
     public Dictionary<string, int> virtualCurrency = new Dictionary<string, int>();
-
-    public bool IsLoggedIn
-    {
-        get { return PlayFabClientAPI.IsClientLoggedIn(); }
-    }
 
     // This device's ID: made once and kept in PlayerPrefs, so a guest logs in to the same account every time.
     public static string GetDeviceID()
@@ -95,12 +87,11 @@ public class PlayFabManager : Singleton<PlayFabManager>
         }
     }
 
-    // After login: this player's data records, inventory and currency.
+    // After login: reads this player's data records, then the inventory call's currency.
     public void GetAllData(Action onComplete, Action onFail = null)
     {
         PlayFabClientAPI.GetUserData(new GetUserDataRequest(), result =>
         {
-            playerData = result.Data;
             GetCurrentInventory(inventoryResult => onComplete?.Invoke(), onFail);
         }, error =>
         {
@@ -126,7 +117,6 @@ public class PlayFabManager : Singleton<PlayFabManager>
     {
         PlayFabServerAPI.GetUserAccountInfo(new PlayFab.ServerModels.GetUserAccountInfoRequest { PlayFabId = playFabId }, result =>
         {
-            accountInfo = result.UserInfo;
             onComplete?.Invoke(result);
         }, error =>
         {
@@ -187,7 +177,6 @@ public class PlayFabManager : Singleton<PlayFabManager>
             UserDataRecord record;
             if (result.Data != null && result.Data.TryGetValue(key, out record))
             {
-                playerData[key] = record;
                 onComplete?.Invoke(record.Value);
             }
             else
@@ -205,7 +194,6 @@ public class PlayFabManager : Singleton<PlayFabManager>
     {
         PlayFabClientAPI.UpdateUserData(new UpdateUserDataRequest { Data = new Dictionary<string, string> { { key, value } } }, result =>
         {
-            playerData[key] = new UserDataRecord { Value = value, LastUpdated = DateTime.UtcNow };
             onComplete?.Invoke();
         }, error =>
         {
@@ -218,7 +206,6 @@ public class PlayFabManager : Singleton<PlayFabManager>
     {
         PlayFabClientAPI.UpdateUserData(new UpdateUserDataRequest { KeysToRemove = new List<string> { key } }, result =>
         {
-            playerData.Remove(key);
             onComplete?.Invoke();
         }, error =>
         {
@@ -337,7 +324,6 @@ public class PlayFabManager : Singleton<PlayFabManager>
     {
         PlayFabClientAPI.GetUserInventory(new GetUserInventoryRequest(), result =>
         {
-            inventory = result.Inventory;
             virtualCurrency = result.VirtualCurrency;
             onComplete?.Invoke(result);
         }, error =>

@@ -39,7 +39,6 @@ public class ShopDialog : DialogController
 	const string ITEMITEMPATH = "ShopDialog/ItemItem";
 	const string BUFFITEMITEMPATH = "ShopDialog/BuffItemItem";
 
-	public CategoryType currentCategory = CategoryType.Items;
 	Action onGo;
 
 	public override void OnShowDialog()
@@ -65,7 +64,6 @@ public class ShopDialog : DialogController
 
 	public void SetCategory(CategoryType category)
 	{
-		currentCategory = category;
 		assignObjects.selectedTabs.gem.SetActive(category == CategoryType.Gem);
 		assignObjects.selectedTabs.gold.SetActive(category == CategoryType.Gold);
 		assignObjects.selectedTabs.items.SetActive(category == CategoryType.Items);

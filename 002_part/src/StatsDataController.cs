@@ -60,8 +60,6 @@ public class StatsDataController : Singleton<StatsDataController>
     }
     public OnlineTime onlineTime = new OnlineTime();
 
-    public DateTime lastLoginTime;
-
     // Counted in this session only.
     public int PlayedMatchTimes = 0;
     public int OpenMenuTimes = 0;
@@ -114,7 +112,6 @@ public class StatsDataController : Singleton<StatsDataController>
     {
         GetDateTimeOnServer((dateTime) =>
         {
-            lastLoginTime = dateTime;
             Singleton<PlayFabManager>.Instance.SetPlayerData(KEYLASTLOGINTIMEONSERVER, dateTime.ToString("o"), () =>
             {
                 if (onComplete != null)

@@ -69,12 +69,6 @@ public class TutorialDataController : Singleton<TutorialDataController>
 
     bool hasUnsavedChanges;
 
-    // Tutorials have no title data: loading them is loading this player's record.
-    public void GetAndSetData(Action onComplete = null, Action onFail = null)
-    {
-        GetDataOnServer(onComplete, onFail);
-    }
-
     public void GetDataOnServer(Action onComplete = null, Action onFail = null)
     {
         Singleton<PlayFabManager>.Instance.GetPlayerData(KEYDATAONSERVER, (res) =>

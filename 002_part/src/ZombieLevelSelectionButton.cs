@@ -18,7 +18,6 @@ public class ZombieLevelSelectionButton : MonoBehaviour
     public AssignObjects assignObjects = new AssignObjects();
     public ZombieMatchDataController.BaseData.LevelData levelData;
     public bool isLocked;
-    public bool isSelected;
 
     public void Set(ZombieMatchDataController.BaseData.LevelData levelData)
     {
@@ -57,7 +56,6 @@ public class ZombieLevelSelectionButton : MonoBehaviour
 
     public void SetSelected(bool isSelected)
     {
-        this.isSelected = isSelected;
         assignObjects.selectedIcon.SetActive(isSelected);
     }
 

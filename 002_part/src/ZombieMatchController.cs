@@ -361,22 +361,24 @@ public class ZombieMatchController : Singleton<ZombieMatchController>
         // Level IDs are matched by substring and the first match wins. Quests and achievements
         // advance only when the level was completed (time left).
         if (currentTime > 0)
-        if (levelData.LevelID.ToString().Contains("Forest"))
         {
-            Singleton<DailyQuestDataController>.Instance.IncreaseProgressDailyQuest(DailyQuestDataController.DailyQuestID.DailyQuest_CompleteZombieLevelForest.ToString(), 1);
-            Singleton<AchievementDataController>.Instance.IncreaseProgressAchievement(AchievementDataController.AchievementID.Achievement_CompleteZombieLevelForest.ToString(), 1);
-        }
+            if (levelData.LevelID.ToString().Contains("Forest"))
+            {
+                Singleton<DailyQuestDataController>.Instance.IncreaseProgressDailyQuest(DailyQuestDataController.DailyQuestID.DailyQuest_CompleteZombieLevelForest.ToString(), 1);
+                Singleton<AchievementDataController>.Instance.IncreaseProgressAchievement(AchievementDataController.AchievementID.Achievement_CompleteZombieLevelForest.ToString(), 1);
+            }
         
-        else if (levelData.LevelID.ToString().Contains("City"))
-        {
-            Singleton<DailyQuestDataController>.Instance.IncreaseProgressDailyQuest(DailyQuestDataController.DailyQuestID.DailyQuest_CompleteZombieLevelCity.ToString(), 1);
-            Singleton<AchievementDataController>.Instance.IncreaseProgressAchievement(AchievementDataController.AchievementID.Achievement_CompleteZombieLevelCity.ToString(), 1);
-        }
+            else if (levelData.LevelID.ToString().Contains("City"))
+            {
+                Singleton<DailyQuestDataController>.Instance.IncreaseProgressDailyQuest(DailyQuestDataController.DailyQuestID.DailyQuest_CompleteZombieLevelCity.ToString(), 1);
+                Singleton<AchievementDataController>.Instance.IncreaseProgressAchievement(AchievementDataController.AchievementID.Achievement_CompleteZombieLevelCity.ToString(), 1);
+            }
         
-        else if (levelData.LevelID.ToString().Contains("Desert"))
-        {
-            Singleton<DailyQuestDataController>.Instance.IncreaseProgressDailyQuest(DailyQuestDataController.DailyQuestID.DailyQuest_CompleteZombieLevelDesert.ToString(), 1);
-            Singleton<AchievementDataController>.Instance.IncreaseProgressAchievement(AchievementDataController.AchievementID.Achievement_CompleteZombieLevelDesert.ToString(), 1);
+            else if (levelData.LevelID.ToString().Contains("Desert"))
+            {
+                Singleton<DailyQuestDataController>.Instance.IncreaseProgressDailyQuest(DailyQuestDataController.DailyQuestID.DailyQuest_CompleteZombieLevelDesert.ToString(), 1);
+                Singleton<AchievementDataController>.Instance.IncreaseProgressAchievement(AchievementDataController.AchievementID.Achievement_CompleteZombieLevelDesert.ToString(), 1);
+            }
         }
         
         // Time left means the last wave was cleared; zero means the clock ran out.

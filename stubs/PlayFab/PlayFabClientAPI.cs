@@ -47,11 +47,6 @@ namespace PlayFab
 			get { return PlayFabLocalServer.Current; }
 		}
 
-		public static bool IsClientLoggedIn()
-		{
-			return Server.SessionPlayFabId != null;
-		}
-
 		public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback)
 		{
 			PlayFabRunner.Send(() => Server.LoginWithCustomID(request), resultCallback, errorCallback);

@@ -169,7 +169,7 @@ namespace PlayFab
 		{
 			Player player = Find(request.PlayFabId ?? "");
 			if (player == null) Fail(PlayFabErrorCode.AccountNotFound, "User not found");
-			return new ServerModels.GetUserAccountInfoResult { UserInfo = new ServerModels.UserAccountInfo() };
+			return new ServerModels.GetUserAccountInfoResult();
 		}
 
 		// Player data (publisher: false) or publisher data (true). Player data is private (the game writes it so), so another

@@ -12,11 +12,5 @@ namespace PlayFab.ServerModels
 	[Serializable]
 	public class GetUserAccountInfoResult
 	{
-		public UserAccountInfo UserInfo;
-	}
-
-	[Serializable]
-	public class UserAccountInfo
-	{
 	}
 }

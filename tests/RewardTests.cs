@@ -117,10 +117,12 @@ public class RewardTests
 		NewPlayerInMenu();
 		var panel = GameRun.Find<OpenTreasureChestPanel>();
 		int gold = Gold, gem = Gem;
+		// Seeded so that the chest's two rewards are gold and gem, and both checks below count.
+		UnityEngine.Random.InitState(5);
 		panel.openButton.OnClick();
 		Assert.True(GameRun.Until(() => GameRun.Find<CongratulationDialog>() != null));
 		var rewards = GameRun.Find<CongratulationDialog>().listReward;
-		Assert.Equal(2, rewards.Count);
+		Assert.Equal(new[] { "Gold", "Gem" }, rewards.Select(x => (string)x.RewardID));
 		Assert.Equal(gold + rewards.Where(x => x.RewardID == "Gold").Sum(x => (int)x.Quantity), Gold);
 		Assert.Equal(gem + rewards.Where(x => x.RewardID == "Gem").Sum(x => (int)x.Quantity), Gem);
 		Assert.InRange(TreasureChestController.GetTimeRemaining(), 3590, 3600);

@@ -87,10 +87,10 @@ public class Commands
 		return method.Invoke(instance, values);
 	}
 
-	// A tap reaches the method through the buttons wired to it; when all of them are disabled, it does not.
+	// A tap reaches the method through the buttons wired to it; when all of them are disabled or hidden, it does not.
 	static bool IsBehindDisabledButton(object instance, string methodName)
 	{
-		var wired = UnityEngine.Object.FindObjectsOfType<ButtonController>().Where(button => Enumerable.Range(0, button.onClick.GetPersistentEventCount())
+		var wired = Resources.FindObjectsOfTypeAll(typeof(ButtonController)).Cast<ButtonController>().Where(button => Enumerable.Range(0, button.onClick.GetPersistentEventCount())
 			.Any(i => button.onClick.GetPersistentTarget(i) == (UnityEngine.Object)instance && button.onClick.GetPersistentMethodName(i) == methodName)).ToList();
 		return wired.Count > 0 && !wired.Any(button => button.IsClickable);
 	}

@@ -16,7 +16,7 @@ public static partial class Scenes
 		Prefab<ListPlayerInMatchOverItem>("Match/ListPlayerInMatchOverItem", item => item.rankSprites = RankSprites());
 		Prefab<RandomBonusRewardItem>("Match/RandomBonusRewardItem", card =>
 		{
-			card.gameObject.AddComponent<ButtonController>();
+			Wire(card.gameObject, card.OpenByPlayer);
 			card.gameObject.AddComponent<Animator>();
 			card.assignObjects.rewardItem = RewardItemChild(card.gameObject);
 		});
@@ -83,9 +83,9 @@ public static partial class Scenes
 		hud.assignObjects.respawningRoot.AddComponent<Animator>();
 		hud.assignObjects.textAlert.AddComponent<Animator>();
 		Child(hud.assignObjects.textAlert, "Text").AddComponent<Text>();
-		var powerUp = Add<ButtonController>("PowerUpButton", hud.transform);
-		powerUp.gameObject.AddComponent<Animator>();
-		powerUp.gameObject.AddComponent<PowerUpButtonController>();
+		GameObject powerUp = Child(hud.gameObject, "PowerUpButton");
+		powerUp.AddComponent<Animator>();
+		Wire(powerUp, powerUp.AddComponent<PowerUpButtonController>().OnClick);
 		Add<WeaponSelectionDialog>("WeaponSelectionDialog", hud.transform);
 		new GameObject("MatchEventsLog", typeof(PhotonView), typeof(MatchEventsLog)).transform.SetParent(hud.transform, false);
 

@@ -1,5 +1,6 @@
 // The Menu scene and the prefabs its panels load.
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -35,18 +36,24 @@ public static partial class Scenes
 			foreach (GameObject panel in new[] { panels.gun, panels.secondWeapon, panels.character }) panel.AddComponent<Animator>();
 			var gunPanel = panels.gun.AddComponent<GunPanelController>();
 			var gun = gunPanel.gunDetailInfoObjects;
-			WeaponPanel(panels.gun, "ListGunsGrid", gunPanel.txtStatus, gunPanel.goStatus, gun.buttons.btnBreakthrough, gun.blackPanel, gun.txtUnlockAtLevelVale, gun.txtUnlockAtLevelAlert);
+			WeaponPanel(panels.gun, "ListGunsGrid", gunPanel.txtStatus, gunPanel.goStatus, gun.blackPanel, gun.txtUnlockAtLevelVale, gun.txtUnlockAtLevelAlert);
+			WeaponButtons(gun.buttons.btnBuy, gunPanel.BuyGunButtonOnClick, gun.buttons.btnEquip, gunPanel.EquipGunButtonOnClick, gun.buttons.btnBreakthrough, gunPanel.BreakthroughGun);
 			gun.pfvalueItem = Resources.Load<GameObject>("GunPanel/GunValueItem");
 			gun.fragsRequireToUnlock = Require(gun.buttons.btnBuy, "fragsRequireToUnlock");
 			gun.fragsRequireToBreakthrough = Require(gun.buttons.fragsRequire, "fragsRequireToBreakthrough");
 			var secondPanel = panels.secondWeapon.AddComponent<SecondWeaponPanelController>();
 			var second = secondPanel.secondWeaponDetailInfoObjects;
-			WeaponPanel(panels.secondWeapon, "ListSecondWeaponsGrid", secondPanel.txtStatus, secondPanel.goStatus, second.buttons.btnBreakthrough, second.blackPanel, second.txtUnlockAtLevelVale, second.txtUnlockAtLevelAlert);
+			WeaponPanel(panels.secondWeapon, "ListSecondWeaponsGrid", secondPanel.txtStatus, secondPanel.goStatus, second.blackPanel, second.txtUnlockAtLevelVale, second.txtUnlockAtLevelAlert);
+			WeaponButtons(second.buttons.btnBuy, secondPanel.BuySecondWeaponButtonOnClick, second.buttons.btnEquip, secondPanel.EquipSecondWeaponButtonOnClick, second.buttons.btnBreakthrough, secondPanel.BreakthroughSecondWeapon);
 			second.pfvalueItem = Resources.Load<GameObject>("SecondWeaponPanel/SecondWeaponValueItem");
 			second.fragsRequireToUnlock = Require(second.buttons.btnBuy, "fragsRequireToUnlock");
 			second.fragsRequireToBreakthrough = Require(second.buttons.fragsRequire, "fragsRequireToBreakthrough");
 			panels.character.AddComponent<CharacterPanelController>();
-			menu.assignObjects.energyButton = Add<ButtonController>("energyButton", menu.transform);
+			menu.assignObjects.energyButton = Wire(Child(menu.gameObject, "energyButton"), menu.ShowBuyEnergyDialog);
+			Wire(menu.assignObjects.firstTopUpButton, menu.ShowFirstTopUpPanel);
+			Wire(menu.assignObjects.todayPackButton, menu.ShowTodayPackPanel);
+			Wire(menu.assignObjects.settingButton, menu.ShowSettingsDialog);
+			Wire(menu.assignObjects.freeGemButton, menu.ShowGetFreeGemDialog);
 			var gunBoxes = Add<GetGunFragsPanel>("GetGunFragsPanel", menu.transform);
 			gunBoxes.gameObject.AddComponent<Animator>();
 			// The boxes scroll sideways and snap to whole cells.
@@ -76,23 +83,23 @@ public static partial class Scenes
 		Prefab<ListSecondWeaponItem>("SecondWeaponPanel/ListSecondWeaponItem");
 		Prefab<GunValueItem>("GunPanel/GunValueItem", v =>
 		{
-			v.assignObjects.upgradeButton.AddComponent<ButtonController>();
+			Wire(v.assignObjects.upgradeButton, v.Upgrade);
 			Nest(v.assignObjects.upgradedTimes);
 		});
 		Prefab<SecondWeaponValueItem>("SecondWeaponPanel/SecondWeaponValueItem", v =>
 		{
-			v.assignObjects.upgradeButton = Add<ButtonController>("upgradeButton", v.transform);
+			v.assignObjects.upgradeButton = Wire(Child(v.gameObject, "upgradeButton"), v.Upgrade);
 			Nest(v.assignObjects.upgradedTimes);
 		});
-		Prefab<GunFragsBoxController>("GunFragsBox");
-		Prefab<SecondWeaponFragsBoxController>("SecondWeaponFragsBox");
+		Prefab<GunFragsBoxController>("GunFragsBox", box => OpenButtons(box.assignObjects.openButton, box.OpenByCurrency, box.assignObjects.openFreeButton, box.OpenFree));
+		Prefab<SecondWeaponFragsBoxController>("SecondWeaponFragsBox", box => OpenButtons(box.assignObjects.openButton, box.OpenByCurrency, box.assignObjects.openFreeButton, box.OpenFree));
 		Prefab<FragsIcon>("FragsIcon");
-		Prefab<GemstoneChestSelect>("GemstoneChestSelect");
+		Prefab<GemstoneChestSelect>("GemstoneChestSelect", chest => OpenButtons(chest.assignObjects.openButton, chest.OpenChestByCurrency, chest.assignObjects.openFreeButton, chest.OpenChestFree));
 		foreach (string box in new[] { "GunFragsBox_01", "GunFragsBox_02", "SecondWeaponFragsBox_01", "SecondWeaponFragsBox_02", "GemstoneChest_01", "GemstoneChest_02" })
 		{
 			Prefab<Animator>(box);
 		}
-		Prefab<GemstoneController>("GemstoneDialog/GemstoneController", g => g.gameObject.AddComponent<ButtonController>());
+		Prefab<GemstoneController>("GemstoneDialog/GemstoneController", g => Wire(g.gameObject, g.OnClick));
 		Prefab<GemstoneInDetailController>("GemstoneDialog/GemstoneInDetailController", GemstoneDetail);
 		foreach (string dialog in new[] { "BreakThroughGunCompletedDialog", "BreakThroughSecondWeaponCompletedDialog" })
 		{
@@ -107,14 +114,28 @@ public static partial class Scenes
 		Prefab<BuffItemItem>("ShopDialog/BuffItemItem");
 	}
 
-	// What both weapon panels hold alike: the list grid, the status box, the breakthrough button and black panel, the level alert.
-	static void WeaponPanel(GameObject panel, string grid, Text status, GameObject statusRoot, GameObject breakthrough, GameObject blackPanel, Text level, Text levelAlert)
+	// What both weapon panels hold alike: the list grid, the status box, the black panel, the level alert.
+	static void WeaponPanel(GameObject panel, string grid, Text status, GameObject statusRoot, GameObject blackPanel, Text level, Text levelAlert)
 	{
 		Child(panel, grid);
 		status.transform.SetParent(statusRoot.transform, false);
-		breakthrough.AddComponent<ButtonController>();
 		blackPanel.AddComponent<Animator>();
 		level.transform.SetParent(levelAlert.transform, false);
+	}
+
+	// A weapon panel's buy, equip and breakthrough buttons, which the panel shows by the weapon's state.
+	static void WeaponButtons(GameObject buy, UnityAction onBuy, GameObject equip, UnityAction onEquip, GameObject breakthrough, UnityAction onBreakthrough)
+	{
+		Wire(buy, onBuy);
+		Wire(equip, onEquip);
+		Wire(breakthrough, onBreakthrough);
+	}
+
+	// A box's or chest's open buttons: for currency, and free once its time has come.
+	static void OpenButtons(GameObject open, UnityAction onOpen, GameObject openFree, UnityAction onOpenFree)
+	{
+		Wire(open, onOpen);
+		Wire(openFree, onOpenFree);
 	}
 
 	// A frags requirement with its icon, on the button that spends the frags.
@@ -128,11 +149,17 @@ public static partial class Scenes
 	// A gemstone in detail: a button holding a gemstone cell for each layout.
 	static void GemstoneDetail(GemstoneInDetailController detail)
 	{
-		detail.gameObject.AddComponent<ButtonController>();
-		detail.assignObjects.horizontal.gemstoneController = Add<GemstoneController>("gemstone", detail.assignObjects.horizontal.root.transform);
-		detail.assignObjects.vertical.gemstoneController = Add<GemstoneController>("gemstone", detail.assignObjects.vertical.root.transform);
-		detail.assignObjects.horizontal.gemstoneController.gameObject.AddComponent<ButtonController>();
-		detail.assignObjects.vertical.gemstoneController.gameObject.AddComponent<ButtonController>();
+		Wire(detail.gameObject, detail.OnClick);
+		detail.assignObjects.horizontal.gemstoneController = Gemstone(detail.assignObjects.horizontal.root);
+		detail.assignObjects.vertical.gemstoneController = Gemstone(detail.assignObjects.vertical.root);
+	}
+
+	// A gemstone cell: a button that selects it.
+	static GemstoneController Gemstone(GameObject parent)
+	{
+		var gemstone = Add<GemstoneController>("gemstone", parent.transform);
+		Wire(gemstone.gameObject, gemstone.OnClick);
+		return gemstone;
 	}
 
 	// A text under a root of its own, which the row shows and hides.

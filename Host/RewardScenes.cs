@@ -61,7 +61,16 @@ public static partial class Scenes
 		Prefab<RankingPlayerItem>("RankingPlayerItem");
 		Prefab<ListCurrenyPackItem>("ShopDialog/ListCurrenyPackItem");
 		Prefab<GoldPackItem>("ShopDialog/GoldPackItem");
-		Prefab<GiftCenterDialog>("GiftCenterDialog", d => d.assignObjects.facebookGiftPanel = Add<FacebookGiftPanel>("FacebookGiftPanel", d.transform));
+		Prefab<GiftCenterDialog>("GiftCenterDialog", d =>
+		{
+			// Each gift shows its button until it is claimed for the day, then its "done" one.
+			var facebook = Add<FacebookGiftPanel>("FacebookGiftPanel", d.transform);
+			Wire(Label(facebook.assignObjects.shareFacebook.shareButton), facebook.Share);
+			Label(facebook.assignObjects.shareFacebook.sharedButton);
+			Wire(Label(facebook.assignObjects.inviteFriends.inviteButton), facebook.InviteFriends);
+			Label(facebook.assignObjects.inviteFriends.invitedButton);
+			d.assignObjects.facebookGiftPanel = facebook;
+		});
 		Prefab<AchievementDialog>("AchievementDialog");
 		Prefab<RankingDialog>("RankingDialog", d => d.assignObjects.myRanking = Add<RankingPlayerItem>("myRanking", d.transform));
 		Prefab<NoticeDialog>("NoticeDialog");

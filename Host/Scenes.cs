@@ -4,6 +4,7 @@
 using System;
 using ExtensionPlugins;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 
 public static partial class Scenes
@@ -16,8 +17,16 @@ public static partial class Scenes
 		RegisterTraining();
 		RegisterMatch();
 		RegisterZombie();
-		SceneManager.RegisterScene("Login", () => Login<UILoginController>());
-		SceneManager.RegisterScene("LoginNew", () => Login<UILoginControllerNew>());
+		SceneManager.RegisterScene("Login", () =>
+		{
+			var login = Login<UILoginController>();
+			LoginButtons(login.loginButtons, login.LoginWithCustomID, login.LoginWithFacebook);
+		});
+		SceneManager.RegisterScene("LoginNew", () =>
+		{
+			var login = Login<UILoginControllerNew>();
+			LoginButtons(login.loginButtons, login.LoginWithCustomID, login.LoginWithFacebook);
+		});
 		SceneManager.RegisterScene("FirstSetCharacterInfo", () =>
 		{
 			Common();
@@ -35,7 +44,7 @@ public static partial class Scenes
 		dialogRoot.AddComponent<DialogRoot>();
 	}
 
-	static void Login<T>() where T : Component
+	static T Login<T>() where T : Component
 	{
 		Common();
 		Add<FacebookController>("FacebookController");
@@ -45,7 +54,14 @@ public static partial class Scenes
 			new GameObject("PhotonNetworkManager", typeof(PhotonView), typeof(PhotonNetworkManager));
 			new GameObject("RoomManager", typeof(PhotonView), typeof(RoomManager));
 		}
-		Add<T>(typeof(T).Name);
+		return Add<T>(typeof(T).Name);
+	}
+
+	// The login buttons, which the screen hides while it logs in.
+	static void LoginButtons(GameObject buttons, UnityAction guest, UnityAction facebook)
+	{
+		Wire(Child(buttons, "GuestButton"), guest);
+		Wire(Child(buttons, "FacebookButton"), facebook);
 	}
 
 	public static T Add<T>(string name, Transform parent = null) where T : Component
@@ -53,6 +69,14 @@ public static partial class Scenes
 		var go = new GameObject(name);
 		if (parent != null) go.transform.SetParent(parent, false);
 		return go.AddComponent<T>();
+	}
+
+	// A button that the code hides or disables, wired to the method a tap on it calls.
+	static ButtonController Wire(GameObject button, UnityAction call)
+	{
+		var controller = button.AddComponent<ButtonController>();
+		controller.onClick.AddListener(call);
+		return controller;
 	}
 
 	// A prefab whose root holds T (DialogController when T is not given).

@@ -21,7 +21,8 @@ public static partial class Scenes
 				dialog.assignObjects.difficultModeButtons.Add(new ZombieMatchSelectionDialog.AssignObjects.DifficultModeButton { title = title, activeIcon = Child(button, "activeIcon"), lockIcon = Label(Child(button, "lockIcon")) });
 			}
 			Nest(dialog.assignObjects.unlockAtLevel);
-			foreach (string button in new[] { "SoloButton", "TeamButton" }) Label(Child(dialog.assignObjects.buttons, button));
+			Wire(Label(Child(dialog.assignObjects.buttons, "SoloButton")), dialog.GoToSolo);
+			Wire(Label(Child(dialog.assignObjects.buttons, "TeamButton")), dialog.GoToFindTeam);
 		});
 		Prefab<ZombieLevelSelectionButton>("ZombieLevelSelectionButton", button => Label(button.assignObjects.lockIcon));
 		Prefab<GemstoneIcon>("GemstoneIcon");

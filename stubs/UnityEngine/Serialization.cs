@@ -204,6 +204,7 @@ namespace UnityEngine
 			}
 			if (t.IsValueType || t.GetConstructor(Type.EmptyTypes) == null) return value;
 			object instance = Activator.CreateInstance(t);
+			if (value is Events.UnityEvent calls) calls.CopyTo((Events.UnityEvent)instance, target => (Object)Copy(target, map));
 			foreach (FieldInfo f in Serialization.SerializedFields(t))
 			{
 				f.SetValue(instance, Copy(f.GetValue(value), map));

@@ -17,5 +17,14 @@ namespace UnityEngine.Events
 		public int GetPersistentEventCount() { return listeners.Count; }
 		public Object GetPersistentTarget(int index) { return listeners[index].Target as Object; }
 		public string GetPersistentMethodName(int index) { return listeners[index].Method.Name; }
+
+		// Instantiate keeps the calls wired to an object's method, as a prefab's persistent calls, pointed at the copies.
+		internal void CopyTo(UnityEvent copy, Func<Object, Object> map)
+		{
+			foreach (UnityAction call in listeners)
+			{
+				if (call.Target is Object target) copy.listeners.Add((UnityAction)Delegate.CreateDelegate(typeof(UnityAction), map(target), call.Method));
+			}
+		}
 	}
 }

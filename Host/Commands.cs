@@ -57,11 +57,11 @@ public class Commands
 		field.text = text;
 	}
 
-	// <Type>.<Method> [args]: a public method on the active component of that type, or a static one.
+	// <Type>.<Method> [args]: a public method on the active component of that type (<Type>[i]: the i-th of them, from 0), or a static one.
 	public static object Call(string target, string[] args)
 	{
-		int dot = target.LastIndexOf('.');
-		string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
+		Match parts = Regex.Match(target, @"^(.+?)(\[\d+\])?\.([^.]+)$");
+		string typeName = parts.Groups[1].Value, row = parts.Groups[2].Value, methodName = parts.Groups[3].Value;
 		Type type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.Name == typeName || t.FullName == typeName);
 		if (type == null) throw new ArgumentException("No type " + typeName);
 		MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
@@ -71,11 +71,11 @@ public class Commands
 		object instance = null;
 		if (!method.IsStatic)
 		{
-			instance = UnityEngine.Object.FindObjectOfType(type);
+			instance = UnityEngine.Object.FindObjectsOfType(type).ElementAtOrDefault(row == "" ? 0 : int.Parse(row.Trim('[', ']')));
 			// A manager nobody placed in the scene is reached as the game reaches it, through Instance.
 			PropertyInfo singleton = type.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy);
-			if (instance == null && singleton != null) instance = singleton.GetValue(null);
-			if (instance == null) throw new ArgumentException("No active " + typeName);
+			if (instance == null && singleton != null && row == "") instance = singleton.GetValue(null);
+			if (instance == null) throw new ArgumentException("No active " + typeName + row);
 		}
 		if (instance != null && IsBehindDisabledButton(instance, method.Name))
 		{
@@ -111,7 +111,7 @@ public class Commands
 		var lines = new List<string>();
 		foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
 		{
-			if (!string.IsNullOrEmpty(text.text)) lines.Add("Text " + text.name + ": " + text.text);
+			if (!string.IsNullOrEmpty(text.text)) lines.Add("Text " + Row(text) + text.name + ": " + text.text);
 		}
 		foreach (InputField field in UnityEngine.Object.FindObjectsOfType<InputField>())
 		{
@@ -120,5 +120,19 @@ public class Commands
 		foreach (string label in GUI.drawnLabels) lines.Add("GUI: " + label);
 		foreach (DialogController dialog in DialogController.OpenDialogs()) lines.Add("Dialog: " + dialog.name);
 		return string.Join(Environment.NewLine, lines) + Environment.NewLine;
+	}
+
+	// The row a text is in, as a command names it: the nearest game component above it of which several are active.
+	static string Row(Text text)
+	{
+		for (Transform t = text.transform; t != null; t = t.parent)
+		{
+			foreach (MonoBehaviour row in t.gameObject.GetComponents<MonoBehaviour>().Where(c => c.GetType().Assembly == typeof(ButtonController).Assembly && !(c is ButtonController)))
+			{
+				UnityEngine.Object[] all = UnityEngine.Object.FindObjectsOfType(row.GetType());
+				if (all.Length > 1) return row.GetType().Name + "[" + Array.IndexOf(all, row) + "] ";
+			}
+		}
+		return "";
 	}
 }

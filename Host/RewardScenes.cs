@@ -84,6 +84,7 @@ public static partial class Scenes
 				var item = With<LanguageItem>(language[0], d.transform, typeof(SetLanguage));
 				item.languageName = language[0];
 				item.languageCode = language[1];
+				Label(item.assignObjects.tickIcon);
 			}
 		});
 	}

@@ -167,18 +167,28 @@ public class DailyQuestDataController : Singleton<DailyQuestDataController>
         return true;
     }
 
+    public DailyQuestBaseData GetDailyQuestBaseData(string dailyQuestID)
+    {
+        return baseData.ListDailyQuest.Find(x => x.ID == dailyQuestID);
+    }
+
+    public DailyQuestDataOnServer GetDailyQuestDataOnServer(string dailyQuestID)
+    {
+        return dataOnServer.ListDailyQuest.Find(x => x.ID == dailyQuestID);
+    }
+
     // A quest that reaches its requirement counts once toward the daily quest achievement.
     public void IncreaseProgressDailyQuest(string dailyQuestID, int value = 1)
     {
         CheckNewDay();
 
-        DailyQuestBaseData dailyQuestBaseData = baseData.ListDailyQuest.Find(x => x.ID == dailyQuestID);
+        DailyQuestBaseData dailyQuestBaseData = GetDailyQuestBaseData(dailyQuestID);
         if (dailyQuestBaseData == null || value <= 0)
         {
             return;
         }
 
-        DailyQuestDataOnServer dailyQuest = dataOnServer.ListDailyQuest.Find(x => x.ID == dailyQuestID);
+        DailyQuestDataOnServer dailyQuest = GetDailyQuestDataOnServer(dailyQuestID);
         if (dailyQuest == null)
         {
             dailyQuest = new DailyQuestDataOnServer();

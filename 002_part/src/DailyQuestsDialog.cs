@@ -25,7 +25,7 @@ public class DailyQuestsDialog : DialogController
 
 	int GetProgressValue(string dailyQuestID)
 	{
-		DailyQuestDataController.DailyQuestDataOnServer dailyQuest = Singleton<DailyQuestDataController>.Instance.dataOnServer.ListDailyQuest.Find(x => x.ID == dailyQuestID);
+		DailyQuestDataController.DailyQuestDataOnServer dailyQuest = Singleton<DailyQuestDataController>.Instance.GetDailyQuestDataOnServer(dailyQuestID);
 		return dailyQuest != null ? (int)dailyQuest.ProgressValue : 0;
 	}
 
@@ -33,8 +33,8 @@ public class DailyQuestsDialog : DialogController
 	public void Claim(string dailyQuestID)
 	{
 		DailyQuestDataController controller = Singleton<DailyQuestDataController>.Instance;
-		DailyQuestDataController.DailyQuestBaseData baseData = controller.baseData.ListDailyQuest.Find(x => x.ID == dailyQuestID);
-		DailyQuestDataController.DailyQuestDataOnServer dailyQuest = controller.dataOnServer.ListDailyQuest.Find(x => x.ID == dailyQuestID);
+		DailyQuestDataController.DailyQuestBaseData baseData = controller.GetDailyQuestBaseData(dailyQuestID);
+		DailyQuestDataController.DailyQuestDataOnServer dailyQuest = controller.GetDailyQuestDataOnServer(dailyQuestID);
 		if (baseData == null || dailyQuest == null || dailyQuest.IsClaimed || dailyQuest.ProgressValue < baseData.RequirementValue)
 		{
 			return;

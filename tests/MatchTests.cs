@@ -102,6 +102,25 @@ public class MatchTests
 	}
 
 	[Fact]
+	public void KillsAfterAWeaponSwitchAndAPowerUpCountInTheMatchOverList()
+	{
+		MatchController match = MatchRun.QuickMatch();
+		CharacterControllerInMatch me = match.characterController;
+		GameRun.Find<UIMatchController>().ChangeDefaultWeaponButtonOnClick();
+		GameRun.Find<UIMatchController>().ChangeDefaultWeaponButtonOnClick();
+		me.data.CurrentEnergy = me.data.MaxEnergyToPowerUp;
+		GameRun.Find<PowerUpButtonController>().OnClick();
+		MatchRun.ShootDead(MatchRun.StillBot(match));
+
+		MatchRun.PlayOut(match);
+		GameRun.Find<RandomBonusRewardItem>().OpenByPlayer();
+		var matchOver = GameRun.Find<MatchOverDialog>();
+		Assert.True(GameRun.Until(() => matchOver.assignObjects.goldEarn.text != ""));
+		Assert.True((bool)matchOver.isVictory);
+		Assert.Equal("1", matchOver.GetComponentsInChildren<ListPlayerInMatchOverItem>().First(row => row.characterData.ID == me.data.ID).killCount.text);
+	}
+
+	[Fact]
 	public void PrivateMatchPlaysWithoutBotsAndAnUnknownRoomIsRefused()
 	{
 		MatchRun.ToMenu();

@@ -1487,6 +1487,8 @@ public class CharacterControllerInMatch : MonoBehaviour
     {
         object[] recivedData = (object[]) Master.ByteArrayToObject(byteData);
         data = (CharacterDataController.CharacterDataInMatch) recivedData[0];
+        if (isMine)
+            data.Stats = Singleton<StatsDataController>.Instance.statsInMatch;
         status = (Status) recivedData[1];
         action = (Actions) recivedData[2];
         if (FindObjectOfType<UIMatchController>() != null)

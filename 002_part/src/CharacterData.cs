@@ -447,6 +447,7 @@ public class CharacterDataController : Singleton<CharacterDataController>
             increasePercent = baseData.IncreasePercentPowerUp;
 
         CharacterDataInMatch powerUpData = (CharacterDataInMatch)Master.CloneObject(currentData);
+        powerUpData.Stats = currentData.Stats;
         powerUpData.MaxHealth += powerUpData.MaxHealth * (increasePercent / 100f);
         powerUpData.CurrentHealth = powerUpData.MaxHealth;
         powerUpData.Armor += powerUpData.Armor * (increasePercent / 100f);

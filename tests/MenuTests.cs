@@ -341,6 +341,24 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void ASpendAfterARechargeFilledTheEnergyStartsTheCountdown()
+	{
+		InMenu();
+		Energy.UpdateEnergy(-5);
+		GameRun.Wait(605f);
+		Assert.Equal(50, (int)Energy.dataOnServer.CurrentEnegies);
+		Energy.UpdateEnergy(-5);
+		GameRun.Wait(1f);
+		Assert.InRange((int)Energy.dataOnServer.TimeRemainingToTheNextRecharge, 590, 600);
+
+		Restart();
+		Assert.Equal(45, (int)Energy.dataOnServer.CurrentEnegies);
+		Assert.InRange((int)Energy.dataOnServer.TimeRemainingToTheNextRecharge, 590, 600);
+		GameRun.Wait(600f);
+		Assert.Equal(50, (int)Energy.dataOnServer.CurrentEnegies);
+	}
+
+	[Fact]
 	public void GridSnapSnapsToAWholeCellAndEnlargesTheCentredChild()
 	{
 		InMenu();

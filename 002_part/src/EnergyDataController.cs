@@ -195,6 +195,8 @@ public class EnergyDataController : Singleton<EnergyDataController>
                     SetData();
                 });
             }
+            else
+                dataOnServer.TimeRemainingToTheNextRecharge = -1;
         }
     }
 

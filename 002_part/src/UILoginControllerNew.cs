@@ -185,7 +185,7 @@ public class UILoginControllerNew : MonoBehaviour
 			Singleton<PlayFabManager>.Instance.GetUserAccountInfo(delegate(PlayFab.ServerModels.GetUserAccountInfoResult res1)
 			{
 				IncreaseProgress();
-				// These twenty loads run in parallel and only set their flag. The progress chain
+				// These loads run in parallel and only set their flag. The progress chain
 				// below runs one step after another.
 				Singleton<StatsDataController>.Instance.GetDataOnServer(delegate
 				{
@@ -263,10 +263,6 @@ public class UILoginControllerNew : MonoBehaviour
 				{
 					separateLoaded[18] = true;
 				});
-				Singleton<EnergyDataController>.Instance.GetAndSetData(delegate
-				{
-					separateLoaded[19] = true;
-				});
 				Singleton<ItemDataController>.Instance.GetAndSetData(delegate
 				{
 					IncreaseProgress();
@@ -276,6 +272,11 @@ public class UILoginControllerNew : MonoBehaviour
 						Singleton<StatsDataController>.Instance.SetLastLoginTime(delegate
 						{
 							IncreaseProgress();
+							// Energy counts its recharge from the server time, known only from here on.
+							Singleton<EnergyDataController>.Instance.GetAndSetData(delegate
+							{
+								separateLoaded[19] = true;
+							});
 							Singleton<TopUpDataController>.Instance.GetAndSetData(delegate
 							{
 								IncreaseProgress();

@@ -272,14 +272,33 @@ public class MenuTests
 		Assert.Equal(upgradedOwned + 1, Quantity(upgraded));
 	}
 
-	// An error other than "no data yet" called back neither way.
+	// A failed load (not logged in, or no base data) or ranking lookup calls onFail, once each.
 	[Fact]
-	public void GemstoneDataErrorCallsOnFail()
+	public void DataLoadErrorsCallOnFail()
 	{
 		GameRun.Start();
-		bool failed = false;
-		Gemstones.GetDataOnServer(null, () => failed = true);
-		Assert.True(GameRun.Until(() => failed, 1f));
+		int failed = 0;
+		Action fail = () => failed++;
+		Gemstones.GetDataOnServer(null, fail);
+		Energy.GetDataOnServer(null, fail);
+		var ranking = Singleton<RankingDataController>.Instance;
+		ranking.CheckCanGetRankingRewards(null, fail);
+		ranking.GetListPlayerRankingByPositions(RankingDataController.RankingType.TotalKills, new[] { 0, 50 }, null, fail);
+		string data = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N")));
+		try
+		{
+			Singleton<ItemDataController>.Instance.GetAndSetData(null, fail);
+			Singleton<CharacterDataController>.Instance.GetAndSetData(null, fail);
+			Singleton<CharacterSkinDataController>.Instance.GetAndSetData(null, fail);
+			Seconds.GetAndSetData(null, fail);
+			Guns.GetAndSetData(null, fail);
+			Gemstones.GetAndSetData(null, fail);
+			Energy.GetAndSetData(null, fail);
+		}
+		finally { Environment.SetEnvironmentVariable("GAME_DATA_DIR", data); }
+		GameRun.Until(() => failed == 11, 1f);
+		Assert.Equal(11, failed);
 	}
 
 	[Fact]

@@ -213,6 +213,9 @@ public class AchievementDataController : Singleton<AchievementDataController>
                 SaveDataOnServer(() =>
                 {
                     onComplete?.Invoke();
+                }, () =>
+                {
+                    onFail?.Invoke();
                 });
             }
             else

@@ -32,6 +32,11 @@ public class CharacterDataController : Singleton<CharacterDataController>
                 if (onFail != null)
                     onFail();
             });
+        }
+        , () =>
+        {
+            if (onFail != null)
+                onFail();
         });
     }
 

@@ -73,7 +73,7 @@ public class CharacterSkinDataController : Singleton<CharacterSkinDataController
                 SetData();
                 onComplete?.Invoke();
             }, () => onFail?.Invoke());
-        });
+        }, () => onFail?.Invoke());
     }
 
     public void GetBaseDataOnServer(Action onComplete = null, Action onFail = null)

@@ -63,7 +63,13 @@ public class EnergyDataController : Singleton<EnergyDataController>
                 }
             });
 
-        }, null);
+        }, () =>
+        {
+            if (onFail != null)
+            {
+                onFail();
+            }
+        });
     }
 
     public void GetBaseDataOnServer(Action onComplete = null, Action onFail = null)
@@ -104,6 +110,10 @@ public class EnergyDataController : Singleton<EnergyDataController>
                 {
                     onComplete();
                 }
+            }
+            else if (onFail != null)
+            {
+                onFail();
             }
         });
     }

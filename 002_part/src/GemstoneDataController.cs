@@ -199,6 +199,10 @@ public class GemstoneDataController : Singleton<GemstoneDataController>
                 if (onFail != null)
                     onFail();
             });
+        }, () =>
+        {
+            if (onFail != null)
+                onFail();
         });
     }
 

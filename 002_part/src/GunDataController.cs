@@ -212,12 +212,15 @@ public class GunDataController : Singleton<GunDataController>
                 GetOldGunData(() => {
                     SetData();
                     if (onComplete != null) onComplete();
-                });
+                }, onFail);
             }, () =>
             {
                 if (onFail != null) onFail();
             });
-        }, null);
+        }, () =>
+        {
+            if (onFail != null) onFail();
+        });
     }
     public void SetData()
     {
@@ -860,9 +863,9 @@ public class GunDataController : Singleton<GunDataController>
     /// Migrates data saved under the old "Guns" key. Its single upgrade count is copied to all four
     /// stats, and every listed gun is marked unlocked. A non-empty old list replaces the current
     /// gun list entirely. After the new data is saved, the old key is removed so the migration does
-    /// not repeat. A read error simply continues.
+    /// not repeat. A read error simply continues; a failed save or removal calls onFail.
     /// </summary>
-    public void GetOldGunData(Action onComplete = null)
+    public void GetOldGunData(Action onComplete = null, Action onFail = null)
     {
         Singleton<PlayFabManager>.Instance.GetPlayerData("Guns", delegate (string res)
         {
@@ -889,8 +892,8 @@ public class GunDataController : Singleton<GunDataController>
             SaveDataOnServer(() => {
                 Singleton<PlayFabManager>.Instance.RemovePlayerData("Guns", ()=> {
                     if (onComplete != null) onComplete();
-                });
-            });
+                }, onFail);
+            }, onFail);
         }, (error) =>
         {
             if (onComplete != null) onComplete();

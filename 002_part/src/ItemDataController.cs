@@ -101,6 +101,12 @@ public class ItemDataController : Singleton<ItemDataController>
                     onFail.Invoke();
                 }
             });
+        }, () =>
+        {
+            if (onFail != null)
+            {
+                onFail.Invoke();
+            }
         });
     }
 

@@ -85,7 +85,7 @@ public class RankingDataController : Singleton<RankingDataController>
                         {
                             IsClaimedReward();
                             onComplete?.Invoke();
-                        });
+                        }, () => { onFail?.Invoke(); });
                     },
                     () => { onFail?.Invoke(); });
             },
@@ -148,7 +148,7 @@ public class RankingDataController : Singleton<RankingDataController>
     #region Ranking
 
     public void GetListPlayerRankingByPositions(RankingType rankingType, int[] positions,
-        Action<List<CharacterDataController.PublisherData>> onComplete = null)
+        Action<List<CharacterDataController.PublisherData>> onComplete = null, Action onFail = null)
     {
         // The page starts at positions[0], taken as a zero-based PlayFab start position, and asks
         // for at most 50 entries.
@@ -199,12 +199,12 @@ public class RankingDataController : Singleton<RankingDataController>
                             // count of entries equals the page size.
                             if (currentListPlayerRankingData.Count() >= count)
                                 onComplete?.Invoke(currentListPlayerRankingData);
-                        });
+                        }, () => { onFail?.Invoke(); });
                     }
                 else
                     onComplete?.Invoke(currentListPlayerRankingData);
             },
-            null);
+            () => { onFail?.Invoke(); });
     }
 
     public void GetMyRanking(RankingType rankingType,
@@ -246,10 +246,10 @@ public class RankingDataController : Singleton<RankingDataController>
 
                 onComplete?.Invoke(thisMyRankingData);
             },
-            null);
+            () => { onFail?.Invoke(); });
     }
 
-    public void GetUserPublisherData(string userID, Action<CharacterDataController.PublisherData> onComplete = null)
+    public void GetUserPublisherData(string userID, Action<CharacterDataController.PublisherData> onComplete = null, Action onFail = null)
     {
         Singleton<PlayFabManager>.Instance.GetUserPublisherData(userID, (result) =>
         {
@@ -293,7 +293,7 @@ public class RankingDataController : Singleton<RankingDataController>
             }
 
             onComplete?.Invoke(thisPublisherData);
-        }, null);
+        }, () => { onFail?.Invoke(); });
     }
 
     #endregion
@@ -413,8 +413,8 @@ public class RankingDataController : Singleton<RankingDataController>
                 }
 
                 onComplete?.Invoke();
-            }, null);
-        }, null);
+            }, () => { onFail?.Invoke(); });
+        }, () => { onFail?.Invoke(); });
     }
 
     #endregion

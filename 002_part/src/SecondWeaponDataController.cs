@@ -370,8 +370,8 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
     /// <summary>
     /// Order matters. Base data must be in place before SetData walks it. The player data must be
     /// loaded before the old-format migration, which may replace its weapon list.
-    /// GetOldSecondWeaponData calls back on both success and failure, so SetData always runs once
-    /// the player data has loaded.
+    /// GetOldSecondWeaponData goes on when the old key cannot be read, so SetData runs once the
+    /// player data has loaded; a failed load, migration save or key removal calls onFail.
     /// </summary>
     public void GetAndSetData(Action onComplete = null, Action onFail = null)
     {
@@ -386,7 +386,7 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
                     {
                         onComplete();
                     }
-                });
+                }, onFail);
             }, delegate
             {
                 if (onFail != null)
@@ -394,6 +394,12 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
                     onFail();
                 }
             });
+        }, delegate
+        {
+            if (onFail != null)
+            {
+                onFail();
+            }
         });
     }
 
@@ -1098,9 +1104,9 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
     /// current weapon list is cleared, which drops its frags and breakthroughs. The single old
     /// upgrade count is copied to all four stats and every migrated weapon is unlocked. The old key
     /// is removed only after the new save succeeds. onComplete runs after both steps, or straight
-    /// away when the old key cannot be read.
+    /// away when the old key cannot be read; a failed save or removal calls onFail.
     /// </summary>
-    public void GetOldSecondWeaponData(Action onComplete = null)
+    public void GetOldSecondWeaponData(Action onComplete = null, Action onFail = null)
     {
         Singleton<PlayFabManager>.Instance.GetPlayerData("SecondWeapons", delegate(string res)
         {
@@ -1132,8 +1138,8 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
                     {
                         onComplete();
                     }
-                });
-            });
+                }, onFail);
+            }, onFail);
         }, delegate
         {
             if (onComplete != null)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -142,6 +143,35 @@ public class RewardTests
 		GameRun.Wait(1f);
 		GameRun.Find<OpenTreasureChestPanel>().openButton.OnClick();
 		Assert.True(GameRun.Until(() => GameRun.Find<CongratulationDialog>() != null));
+	}
+
+	// Times and days saved under one device culture read back the same under another (a day past 12 shows a day-first form).
+	[Fact]
+	public void SavedTimesReadTheSameUnderAnotherCulture()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		try
+		{
+			SetServerClock(TimeSpan.FromDays(Math.Max(0, 13 - DateTime.UtcNow.Day)));
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			NewPlayerInMenu();
+			GameRun.Find<OpenTreasureChestPanel>().openButton.OnClick();
+			Assert.True(GameRun.Until(() => GameRun.Find<CongratulationDialog>() != null));
+			DialogController.CloseAllDialogs();
+			GameRun.Find<GunFragsBoxController>().OpenFree();
+			Singleton<EnergyDataController>.Instance.UpdateEnergy(-10);
+			GameRun.Wait(1f);
+			GameRun.Find<UIMenuController>().GiftCenterButtonOnClick();
+			GameRun.Find<GiftCenterDialog>().ClaimDailyLoginReward();
+
+			CultureInfo.CurrentCulture = new CultureInfo("en-US");
+			Restart();
+			Assert.InRange(TreasureChestController.GetTimeRemaining(), 3500, 3600);
+			Assert.InRange((int)Singleton<GunDataController>.Instance.GetFragsBoxDataByID(GameRun.Find<GunFragsBoxController>().gunFragsBoxID).TimeRemainingToFreeOpen, 3500, 3600);
+			Assert.InRange((int)Singleton<EnergyDataController>.Instance.dataOnServer.TimeRemainingToTheNextRecharge, 500, 600);
+			Assert.False(Singleton<GiftCenterDataController>.Instance.IsCanGetDailyLoginReward());
+		}
+		finally { CultureInfo.CurrentCulture = culture; }
 	}
 
 	[Fact]

@@ -217,7 +217,7 @@ public class EnergyDataController : Singleton<EnergyDataController>
             second = baseData.TimeToRecharge;
         }
 
-        dataOnServer.DateTimeToTheNextRecharge = Singleton<StatsDataController>.Instance.serverTime.AddSeconds(second).ToString();
+        dataOnServer.DateTimeToTheNextRecharge = Singleton<StatsDataController>.Instance.serverTime.AddSeconds(second).ToString("s");
         if(isSaveOnServer)
         {
             SaveDataOnServer();

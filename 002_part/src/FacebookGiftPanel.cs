@@ -35,7 +35,7 @@ public class FacebookGiftPanel : MonoBehaviour
 	{
 		FacebookController.Instance.FeedShare (delegate {
 			// The claim day is the server's date, the day IsCanGetShareFacebookGift compares with.
-			GiftCenterDataController.Instance.dataOnServer.lastDayShareFacebook = Singleton<StatsDataController>.Instance.serverTime.ToShortDateString ();
+			GiftCenterDataController.Instance.dataOnServer.lastDayShareFacebook = Singleton<StatsDataController>.Instance.serverTime.Date.ToString ("s");
 			GiftCenterDataController.Instance.SaveDataOnServer (null, null);
 
 			// Set runs after the date is recorded, so it re-reads eligibility and the buttons
@@ -51,7 +51,7 @@ public class FacebookGiftPanel : MonoBehaviour
 	public void InviteFriends ()
 	{
 		FacebookController.Instance.AppRequest (delegate {
-			GiftCenterDataController.Instance.dataOnServer.lastDayInviteFriend = Singleton<StatsDataController>.Instance.serverTime.ToShortDateString ();
+			GiftCenterDataController.Instance.dataOnServer.lastDayInviteFriend = Singleton<StatsDataController>.Instance.serverTime.Date.ToString ("s");
 			GiftCenterDataController.Instance.SaveDataOnServer (null, null);
 
 			Set ();

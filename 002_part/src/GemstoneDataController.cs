@@ -325,8 +325,8 @@ public class GemstoneDataController : Singleton<GemstoneDataController>
             // A chest with no stored time is free to open immediately.
             if (gemStoneChest.DateTimeToOpenFree != string.Empty)
             {
-                // The stored string is the DateTime.ToString written by
-                // SetDateTimeToOpenGemstoneChestFree, read back here with DateTime.Parse.
+                // The stored string is the sortable form ("s") written by
+                // SetDateTimeToOpenGemstoneChestFree, which DateTime.Parse reads in any culture.
                 DateTime dateTimeFree = DateTime.Parse(gemStoneChest.DateTimeToOpenFree);
                 timeRemaining = (int)(dateTimeFree - Singleton<StatsDataController>.Instance.serverTime).TotalSeconds;
             }
@@ -665,13 +665,13 @@ public class GemstoneDataController : Singleton<GemstoneDataController>
              {
                  Debug.Log("SetDateTimeToOpenGemstoneChestFree 2: " + gemstoneChestID +"-"+ dateTimeToOpenFree);
                  dataOnServer.ListDateTimeToOpenGemstoneChestFree
-                     .Find(x => x.GemstoneChestID == gemstoneChestID).DateTimeToOpenFree = dateTimeToOpenFree.ToString();
+                     .Find(x => x.GemstoneChestID == gemstoneChestID).DateTimeToOpenFree = dateTimeToOpenFree.ToString("s");
              }
              else
              {
                  var newDateTimeToOpenGemstoneChestFree = new GemstoneDataController.DataOnServer.DateTimeToOpenGemstoneChestFree();
                  newDateTimeToOpenGemstoneChestFree.GemstoneChestID = gemstoneChestID;
-                 newDateTimeToOpenGemstoneChestFree.DateTimeToOpenFree = dateTimeToOpenFree.ToString();
+                 newDateTimeToOpenGemstoneChestFree.DateTimeToOpenFree = dateTimeToOpenFree.ToString("s");
                  dataOnServer.ListDateTimeToOpenGemstoneChestFree.Add(newDateTimeToOpenGemstoneChestFree);
              }
           

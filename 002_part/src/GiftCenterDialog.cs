@@ -60,7 +60,7 @@ public class GiftCenterDialog : DialogController
 
 	string Today()
 	{
-		return Singleton<StatsDataController>.Instance.serverTime.ToShortDateString();
+		return Singleton<StatsDataController>.Instance.serverTime.Date.ToString("s");
 	}
 
 	public void ClaimDailyLoginReward()

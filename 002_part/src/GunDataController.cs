@@ -329,9 +329,9 @@ public class GunDataController : Singleton<GunDataController>
             if (fragsBoxData.DateTimeToOpenFree != string.Empty)
             {
                 // Seconds left until the free open, taken against the server clock. The result is
-                // negative once that time has passed. The string is written by DateTime.ToString
-                // in SetDateTimeToOpenGunFragsBoxFree and read back with DateTime.Parse, so both
-                // use the current culture. Example: opening at 12:30:00 with server time 12:00:00
+                // negative once that time has passed. The string is written in the sortable form
+                // ("s") by SetDateTimeToOpenGunFragsBoxFree, which DateTime.Parse reads in any
+                // culture. Example: opening at 12:30:00 with server time 12:00:00
                 // gives 1800.
                 timeRemaining = (int)(DateTime.Parse(fragsBoxData.DateTimeToOpenFree) - Singleton<StatsDataController>.Instance.serverTime).TotalSeconds;
             }
@@ -825,13 +825,13 @@ public class GunDataController : Singleton<GunDataController>
             );
             if (timeToOpen != null)
             {
-                timeToOpen.DateTimeToOpenFree = dateTimeOpen.ToString();
+                timeToOpen.DateTimeToOpenFree = dateTimeOpen.ToString("s");
             }
             else
             {
                 DateTimeToOpenFragsBoxFree dateTimeToOpenFragsBoxFree = new DateTimeToOpenFragsBoxFree();
                 dateTimeToOpenFragsBoxFree.FragsBoxID = gunFragsBoxID;
-                dateTimeToOpenFragsBoxFree.DateTimeToOpenFree = dateTimeOpen.ToString();
+                dateTimeToOpenFragsBoxFree.DateTimeToOpenFree = dateTimeOpen.ToString("s");
                 dataOnServer.ListDateTimeToOpenFragsBoxFree.Add(dateTimeToOpenFragsBoxFree);
             }
             SetData();

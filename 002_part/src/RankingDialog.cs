@@ -54,7 +54,7 @@ public class RankingDialog : DialogController
 		bool isPVP = rankingType == RankingDataController.RankingType.TotalKills;
 		int position = isPVP ? ranking.myRankingDataPVP.RankPosition : ranking.myRankingDataZombie.RankPosition;
 		RankingDataController.Rewards rewards = (isPVP ? ranking.baseData.ListRewardPVP : ranking.baseData.ListRewardZombie).Find(x => position >= x.Positions[0] && position <= x.Positions[1]);
-		string today = Singleton<StatsDataController>.Instance.serverTime.ToShortDateString();
+		string today = Singleton<StatsDataController>.Instance.serverTime.Date.ToString("s");
 		if (isPVP)
 		{
 			ranking.dataOnServer.DayClaimedRewardPVP = today;

@@ -96,8 +96,8 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
         public ObscuredString FragsBoxID = "GemstoneChest_01";
 
         /// <summary>
-        /// Written with DateTime.ToString and read back with DateTime.Parse, so the text uses the
-        /// device culture's format. An empty value means no timer has been started, which SetData
+        /// Written in the sortable form ("s") and read back with DateTime.Parse, which reads it in
+        /// any device culture. An empty value means no timer has been started, which SetData
         /// turns into 0 seconds remaining, so the chest can be opened.
         /// </summary>
         [JsonConverter(typeof(ToString))]
@@ -1063,13 +1063,13 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
             DateTime dateTime2 = Singleton<StatsDataController>.Instance.serverTime.AddSeconds(timeToFree);
             if (timeToOpen != null)
             {
-                timeToOpen.DateTimeToOpenFree = dateTime2.ToString();
+                timeToOpen.DateTimeToOpenFree = dateTime2.ToString("s");
             }
             else
             {
                 DateTimeToOpenFragsBoxFree dateTimeToOpenFragsBoxFree = new DateTimeToOpenFragsBoxFree();
                 dateTimeToOpenFragsBoxFree.FragsBoxID = secondWeaponBoxID;
-                dateTimeToOpenFragsBoxFree.DateTimeToOpenFree = dateTime2.ToString();
+                dateTimeToOpenFragsBoxFree.DateTimeToOpenFree = dateTime2.ToString("s");
                 dataOnServer.ListDateTimeToOpenFragsBoxFree.Add(dateTimeToOpenFragsBoxFree);
             }
             SetData();

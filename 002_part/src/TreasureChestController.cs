@@ -79,7 +79,7 @@ public class TreasureChestController : Singleton<TreasureChestController>
     public void ResetTime()
     {
         DateTime timeToGetTreasureChestFree = Singleton<StatsDataController>.Instance.serverTime.AddMinutes((int)Singleton<GiftCenterDataController>.Instance.baseData.treasureChest.MinutesToGet);
-        Singleton<GiftCenterDataController>.Instance.dataOnServer.timeToGetTreasureChest = timeToGetTreasureChestFree.ToString();
+        Singleton<GiftCenterDataController>.Instance.dataOnServer.timeToGetTreasureChest = timeToGetTreasureChestFree.ToString("s");
         Singleton<GiftCenterDataController>.Instance.SaveDataOnServer();
         getTimeRemaining();
         TimeInterval();

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -240,6 +241,16 @@ public class RewardTests
 		achievements.dataOnServer.CurrentAchievementRank = 4;
 		achievements.SetBonusData();
 		Assert.Equal(4f, (float)achievements.baseData.BonusBaseData.Health.FinalValue);
+
+		// A fractional percentage grows by its own formula on a comma-decimal device too: 100, 110.5, 111.6.
+		var item = achievements.GetAchievementItemBaseData("Achievement_OpenTreasureChest");
+		item.FirstRequirementValue = 100;
+		item.IncreaseValueAfterComplete = 10.5f;
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try { achievements.IncreaseStepAchievement("Achievement_OpenTreasureChest"); }
+		finally { CultureInfo.CurrentCulture = culture; }
+		Assert.Equal(111, (int)achievements.GetAchievementItemData("Achievement_OpenTreasureChest").RequirementValue);
 	}
 
 	[Fact]

@@ -392,9 +392,9 @@ public class AchievementDataController : Singleton<AchievementDataController>
             step = (int)achievementItemOnServer.Step;
         }
 
-        // A percentage whose text contains '.' uses the decaying formula below; other values go
-        // through Master.IncreaseValues.
-        if (achievementItemBase.IncreaseValueAfterComplete.ToString().Split('.').Length > 1)
+        // A percentage whose invariant text contains '.' uses the decaying formula below; other
+        // values go through Master.IncreaseValues.
+        if (((float)achievementItemBase.IncreaseValueAfterComplete).ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.').Length > 1)
         {
             float highVal = 0;
             float val = (int)achievementItemBase.FirstRequirementValue;

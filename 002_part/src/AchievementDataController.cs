@@ -458,7 +458,7 @@ public class AchievementDataController : Singleton<AchievementDataController>
             AchievementItemDataOnServer achievementItemDataOnServer = new AchievementItemDataOnServer();
             achievementItemDataOnServer.ID = achievementID;
             achievementItemDataOnServer.ProgressValue = 0;
-            achievementItemDataOnServer.Step += 1;
+            achievementItemDataOnServer.Step += val;
                     
             dataOnServer.ListAchievementItem.Add(achievementItemDataOnServer);   
         }

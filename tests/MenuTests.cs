@@ -235,6 +235,18 @@ public class MenuTests
 		Assert.Equal("CharacterSkin_02", (string)Singleton<CharacterSkinDataController>.Instance.dataOnServer.UsedCharacterSkinID);
 	}
 
+	// The AI's level came from the default 1, not from the player's.
+	[Fact]
+	public void AnAIOpponentIsLeveledFromThePlayersLevel()
+	{
+		InMenu();
+		var characters = Singleton<CharacterDataController>.Instance;
+		characters.GotEXP(3000);
+		int level = characters.currentCharacterData.Level;
+		Assert.True(level > 5);
+		Assert.InRange((int)characters.GetCharacterDataForAI().Level, level - 2, level + 2);
+	}
+
 	// A gem won again reset its stack to the new quantity.
 	[Fact]
 	public void GemstonesComeFromChestsGoIntoSlotsReachTheGunAndUpgrade()

@@ -464,7 +464,7 @@ public class CharacterDataController : Singleton<CharacterDataController>
         aiData.ID = UnityEngine.Random.Range(100, 99999).ToString();
         aiData.Name = names[UnityEngine.Random.Range(0, names.Length)];
         int levelDiff = UnityEngine.Random.Range(baseData.AIBaseData.LevelDiff[0], baseData.AIBaseData.LevelDiff[1]);
-        aiData.Level += levelDiff;
+        aiData.Level = currentCharacterData.Level + levelDiff;
         if (aiData.Level <= 0)
             aiData.Level = 1;
         aiData.MaxHealth = (float)Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.MaxHealth + (baseData.AIBaseData.PercentIncreasePerLevelDiff * (float)Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.MaxHealth) * levelDiff;

@@ -406,7 +406,7 @@ public class CharacterDataController : Singleton<CharacterDataController>
         }
         else
         {
-            for (int i = currentLevel; i < 1000; i++)
+            for (int i = currentLevel; i < baseData.MaxLevel; i++)
             {
                 var maxEXPForNexLevel = GetMaxEXPAtLevel(i);
 

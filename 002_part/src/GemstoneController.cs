@@ -89,6 +89,7 @@ public class GemstoneController : MonoBehaviour
 			assignObjects.levelGemstoneExtraBase.gameObject.SetActive(true);
 		}
 
+		assignObjects.bg.gameObject.SetActive(enableInteractive);
 		GetComponent<ButtonController>().enabled = enableInteractive;
 	}
 

@@ -66,10 +66,15 @@ public class GemstoneChestSelect : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Only the countdown text refreshes every frame. The buttons change only when Set runs again.
+	/// The countdown text refreshes every frame. Once it runs out, Set runs again so the free
+	/// button replaces the paid one.
 	/// </summary>
 	void Update()
 	{
+		if (gemstoneChestData.TimeToFree != -1 && gemstoneChestData.TimeRemainingToFreeOpen <= 0 && assignObjects.openButton.activeSelf)
+		{
+			Set(gemstoneChestData);
+		}
 		assignObjects.timeToFree.text = "<color=" + GameContrants.Colors.Red_Hex + ">" + ScriptLocalization.Get("Free in") + " " + Master.ConvertSecondsToHours((int)gemstoneChestData.TimeRemainingToFreeOpen) + " </color>";
 	}
 

@@ -38,8 +38,13 @@ public class GunFragsBoxController : MonoBehaviour
 
 	void Update()
 	{
-		// Rebuilt every frame so the countdown stays current. gunFragsBoxData is only assigned in
-		// Set, so Set must run first.
+		// Rebuilt every frame so the countdown stays current, and Set again once it runs out so the
+		// free button replaces the paid one. gunFragsBoxData is only assigned in Set, so Set must
+		// run first.
+		if (gunFragsBoxData.TimeToFree != -1 && gunFragsBoxData.TimeRemainingToFreeOpen <= 0 && assignObjects.openButton.activeSelf)
+		{
+			Set(gunFragsBoxID);
+		}
 		assignObjects.timeToFreeOpen.text = "<color=" + GameContrants.Colors.Red_Hex + ">" + ScriptLocalization.Get("Free in") + " " + Master.ConvertSecondsToHours((int)gunFragsBoxData.TimeRemainingToFreeOpen) + "</color>";
 	}
 

@@ -31,6 +31,11 @@ public class SecondWeaponFragsBoxController : MonoBehaviour
 
     void Update()
     {
+        // Set again once the countdown runs out, so the free button replaces the paid one.
+        if (fragsBoxData.TimeToFree != -1 && fragsBoxData.TimeRemainingToFreeOpen <= 0 && assignObjects.openButton.activeSelf)
+        {
+            Set(fragsBoxID);
+        }
         this.assignObjects.timeToFreeOpen.text = "<color=" + GameContrants.Colors.Red_Hex + ">" + ScriptLocalization.Get("Free in") + " " + Master.ConvertSecondsToHours((int)fragsBoxData.TimeRemainingToFreeOpen) + "</color>";
     }
     #endregion

@@ -951,6 +951,10 @@ public class GunDataController : Singleton<GunDataController>
     {
         foreach (var item in listGunData)
         {
+            if (item.IsUnlocked == false)
+            {
+                continue;
+            }
             for (int i = 0; i < 4; i++)
             {
                 int upgradePrice = GetPriceForNextUpgrade(item.ID, (ValueType)i);

@@ -1202,13 +1202,17 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
     }
 
     /// <summary>
-    /// Returns true for the first weapon and stat that is both affordable with current gold and
-    /// below MaxUpgradeTimes.
+    /// Returns true for the first unlocked weapon and stat that is both affordable with current
+    /// gold and below MaxUpgradeTimes.
     /// </summary>
     public bool IsCanUpgradeSecondWeapon()
     {
         foreach (SecondWeaponData listSecondWeaponDatum in listSecondWeaponData)
         {
+            if (!listSecondWeaponDatum.IsUnlocked)
+            {
+                continue;
+            }
             for (int i = 0; i < 4; i++)
             {
                 int priceForNextUpgrade = GetPriceForNextUpgrade(listSecondWeaponDatum.ID, (ValueType)i);

@@ -603,14 +603,21 @@ public class GunDataController : Singleton<GunDataController>
             Singleton<CurrencyController>.Instance.Gold -= price;
             // Gold is taken first, then the persisted counter is raised, and SetData rebuilds
             // listGunData from it. The postfix ++ leaves the old count in the variable. The gun
-            // must already have a server entry. With too little gold nothing happens and no
-            // callback runs.
+            // must already have a server entry. With too little gold nothing changes and onFail
+            // runs.
             var dataServerUpgradeTimes = dataOnServer.ListGun.Find(x => x.GunID == gunID).UpgradedTimes[(int)valueType]++;
             SetData();
             SaveDataOnServer();
             if (onComplete != null)
             {
                 onComplete();
+            }
+        }
+        else
+        {
+            if (onFail != null)
+            {
+                onFail();
             }
         }
     }

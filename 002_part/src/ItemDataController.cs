@@ -321,6 +321,10 @@ public class ItemDataController : Singleton<ItemDataController>
                 SaveDataOnServer(onComplete, onFail);
             }, onFail);
         }
+        else if (onFail != null)
+        {
+            onFail();
+        }
     }
 
     // Tăng quantity
@@ -412,6 +416,10 @@ public class ItemDataController : Singleton<ItemDataController>
                 // Lưu trên server
                 SaveDataOnServer(onComplete, onFail);
             }, onFail);
+        }
+        else if (onFail != null)
+        {
+            onFail();
         }
     }
 

@@ -829,6 +829,10 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
                 onComplete();
             }
         }
+        else if (onFail != null)
+        {
+            onFail();
+        }
     }
 
     /// <summary>

@@ -205,6 +205,11 @@ public class CharacterSkinDataController : Singleton<CharacterSkinDataController
                 () =>
                 {
                     SaveDataOnServer();
+                }, () =>
+                {
+                    // The gems were refused: the skin is taken back.
+                    dataOnServer.ListCharacterSkin.RemoveAll(x => x.CharacterSkinID == characterSkinID);
+                    SetData();
                 });
         }
     }

@@ -319,7 +319,15 @@ public class ItemDataController : Singleton<ItemDataController>
             {
                 // Lưu trên server
                 SaveDataOnServer(onComplete, onFail);
-            }, onFail);
+            }, () =>
+            {
+                // The gems were refused: the item is taken back.
+                ConsumeItem(itemID, 1, false);
+                if (onFail != null)
+                {
+                    onFail();
+                }
+            });
         }
         else if (onFail != null)
         {
@@ -415,7 +423,15 @@ public class ItemDataController : Singleton<ItemDataController>
             {
                 // Lưu trên server
                 SaveDataOnServer(onComplete, onFail);
-            }, onFail);
+            }, () =>
+            {
+                // The gems were refused: the item is taken back.
+                ConsumeBuffItem(itemID, 1, false);
+                if (onFail != null)
+                {
+                    onFail();
+                }
+            });
         }
         else if (onFail != null)
         {

@@ -353,9 +353,8 @@ public class RankingDataController : Singleton<RankingDataController>
     }
 
     /// <summary>
-    /// PVP is checked first, then zombie, each from a fresh leaderboard position. A flag changes
-    /// only when the rank falls inside a reward band. If no band matches, the flag keeps its
-    /// earlier value.
+    /// PVP is checked first, then zombie, each from a fresh leaderboard position. A flag is true
+    /// only when the rank falls inside a reward band and today's reward is unclaimed.
     /// </summary>
     public void CheckCanGetRankingRewards(Action onComplete = null, Action onFail = null)
     {
@@ -364,6 +363,7 @@ public class RankingDataController : Singleton<RankingDataController>
             // A player with zero kills never qualifies for PVP rewards, whatever their rank.
             if (res.Kills > 0)
             {
+                isCanGetRankingRewardsPVP = false;
                 foreach (var reward in Singleton<RankingDataController>.Instance.baseData.ListRewardPVP)
                 {
                     // Both band ends are inclusive. The default band 0 to 100 covers ranks 1
@@ -391,6 +391,7 @@ public class RankingDataController : Singleton<RankingDataController>
             {
                 if (res1.Scores > 0)
                 {
+                    isCanGetRankingRewardsZombie = false;
                     foreach (var reward in Singleton<RankingDataController>.Instance.baseData.ListRewardZombie)
                     {
                         if (myRankingDataZombie.RankPosition >= reward.Positions[0] &&

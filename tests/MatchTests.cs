@@ -102,6 +102,18 @@ public class MatchTests
 	}
 
 	[Fact]
+	public void CancelledSearchStartsNoMatch()
+	{
+		MatchRun.ToMenu();
+		GameRun.Find<UIMenuController>().ShowMatchSettings();
+		GameRun.Find<GoToBattleDialog>().FindMatchButtonOnClick();
+		GameRun.Find<LoadingAlertDialog>().CloseButtonOnClick();
+		GameRun.Wait(5f);
+		Assert.True(GameRun.InScene("Menu"));
+		Assert.Equal(50, (int)Singleton<EnergyDataController>.Instance.dataOnServer.CurrentEnegies);
+	}
+
+	[Fact]
 	public void KillsAfterAWeaponSwitchAndAPowerUpCountInTheMatchOverList()
 	{
 		MatchController match = MatchRun.QuickMatch();

@@ -21,10 +21,11 @@ public class MatchMatchingManager : Singleton<MatchMatchingManager>
     {
         if (isShowLoadingAlert)
         {
-            // If the dialog callback runs, it drops any live connection and clears offline mode,
-            // so the next attempt starts online again.
+            // If the dialog callback runs, it drops the search still waiting below and any live
+            // connection, and clears offline mode, so the next attempt starts online again.
             DialogController.ShowLoadingAlertDialog(ScriptLocalization.Get("Finding Match"), !isOffline, delegate
             {
+                StopAllCoroutines();
                 if (PhotonNetwork.connected)
                 {
                     PhotonNetwork.Disconnect();

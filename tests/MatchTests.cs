@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // A new player's way into a match from the Menu, as the Host plays it, and the steps a test takes inside it.
@@ -102,7 +103,7 @@ public class MatchTests
 	}
 
 	[Fact]
-	public void CancelledSearchStartsNoMatch()
+	public void CancelledSearchStartsNoMatchAndAReadyCountdownStartsFromThreeEachTime()
 	{
 		MatchRun.ToMenu();
 		GameRun.Find<UIMenuController>().ShowMatchSettings();
@@ -111,6 +112,13 @@ public class MatchTests
 		GameRun.Wait(5f);
 		Assert.True(GameRun.InScene("Menu"));
 		Assert.Equal(50, (int)Singleton<EnergyDataController>.Instance.dataOnServer.CurrentEnegies);
+
+		MatchRun.FindMatch();
+		GameRun.Find<UIMatchController>().ShowReadyAlert();
+		Text countdown = GameRun.Find<ReadyDialog>().assignObjects.timeRemaining;
+		Assert.Equal("3", countdown.text);
+		GameRun.Wait(1.1f);
+		Assert.Equal("2", countdown.text);
 	}
 
 	[Fact]

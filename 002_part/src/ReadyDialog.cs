@@ -28,8 +28,9 @@ public class ReadyDialog : MonoBehaviour
 		assignObjects.matchID.text = ScriptLocalization.Get ("Match ID") + ":" + PhotonNetwork.room.CustomProperties [RoomManager.RoomAttributes.RoomName.ToString ()];
 		SetListPlayers ();
 		// Drops any countdown still repeating from an earlier Set, so two timers never tick
-		// together.
+		// together, and counts again from 3.
 		CancelInvoke ();
+		currentTime = 3;
 		assignObjects.timeRemaining.text = currentTime.ToString ();
 		// The text shows 3 at once. Later ticks at 1 s intervals show 2, then 1, then GO, and the
 		// dialog closes 0.7 s after GO.

@@ -183,6 +183,20 @@ public class MatchTests
 	}
 
 	[Fact]
+	public void DoubledRewardsRunTheBarIntoTheLevelTheyReach()
+	{
+		MatchController match = MatchRun.QuickMatch();
+		Singleton<RewardDataController>.Instance.currentRewardInMatch.EXPEarned = 60;
+		MatchRun.PlayOut(match);
+		GameRun.Find<RandomBonusRewardItem>().OpenByPlayer();
+		var matchOver = GameRun.Find<MatchOverDialog>();
+		Assert.True(GameRun.Until(() => matchOver.assignObjects.expEarn.text == "60"));
+		matchOver.x2RewardsButtonOnClick();
+		Assert.Equal(2, (int)Singleton<CharacterDataController>.Instance.dataOnServer.Level);
+		Assert.True(GameRun.Until(() => (int)matchOver.currentLevel == 2, 10f));
+	}
+
+	[Fact]
 	public void TeamVictoryBonusRaisesGoldByTheGoldPercent()
 	{
 		MatchController match = MatchRun.QuickMatch("TeamDeathmatch");

@@ -286,7 +286,10 @@ public class MatchOverDialog : MonoBehaviour
                 Singleton<CurrencyController>.Instance.Gold += (int)Singleton<RewardDataController>.Instance.currentRewardInMatch.GoldEarned;
                 Singleton<CurrencyController>.Instance.Gem += gemEarn;
 
-                Singleton<CharacterDataController>.Instance.GotEXP((int)Singleton<RewardDataController>.Instance.currentRewardInMatch.EXPEarned, -1);
+                // The bar then runs on to the level and experience after this second grant.
+                int[] levelAfterAndRemainingEXP = Singleton<CharacterDataController>.Instance.GotEXP((int)Singleton<RewardDataController>.Instance.currentRewardInMatch.EXPEarned, -1);
+                newLevel = levelAfterAndRemainingEXP[0] + newLevel;
+                remainingEXP = levelAfterAndRemainingEXP[1];
                 Singleton<RewardDataController>.Instance.currentRewardInMatch.EXPEarned *= 2;
                 Singleton<RewardDataController>.Instance.currentRewardInMatch.GoldEarned *= 2;
                 gemEarn *= 2;

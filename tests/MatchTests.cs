@@ -122,6 +122,17 @@ public class MatchTests
 	}
 
 	[Fact]
+	public void RoomsTakeTheRequestedMapAndMode()
+	{
+		MatchRun.ToMenu();
+		PhotonNetwork.offlineMode = true;
+		RoomManager.Instance.CreateRoom("Map_Forest", MatchController.GameMode.TeamDeathmatch);
+		Assert.True(GameRun.Until(() => PhotonNetwork.inRoom));
+		Assert.Equal("Map_Forest", PhotonNetwork.room.CustomProperties["MapID"]);
+		Assert.Equal("TeamDeathmatch", PhotonNetwork.room.CustomProperties["GameMode"]);
+	}
+
+	[Fact]
 	public void KillsAfterAWeaponSwitchAndAPowerUpCountInTheMatchOverList()
 	{
 		MatchController match = MatchRun.QuickMatch();

@@ -274,6 +274,8 @@ public class RoomManager : PunBehaviour
 
     public void CreateRoom(string mapID = "Random", MatchController.GameMode gameMode = MatchController.GameMode.Random, string password = "", int maxPlayers = -1, int currentPlayers = 0, bool isVisible = true, System.Action onComplete = null, System.Action onFail = null)
     {
+        MatchController.currentMapID = mapID;
+        MatchController.currentGameMode = gameMode;
         if (mapID == "Random")
         {
             MatchController.currentMapID = Singleton<MatchDataController>.Instance.baseData.listMap[Random.Range(1, Singleton<MatchDataController>.Instance.baseData.listMap.Count)].ID;

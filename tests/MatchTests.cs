@@ -122,7 +122,7 @@ public class MatchTests
 	}
 
 	[Fact]
-	public void RoomsTakeTheRequestedMapAndMode()
+	public void RoomsTakeTheRequestedMapAndModeAndLeavingOneForgetsItsPlayers()
 	{
 		MatchRun.ToMenu();
 		PhotonNetwork.offlineMode = true;
@@ -130,6 +130,10 @@ public class MatchTests
 		Assert.True(GameRun.Until(() => PhotonNetwork.inRoom));
 		Assert.Equal("Map_Forest", PhotonNetwork.room.CustomProperties["MapID"]);
 		Assert.Equal("TeamDeathmatch", PhotonNetwork.room.CustomProperties["GameMode"]);
+
+		bool left = false;
+		RoomManager.Instance.LeaveRoom(() => left = true);
+		Assert.True(GameRun.Until(() => left));
 	}
 
 	[Fact]

@@ -377,6 +377,8 @@ public class RoomManager : PunBehaviour
         PhotonNetworkManager.Instance.LeaveRoom(() =>
         {
             RemovePlayer(Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch);
+            if (onComplete != null)
+                onComplete();
         });
     }
 

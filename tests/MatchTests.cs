@@ -131,9 +131,13 @@ public class MatchTests
 		Assert.Equal("Map_Forest", PhotonNetwork.room.CustomProperties["MapID"]);
 		Assert.Equal("TeamDeathmatch", PhotonNetwork.room.CustomProperties["GameMode"]);
 
+		RoomManager.Instance.GetComponent<PhotonView>().RPC("PlayerJoinedRoom", PhotonTargets.All, Master.ObjectToByteArray(Singleton<CharacterDataController>.Instance.GetCharacterDataForAI()));
 		bool left = false;
 		RoomManager.Instance.LeaveRoom(() => left = true);
 		Assert.True(GameRun.Until(() => left));
+		RoomManager.Instance.CreateRoom();
+		Assert.True(GameRun.Until(() => PhotonNetwork.inRoom));
+		Assert.Single(RoomManager.Instance.PlayersInThisRoom);
 	}
 
 	[Fact]

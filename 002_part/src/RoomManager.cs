@@ -318,6 +318,8 @@ public class RoomManager : PunBehaviour
         ht.Add("PlayerID", (string)Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.ID);
         ht.Add("Status", "Playing");
         localPlayer.SetCustomProperties(ht);
+        // A new room starts a new list, however the last one was left.
+        PlayersInThisRoom.Clear();
         photonView.RPC("PlayerJoinedRoom", PhotonTargets.All, Master.ObjectToByteArray(Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch));
         GetRoomProperties();
         if (onComplete != null)

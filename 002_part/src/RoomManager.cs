@@ -318,9 +318,10 @@ public class RoomManager : PunBehaviour
         ht.Add("PlayerID", (string)Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.ID);
         ht.Add("Status", "Playing");
         localPlayer.SetCustomProperties(ht);
-        // A new room starts a new list, however the last one was left.
+        // A new room starts a new list, however the last one was left; the players already in it
+        // come by their buffered join notices.
         PlayersInThisRoom.Clear();
-        photonView.RPC("PlayerJoinedRoom", PhotonTargets.All, Master.ObjectToByteArray(Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch));
+        photonView.RPC("PlayerJoinedRoom", PhotonTargets.AllBuffered, Master.ObjectToByteArray(Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch));
         GetRoomProperties();
         if (onComplete != null)
             onComplete();

@@ -9,7 +9,7 @@ using UnityEngine;
 [AttributeUsage(AttributeTargets.Method)]
 public class PunRPC : Attribute { }
 
-public enum PhotonTargets { All, Others }
+public enum PhotonTargets { All, Others, AllBuffered }
 
 public class PhotonView : UnityEngine.MonoBehaviour
 {

@@ -74,7 +74,7 @@ public class RoomManager : PunBehaviour
 
     #region ROOM MANAGER
 
-    public void JoinRoom(string mapID = "", MatchController.GameMode gameMode = MatchController.GameMode.FreeKilling, bool ignorePlayingRoom = false, System.Action onComplete = null, System.Action onFail = null)
+    public void JoinRoom(string mapID = "Random", MatchController.GameMode gameMode = MatchController.GameMode.FreeKilling, bool ignorePlayingRoom = false, System.Action onComplete = null, System.Action onFail = null)
     {
         Debug.Log("Join Room");
         if (PhotonNetwork.connected)

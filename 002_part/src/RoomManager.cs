@@ -308,7 +308,7 @@ public class RoomManager : PunBehaviour
         PhotonNetworkManager.Instance.CreateRoom(randomRoomName, roomOptions, () =>
         {
             JoinOrCreateRoomCompleted(onComplete);
-        }, null);
+        }, onFail);
     }
 
     void JoinOrCreateRoomCompleted(System.Action onComplete = null)

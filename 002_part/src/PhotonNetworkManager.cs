@@ -27,6 +27,7 @@ public class PhotonNetworkManager : Photon.PunBehaviour
             if (_instance == null)
             {
                 GameObject instanceGO = new GameObject();
+                instanceGO.AddComponent<PhotonView>();
                 _instance = instanceGO.AddComponent<PhotonNetworkManager>();
                 DontDestroyOnLoad(instanceGO);
             }

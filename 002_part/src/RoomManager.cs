@@ -20,6 +20,7 @@ public class RoomManager : PunBehaviour
             if (_instance == null)
             {
                 GameObject go = new GameObject();
+                go.AddComponent<PhotonView>();
                 _instance = go.AddComponent<RoomManager>();
                 DontDestroyOnLoad(go);
             }

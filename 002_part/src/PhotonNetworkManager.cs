@@ -351,7 +351,7 @@ public class PhotonNetworkManager : Photon.PunBehaviour
     {
         GameObject go = null;
 
-        if (FindObjectOfType<PhotonNetworkManager>().online)
+        if (FindObjectOfType<PhotonNetworkManager>().online && Resources.Load<GameObject>(prefabName).GetComponent<PhotonView>() != null)
         {
             go = PhotonNetwork.Instantiate(prefabName, Vector3.zero, Quaternion.identity, group, data);
         }

@@ -172,7 +172,7 @@ public class MatchController : PunBehaviour
 
                 for(int i = 0; i < temp; i++)
                 {
-                    CreateAIPlayer(false);
+                    CreateAIPlayer(PhotonNetwork.connected && !PhotonNetwork.offlineMode);
                 }
             }
 

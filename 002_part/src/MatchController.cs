@@ -846,7 +846,7 @@ public class MatchController : PunBehaviour
                         if (temp.CustomProperties == null)
                             continue;
 
-                        if (((object)temp.CustomProperties["Status"]).ToString() == "Playing")
+                        if ((temp.CustomProperties["Status"] as string) == "Playing")
                         {
                             Debug.Log("SetMasterClient: ");
 

@@ -320,13 +320,14 @@ public class UILoginControllerNew : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Each call adds 1/totalTask to the target. With the default of 7, one step is about 0.143.
+	/// Each call adds 1/totalTask to the target. With the default of 9, the steps LoadData takes,
+	/// one step is about 0.111.
 	/// </summary>
 	private void IncreaseProgress(int totalTask = -1)
 	{
 		if (totalTask == -1)
 		{
-			totalTask = 7;
+			totalTask = 9;
 		}
 		float num = 1f / totalTask;
 		loadingAmount += num;

@@ -566,7 +566,7 @@ public class UIMenuController : Singleton<UIMenuController>
 
 		bool isFromCharacter = false;
 		bool isFromGun = false;
-		bool isFromSecondWeapon = true;
+		bool isFromSecondWeapon = false;
 
 		float delayTime = 1.3f;
 

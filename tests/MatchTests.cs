@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // A new player's way into a match from the Menu, as the Host plays it, and the steps a test takes inside it.
@@ -102,6 +103,44 @@ public class MatchTests
 	}
 
 	[Fact]
+	public void CancelledSearchStartsNoMatchAndAReadyCountdownStartsFromThreeEachTime()
+	{
+		MatchRun.ToMenu();
+		GameRun.Find<UIMenuController>().ShowMatchSettings();
+		GameRun.Find<GoToBattleDialog>().FindMatchButtonOnClick();
+		GameRun.Find<LoadingAlertDialog>().CloseButtonOnClick();
+		GameRun.Wait(5f);
+		Assert.True(GameRun.InScene("Menu"));
+		Assert.Equal(50, (int)Singleton<EnergyDataController>.Instance.dataOnServer.CurrentEnegies);
+
+		MatchRun.FindMatch();
+		GameRun.Find<UIMatchController>().ShowReadyAlert();
+		Text countdown = GameRun.Find<ReadyDialog>().assignObjects.timeRemaining;
+		Assert.Equal("3", countdown.text);
+		GameRun.Wait(1.1f);
+		Assert.Equal("2", countdown.text);
+	}
+
+	[Fact]
+	public void RoomsTakeTheRequestedMapAndModeAndLeavingOneForgetsItsPlayers()
+	{
+		MatchRun.ToMenu();
+		PhotonNetwork.offlineMode = true;
+		RoomManager.Instance.CreateRoom("Map_Forest", MatchController.GameMode.TeamDeathmatch);
+		Assert.True(GameRun.Until(() => PhotonNetwork.inRoom));
+		Assert.Equal("Map_Forest", PhotonNetwork.room.CustomProperties["MapID"]);
+		Assert.Equal("TeamDeathmatch", PhotonNetwork.room.CustomProperties["GameMode"]);
+
+		RoomManager.Instance.GetComponent<PhotonView>().RPC("PlayerJoinedRoom", PhotonTargets.All, Master.ObjectToByteArray(Singleton<CharacterDataController>.Instance.GetCharacterDataForAI()));
+		bool left = false;
+		RoomManager.Instance.LeaveRoom(() => left = true);
+		Assert.True(GameRun.Until(() => left));
+		RoomManager.Instance.CreateRoom();
+		Assert.True(GameRun.Until(() => PhotonNetwork.inRoom));
+		Assert.Single(RoomManager.Instance.PlayersInThisRoom);
+	}
+
+	[Fact]
 	public void KillsAfterAWeaponSwitchAndAPowerUpCountInTheMatchOverList()
 	{
 		MatchController match = MatchRun.QuickMatch();
@@ -160,6 +199,20 @@ public class MatchTests
 			Assert.True(int.Parse(bar[0]) <= int.Parse(bar[1]), matchOver.assignObjects.expDetail.text);
 		}
 		Assert.Equal(2, (int)matchOver.currentLevel);
+	}
+
+	[Fact]
+	public void DoubledRewardsRunTheBarIntoTheLevelTheyReach()
+	{
+		MatchController match = MatchRun.QuickMatch();
+		Singleton<RewardDataController>.Instance.currentRewardInMatch.EXPEarned = 60;
+		MatchRun.PlayOut(match);
+		GameRun.Find<RandomBonusRewardItem>().OpenByPlayer();
+		var matchOver = GameRun.Find<MatchOverDialog>();
+		Assert.True(GameRun.Until(() => matchOver.assignObjects.expEarn.text == "60"));
+		matchOver.x2RewardsButtonOnClick();
+		Assert.Equal(2, (int)Singleton<CharacterDataController>.Instance.dataOnServer.Level);
+		Assert.True(GameRun.Until(() => (int)matchOver.currentLevel == 2, 10f));
 	}
 
 	[Fact]

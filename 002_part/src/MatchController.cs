@@ -172,7 +172,7 @@ public class MatchController : PunBehaviour
 
                 for(int i = 0; i < temp; i++)
                 {
-                    CreateAIPlayer(false);
+                    CreateAIPlayer(PhotonNetwork.connected && !PhotonNetwork.offlineMode);
                 }
             }
 
@@ -846,7 +846,7 @@ public class MatchController : PunBehaviour
                         if (temp.CustomProperties == null)
                             continue;
 
-                        if (((object)temp.CustomProperties["Status"]).ToString() == "Playing")
+                        if ((temp.CustomProperties["Status"] as string) == "Playing")
                         {
                             Debug.Log("SetMasterClient: ");
 

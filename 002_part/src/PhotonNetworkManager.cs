@@ -27,6 +27,7 @@ public class PhotonNetworkManager : Photon.PunBehaviour
             if (_instance == null)
             {
                 GameObject instanceGO = new GameObject();
+                instanceGO.AddComponent<PhotonView>();
                 _instance = instanceGO.AddComponent<PhotonNetworkManager>();
                 DontDestroyOnLoad(instanceGO);
             }
@@ -350,7 +351,7 @@ public class PhotonNetworkManager : Photon.PunBehaviour
     {
         GameObject go = null;
 
-        if (FindObjectOfType<PhotonNetworkManager>().online)
+        if (FindObjectOfType<PhotonNetworkManager>().online && Resources.Load<GameObject>(prefabName).GetComponent<PhotonView>() != null)
         {
             go = PhotonNetwork.Instantiate(prefabName, Vector3.zero, Quaternion.identity, group, data);
         }

@@ -20,6 +20,7 @@ public class RoomManager : PunBehaviour
             if (_instance == null)
             {
                 GameObject go = new GameObject();
+                go.AddComponent<PhotonView>();
                 _instance = go.AddComponent<RoomManager>();
                 DontDestroyOnLoad(go);
             }
@@ -74,7 +75,7 @@ public class RoomManager : PunBehaviour
 
     #region ROOM MANAGER
 
-    public void JoinRoom(string mapID = "", MatchController.GameMode gameMode = MatchController.GameMode.FreeKilling, bool ignorePlayingRoom = false, System.Action onComplete = null, System.Action onFail = null)
+    public void JoinRoom(string mapID = "Random", MatchController.GameMode gameMode = MatchController.GameMode.FreeKilling, bool ignorePlayingRoom = false, System.Action onComplete = null, System.Action onFail = null)
     {
         Debug.Log("Join Room");
         if (PhotonNetwork.connected)
@@ -274,6 +275,8 @@ public class RoomManager : PunBehaviour
 
     public void CreateRoom(string mapID = "Random", MatchController.GameMode gameMode = MatchController.GameMode.Random, string password = "", int maxPlayers = -1, int currentPlayers = 0, bool isVisible = true, System.Action onComplete = null, System.Action onFail = null)
     {
+        MatchController.currentMapID = mapID;
+        MatchController.currentGameMode = gameMode;
         if (mapID == "Random")
         {
             MatchController.currentMapID = Singleton<MatchDataController>.Instance.baseData.listMap[Random.Range(1, Singleton<MatchDataController>.Instance.baseData.listMap.Count)].ID;
@@ -306,7 +309,7 @@ public class RoomManager : PunBehaviour
         PhotonNetworkManager.Instance.CreateRoom(randomRoomName, roomOptions, () =>
         {
             JoinOrCreateRoomCompleted(onComplete);
-        }, null);
+        }, onFail);
     }
 
     void JoinOrCreateRoomCompleted(System.Action onComplete = null)
@@ -316,7 +319,10 @@ public class RoomManager : PunBehaviour
         ht.Add("PlayerID", (string)Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.ID);
         ht.Add("Status", "Playing");
         localPlayer.SetCustomProperties(ht);
-        photonView.RPC("PlayerJoinedRoom", PhotonTargets.All, Master.ObjectToByteArray(Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch));
+        // A new room starts a new list, however the last one was left; the players already in it
+        // come by their buffered join notices.
+        PlayersInThisRoom.Clear();
+        photonView.RPC("PlayerJoinedRoom", PhotonTargets.AllBuffered, Master.ObjectToByteArray(Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch));
         GetRoomProperties();
         if (onComplete != null)
             onComplete();
@@ -375,6 +381,8 @@ public class RoomManager : PunBehaviour
         PhotonNetworkManager.Instance.LeaveRoom(() =>
         {
             RemovePlayer(Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch);
+            if (onComplete != null)
+                onComplete();
         });
     }
 

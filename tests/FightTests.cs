@@ -138,6 +138,9 @@ public class FightTests
 
 		CharacterControllerInMatch hurt = victim.GetComponent<CharacterControllerInMatch>();
 		float myHealth = me.data.CurrentHealth, victimHealth = hurt.data.CurrentHealth;
+		CharacterControllerInMatch beyond = bots[0].GetComponent<CharacterControllerInMatch>();
+		beyond.transform.position = new Vector3(10, 0, 2);
+		float beyondHealth = beyond.data.CurrentHealth;
 		ItemButton.Press("Item_Bomb", 720, 360);
 		GameRun.Wait(0.5f);
 		Assert.All(GameRun.Find<ItemBombController>().forThrowableItem.throwMovementPoints, point => Assert.InRange(point.y, -0.1f, 3.1f));
@@ -145,6 +148,7 @@ public class FightTests
 		Assert.Null(GameRun.Find<ItemBombController>());
 		Assert.Equal(myHealth, (float)me.data.CurrentHealth);
 		Assert.Equal(victimHealth - 60, (float)hurt.data.CurrentHealth);
+		Assert.Equal(beyondHealth, (float)beyond.data.CurrentHealth);
 		Assert.Equal(0, (int)Singleton<ItemDataController>.Instance.GetItemDataByID("Item_Bomb").Quantity);
 	}
 

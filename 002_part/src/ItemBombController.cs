@@ -22,7 +22,7 @@ public class ItemBombController : ItemInMatchController
 			CapsuleCollider capsuleCollider = GetComponent<CapsuleCollider>();
 			var point1 = this.transform.position + capsuleCollider.center + Vector3.up * -capsuleCollider.height * 0.5f;
 			var point2 = point1 + Vector3.up * capsuleCollider.height;
-			hits = Physics.CapsuleCastAll(point1, point2, capsuleCollider.radius, transform.forward, 10); 
+			hits = Physics.CapsuleCastAll(point1, point2, capsuleCollider.radius, transform.forward, 0); 
 			foreach (var hit in hits)
 			{
 				hit.collider.gameObject.SendMessage("HitByBomb", (float)this.data.Parameters[0], SendMessageOptions.DontRequireReceiver);

@@ -15,6 +15,8 @@ public class FightTests
 		MatchController match = MatchRun.QuickMatch();
 		CharacterControllerInMatch me = match.characterController;
 		CharacterControllerInMatch bot = MatchRun.StillBot(match);
+		// A shot sent with no positions starts at the gun's own muzzle.
+		me.weapon.Gun.Shoot(new Vector3[0], 100, 100);
 		MatchRun.ShootDead(bot);
 
 		Assert.Equal(1, (int)me.data.Stats.Kills);

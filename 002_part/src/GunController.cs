@@ -111,7 +111,7 @@ public class GunController : MonoBehaviour
         }
 
         GameObject muzzleSplash = Extension.Instance.GetGameObjectInPool(gameObject.GetInstanceID() + "MuzzleSplash_" + gunData.ID, 0.5f, true, null);
-        muzzleSplash.transform.position = bulletSpawnPositions[0];
+        muzzleSplash.transform.position = this.bulletSpawnPositions[0];
         muzzleSplash.transform.rotation = character.transform.rotation;
         muzzleSplash.transform.localScale = new Vector3(3, 3, 3);
 
@@ -130,7 +130,7 @@ public class GunController : MonoBehaviour
         // Detach the bullet so it moves in world space regardless of the gun. ReturnBullet parents
         // it back.
         bullet.gameObject.transform.parent = null;
-        bullet.transform.position = bulletSpawns[0].position;
+        bullet.transform.position = bulletSpawnPositions[0];
         bullet.GetComponent<Rigidbody>().rotation = character.gameObject.transform.rotation;
         bullet.gameObject.transform.rotation = character.gameObject.transform.rotation;
         float gunDataDamage = gunData.Damage.Final;

@@ -156,6 +156,7 @@ public class ZombieTests
 		ZombieRun.Beside(match, "Zombie_01", 3).HitByPlayerBullet(ZombieRun.Shot(match.characterController, 1000));
 		// A level-3 Walker: EXP 5 raised 10% a level to 6, plus 3% of that for its level.
 		Assert.Equal(6.18f, (float)Singleton<RewardDataController>.Instance.currentRewardInMatch.EXPEarned, 3);
+		Assert.Null(Singleton<ZombieDataController>.Instance.GetZombieDataWithLevel("Zombie_99", 3));
 		Assert.NotEmpty(Object.FindObjectsOfType<GoldDropController>());
 		Assert.True(ally.data.Stats.Score > 0);
 	}

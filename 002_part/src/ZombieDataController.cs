@@ -110,6 +110,7 @@ public class ZombieDataController : Singleton<ZombieDataController>
     public ZombieData GetZombieDataWithLevel(string zombieID, int level)
     {
         var zombie = (ZombieData) Master.CloneObject(GetZombieDataByID(zombieID));
+        if (zombie == null) return null;
        
         if (level > 1)
         {

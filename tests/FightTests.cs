@@ -208,6 +208,8 @@ public class FightTests
 		JoystickController.Instance.Move(1, 0);
 		GameRun.Wait(1f);
 		Assert.True(trainee.transform.position.x > 0.5f);
+		// The camera trails the running character, so its head-up element sits right of the centre.
+		Assert.True(trainee.uiRoot.anchoredPosition.x > 0);
 
 		GameRun.Find<UITrainingController>().FinishTraining();
 		Assert.True(GameRun.Until(() => GameRun.InScene("Menu")));

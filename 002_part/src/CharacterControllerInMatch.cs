@@ -221,6 +221,11 @@ public class CharacterControllerInMatch : MonoBehaviour
             uiPosition = new Vector2(ViewportPosition.x * Singleton<ZombieUIMatchController>.Instance.assignObjects.uiRoot.sizeDelta.x - Singleton<ZombieUIMatchController>.Instance.assignObjects.uiRoot.sizeDelta.x * 0.5f,
                 ViewportPosition.y * Singleton<ZombieUIMatchController>.Instance.assignObjects.uiRoot.sizeDelta.y - Singleton<ZombieUIMatchController>.Instance.assignObjects.uiRoot.sizeDelta.y * 0.5f);
         }
+        else if (Master.currentGameMode == Master.GameMode.Training)
+        {
+            uiPosition = new Vector2(ViewportPosition.x * Singleton<UITrainingController>.Instance.assignObjects.uiRoot.sizeDelta.x - Singleton<UITrainingController>.Instance.assignObjects.uiRoot.sizeDelta.x * 0.5f,
+                ViewportPosition.y * Singleton<UITrainingController>.Instance.assignObjects.uiRoot.sizeDelta.y - Singleton<UITrainingController>.Instance.assignObjects.uiRoot.sizeDelta.y * 0.5f);
+        }
 
         uiRoot.anchoredPosition = uiPosition;
 

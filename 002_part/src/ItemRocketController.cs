@@ -5,7 +5,7 @@ public class ItemRocketController : ItemInMatchController
 {
 	private bool isStartFire;
 	private GameObject target;
-	public float moveSpeed = 20;
+	public float moveSpeed = 35;
 
 	public void StartFire(GameObject target)
 	{
@@ -26,7 +26,7 @@ public class ItemRocketController : ItemInMatchController
 				return;
 			}
 			transform.rotation = Quaternion.LookRotation(target.transform.position - transform.position);
-			transform.Translate(Vector3.forward * Time.deltaTime * 35f);
+			transform.Translate(Vector3.forward * Time.deltaTime * moveSpeed);
 			if (Vector3.Distance(transform.position, target.transform.position) < 0.8f)
 			{
 				EffectController.CreateEffect("Eff_RocketExplosion", transform.position, null, 1f, 1f);

@@ -404,6 +404,10 @@ public class ZombieController : MonoBehaviour
             GetComponent<Collider>().enabled = true;
             assignObjects.otherObjects.SetActive(true);
             Idle();
+            if (onComplete != null)
+            {
+                onComplete();
+            }
         }, false);
 
         Invoke("SetVisible", 0.2f);

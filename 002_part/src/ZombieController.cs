@@ -462,7 +462,8 @@ public class ZombieController : MonoBehaviour
             if (!status.isAttacking)
             {
                 Run();
-                navMeshAgent.SetDestination(moveToPosition);
+                if(navMeshAgent.enabled)
+                     navMeshAgent.SetDestination(moveToPosition);
             }
         }
     }

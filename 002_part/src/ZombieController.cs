@@ -925,7 +925,7 @@ public class ZombieController : MonoBehaviour
     /// <param name="volume"></param>
     public virtual void PlaySound(string soundName, float volume = 1)
     {
-        audioSource.volume = 5f;
+        audioSource.volume = volume;
         audioSource.clip = Resources.Load<AudioClip>("Audio/Sounds/" + soundName);
         audioSource.Play();
     }

@@ -105,7 +105,7 @@ public class CharacterAIController : MonoBehaviour {
     }
 
     public void CheckMove() {
-        if (!canControl || characterController.action == CharacterControllerInMatch.Actions.Dead || characterController.status.Respawning || MatchController.status != MatchController.Status.Started) return;
+        if (!canControl || characterController.action == CharacterControllerInMatch.Actions.Dead || characterController.status.Respawning || MatchController.status == MatchController.Status.Ready) return;
 
         if (isStartMove) {
             // Vector3.zero means no destination yet. Movement waits until ScanEnemy or an item

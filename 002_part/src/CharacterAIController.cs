@@ -353,10 +353,10 @@ public class CharacterAIController : MonoBehaviour {
 
         Vector3 direction = target.transform.position - transform.position;
         RaycastHit hit;
-        // The ray stops at the first collider it hits. Any non-trigger hit sends the bot to a new
-        // position and reports an obstacle.
+        // The ray stops at the first collider it hits. Any non-trigger hit other than the enemy sends
+        // the bot to a new position and reports an obstacle.
         if (Physics.Raycast(transform.position, direction, out hit)) {
-            if (hit.collider.gameObject.GetComponent<Collider>() != null && !hit.collider.gameObject.GetComponent<Collider>().isTrigger) {
+            if (hit.collider.gameObject != target && hit.collider.gameObject.GetComponent<Collider>() != null && !hit.collider.gameObject.GetComponent<Collider>().isTrigger) {
                 GetGoToPosition();
 
                 return true;

@@ -972,7 +972,7 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
         {
             percentHeal = (float)ItemDataController.Instance.GetItemDataByID("Item_Health", false).Parameters[0];
         }
-        float heal = (percentHeal / 100f) * CharacterDataController.Instance.currentCharacterDataInMatch.MaxHealth;
+        float heal = (percentHeal / 100f) * data.MaxHealth;
         ChangeHealth((float)data.CurrentHealth + heal);
         EffectController.CreateEffect("Eff_Heal", Vector3.zero, effectRoot, 1f, 2f);
         PlaySound("snd_heal", 1.5f);

@@ -1598,7 +1598,6 @@ public class CharacterControllerInMatch : MonoBehaviour
         float normalizedTime = 0f, Action onComplete = null)
     {
         string animationName = GetAnimationName(action, layerIndex);
-        onAnimationComplete = onComplete;
         PlayAnimation(animationName, layerIndex, isScrossFade, playEvenPlaying, normalizedTime, onComplete);
     }
 
@@ -1607,7 +1606,6 @@ public class CharacterControllerInMatch : MonoBehaviour
     public void PlayAnimation(string animationName, int layerIndex = 0, bool isScrossFade = true,
         bool playEvenPlaying = false, float normalizedTime = 0f, Action onComplete = null)
     {
-        onAnimationComplete = onComplete;
         if (!playEvenPlaying)
         {
             if (currentAnimationName[layerIndex] == animationName)
@@ -1616,6 +1614,7 @@ public class CharacterControllerInMatch : MonoBehaviour
             }
         }
 
+        onAnimationComplete = onComplete;
         RPC_PlayAnimation(animationName, layerIndex, isScrossFade, playEvenPlaying, normalizedTime);
     }
 

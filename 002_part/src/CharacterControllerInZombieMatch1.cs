@@ -1257,18 +1257,16 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
     public void PlayAnimation(Actions action, int layerIndex = 0, bool isScrossFade = true, bool playEvenPlaying = false, float normalizedTime = 0f, Action onComplete = null)
     {
         string animationName = this.GetAnimationName(action, layerIndex);
-        this.onAnimationComplete = onComplete;
         PlayAnimation(animationName, layerIndex, isScrossFade, playEvenPlaying, normalizedTime, onComplete);
     }
 
     public void PlayAnimation(string animationName, int layerIndex = 0, bool isScrossFade = true, bool playEvenPlaying = false, float normalizedTime = 0f, Action onComplete = null)
     {
-        this.onAnimationComplete = onComplete;
-
         if (!playEvenPlaying && currentAnimationName[layerIndex] == animationName)
         {
             return;
         }
+        this.onAnimationComplete = onComplete;
         RPC_PlayAnimation(animationName, layerIndex, isScrossFade, playEvenPlaying, normalizedTime);
     }
 

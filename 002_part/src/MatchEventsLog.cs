@@ -51,12 +51,6 @@ public class MatchEventsLog : Singleton<MatchEventsLog>
 		{
 			return;
 		}
-		// Removes the oldest entry before adding, which keeps at most five entries on screen.
-		if (currentLogs.Count >= 5)
-		{
-			Object.Destroy(currentLogs[0]);
-			currentLogs.RemoveAt(0);
-		}
 		GameObject gameObject = null;
 		if (eventType == EventType.KilledEnemy)
 		{
@@ -116,6 +110,12 @@ public class MatchEventsLog : Singleton<MatchEventsLog>
 			string text7 = "<color=" + text6 + ">" + data4.Name + "</color> left match";
 			Text component3 = gameObject.GetChildByName("Content").GetComponent<Text>();
 			component3.text = text7;
+		}
+		// Removes the oldest entry before adding, which keeps at most five entries on screen.
+		if (currentLogs.Count >= 5)
+		{
+			Object.Destroy(currentLogs[0]);
+			currentLogs.RemoveAt(0);
 		}
 		currentLogs.Add(gameObject);
 		// Each entry disappears after seven seconds even if the five-entry cap is never reached.

@@ -575,7 +575,7 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
                 }
                 else if (useAI && !isMine)
                 {
-                    isPressingAttack_ = this.GetComponent<CharacterAIController>().isStartAttack;
+                    isPressingAttack_ = this.GetComponent<CharacterAIControllerInZombieMatch>().isStartAttack;
                 }
 
                 if (isPressingAttack_)

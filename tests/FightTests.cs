@@ -15,6 +15,8 @@ public class FightTests
 		MatchController match = MatchRun.QuickMatch();
 		CharacterControllerInMatch me = match.characterController;
 		CharacterControllerInMatch bot = MatchRun.StillBot(match);
+		// A shot sent with no positions starts at the gun's own muzzle.
+		me.weapon.Gun.Shoot(new Vector3[0], 100, 100);
 		MatchRun.ShootDead(bot);
 
 		Assert.Equal(1, (int)me.data.Stats.Kills);
@@ -138,6 +140,9 @@ public class FightTests
 
 		CharacterControllerInMatch hurt = victim.GetComponent<CharacterControllerInMatch>();
 		float myHealth = me.data.CurrentHealth, victimHealth = hurt.data.CurrentHealth;
+		CharacterControllerInMatch beyond = bots[0].GetComponent<CharacterControllerInMatch>();
+		beyond.transform.position = new Vector3(10, 0, 2);
+		float beyondHealth = beyond.data.CurrentHealth;
 		ItemButton.Press("Item_Bomb", 720, 360);
 		GameRun.Wait(0.5f);
 		Assert.All(GameRun.Find<ItemBombController>().forThrowableItem.throwMovementPoints, point => Assert.InRange(point.y, -0.1f, 3.1f));
@@ -145,6 +150,7 @@ public class FightTests
 		Assert.Null(GameRun.Find<ItemBombController>());
 		Assert.Equal(myHealth, (float)me.data.CurrentHealth);
 		Assert.Equal(victimHealth - 60, (float)hurt.data.CurrentHealth);
+		Assert.Equal(beyondHealth, (float)beyond.data.CurrentHealth);
 		Assert.Equal(0, (int)Singleton<ItemDataController>.Instance.GetItemDataByID("Item_Bomb").Quantity);
 	}
 
@@ -202,6 +208,8 @@ public class FightTests
 		JoystickController.Instance.Move(1, 0);
 		GameRun.Wait(1f);
 		Assert.True(trainee.transform.position.x > 0.5f);
+		// The camera trails the running character, so its head-up element sits right of the centre.
+		Assert.True(trainee.uiRoot.anchoredPosition.x > 0);
 
 		GameRun.Find<UITrainingController>().FinishTraining();
 		Assert.True(GameRun.Until(() => GameRun.InScene("Menu")));

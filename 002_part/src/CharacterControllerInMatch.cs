@@ -221,6 +221,11 @@ public class CharacterControllerInMatch : MonoBehaviour
             uiPosition = new Vector2(ViewportPosition.x * Singleton<ZombieUIMatchController>.Instance.assignObjects.uiRoot.sizeDelta.x - Singleton<ZombieUIMatchController>.Instance.assignObjects.uiRoot.sizeDelta.x * 0.5f,
                 ViewportPosition.y * Singleton<ZombieUIMatchController>.Instance.assignObjects.uiRoot.sizeDelta.y - Singleton<ZombieUIMatchController>.Instance.assignObjects.uiRoot.sizeDelta.y * 0.5f);
         }
+        else if (Master.currentGameMode == Master.GameMode.Training)
+        {
+            uiPosition = new Vector2(ViewportPosition.x * Singleton<UITrainingController>.Instance.assignObjects.uiRoot.sizeDelta.x - Singleton<UITrainingController>.Instance.assignObjects.uiRoot.sizeDelta.x * 0.5f,
+                ViewportPosition.y * Singleton<UITrainingController>.Instance.assignObjects.uiRoot.sizeDelta.y - Singleton<UITrainingController>.Instance.assignObjects.uiRoot.sizeDelta.y * 0.5f);
+        }
 
         uiRoot.anchoredPosition = uiPosition;
 
@@ -1593,7 +1598,6 @@ public class CharacterControllerInMatch : MonoBehaviour
         float normalizedTime = 0f, Action onComplete = null)
     {
         string animationName = GetAnimationName(action, layerIndex);
-        onAnimationComplete = onComplete;
         PlayAnimation(animationName, layerIndex, isScrossFade, playEvenPlaying, normalizedTime, onComplete);
     }
 
@@ -1602,7 +1606,6 @@ public class CharacterControllerInMatch : MonoBehaviour
     public void PlayAnimation(string animationName, int layerIndex = 0, bool isScrossFade = true,
         bool playEvenPlaying = false, float normalizedTime = 0f, Action onComplete = null)
     {
-        onAnimationComplete = onComplete;
         if (!playEvenPlaying)
         {
             if (currentAnimationName[layerIndex] == animationName)
@@ -1611,6 +1614,7 @@ public class CharacterControllerInMatch : MonoBehaviour
             }
         }
 
+        onAnimationComplete = onComplete;
         RPC_PlayAnimation(animationName, layerIndex, isScrossFade, playEvenPlaying, normalizedTime);
     }
 

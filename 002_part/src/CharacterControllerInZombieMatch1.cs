@@ -575,7 +575,7 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
                 }
                 else if (useAI && !isMine)
                 {
-                    isPressingAttack_ = this.GetComponent<CharacterAIController>().isStartAttack;
+                    isPressingAttack_ = this.GetComponent<CharacterAIControllerInZombieMatch>().isStartAttack;
                 }
 
                 if (isPressingAttack_)
@@ -972,7 +972,7 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
         {
             percentHeal = (float)ItemDataController.Instance.GetItemDataByID("Item_Health", false).Parameters[0];
         }
-        float heal = (percentHeal / 100f) * CharacterDataController.Instance.currentCharacterDataInMatch.MaxHealth;
+        float heal = (percentHeal / 100f) * data.MaxHealth;
         ChangeHealth((float)data.CurrentHealth + heal);
         EffectController.CreateEffect("Eff_Heal", Vector3.zero, effectRoot, 1f, 2f);
         PlaySound("snd_heal", 1.5f);
@@ -1257,18 +1257,16 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
     public void PlayAnimation(Actions action, int layerIndex = 0, bool isScrossFade = true, bool playEvenPlaying = false, float normalizedTime = 0f, Action onComplete = null)
     {
         string animationName = this.GetAnimationName(action, layerIndex);
-        this.onAnimationComplete = onComplete;
         PlayAnimation(animationName, layerIndex, isScrossFade, playEvenPlaying, normalizedTime, onComplete);
     }
 
     public void PlayAnimation(string animationName, int layerIndex = 0, bool isScrossFade = true, bool playEvenPlaying = false, float normalizedTime = 0f, Action onComplete = null)
     {
-        this.onAnimationComplete = onComplete;
-
         if (!playEvenPlaying && currentAnimationName[layerIndex] == animationName)
         {
             return;
         }
+        this.onAnimationComplete = onComplete;
         RPC_PlayAnimation(animationName, layerIndex, isScrossFade, playEvenPlaying, normalizedTime);
     }
 

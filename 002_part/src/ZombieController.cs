@@ -404,6 +404,10 @@ public class ZombieController : MonoBehaviour
             GetComponent<Collider>().enabled = true;
             assignObjects.otherObjects.SetActive(true);
             Idle();
+            if (onComplete != null)
+            {
+                onComplete();
+            }
         }, false);
 
         Invoke("SetVisible", 0.2f);
@@ -458,7 +462,8 @@ public class ZombieController : MonoBehaviour
             if (!status.isAttacking)
             {
                 Run();
-                navMeshAgent.SetDestination(moveToPosition);
+                if(navMeshAgent.enabled)
+                     navMeshAgent.SetDestination(moveToPosition);
             }
         }
     }
@@ -920,7 +925,7 @@ public class ZombieController : MonoBehaviour
     /// <param name="volume"></param>
     public virtual void PlaySound(string soundName, float volume = 1)
     {
-        audioSource.volume = 5f;
+        audioSource.volume = volume;
         audioSource.clip = Resources.Load<AudioClip>("Audio/Sounds/" + soundName);
         audioSource.Play();
     }

@@ -174,6 +174,8 @@ public class FightTests
 	[Fact]
 	public void PickedItemsActAndAreUsedUp()
 	{
+		// Seeded so that no item the match spawns on its own lands where the magnet pulls it in.
+		UnityEngine.Random.InitState(3);
 		MatchController match = MatchRun.QuickMatch();
 		CharacterControllerInMatch me = match.characterController;
 		CharacterControllerInMatch bot = MatchRun.StillBot(match, 0, 3);

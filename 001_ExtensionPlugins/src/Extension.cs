@@ -74,8 +74,8 @@ namespace ExtensionPlugins
 			{
 				// FindObjectsOfTypeAll also returns prefabs and assets, so the scene check keeps
 				// only scene objects. The first matching name wins.
-				GameObject[] parents = Resources.FindObjectsOfTypeAll(typeof(GameObject)) as GameObject[];
-				foreach (GameObject obj in parents)
+				GameObject[] allObjects = Resources.FindObjectsOfTypeAll(typeof(GameObject)) as GameObject[];
+				foreach (GameObject obj in allObjects)
 				{
 					if (obj.scene.IsValid())
 					{
@@ -227,9 +227,9 @@ namespace ExtensionPlugins
 				return null;
 			}
 			// Takes from the end of the list, so a removal never shifts the other elements.
-			int len = countInPool - 1;
-			var go = listGameObjectPool[key][len];
-			listGameObjectPool[key].RemoveAt(len);
+			int lastIndex = countInPool - 1;
+			var go = listGameObjectPool[key][lastIndex];
+			listGameObjectPool[key].RemoveAt(lastIndex);
 
 			go.SetActive(autoActive);
 
@@ -244,7 +244,6 @@ namespace ExtensionPlugins
 					{
 						onReturnToPool();
 					}
-					return;
 				}, this);
 			}
 			return go;

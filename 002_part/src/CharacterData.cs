@@ -215,8 +215,8 @@ public class CharacterDataController : Singleton<CharacterDataController>
             Debug.Log(gunData.Ability.ToString().Split(',').Length);
             if (gunData.Ability.ToString().Split(',').Length > 0)
             {
-                foreach (string ab in gunData.Ability.ToString().Split(','))
-                    abilities.Add(ab);
+                foreach (string ability in gunData.Ability.ToString().Split(','))
+                    abilities.Add(ability);
             }
             else
                 abilities.Add(gunData.Ability);
@@ -254,8 +254,8 @@ public class CharacterDataController : Singleton<CharacterDataController>
             List<string> abilities = new List<string>();
             if (swData.Ability.ToString().Split(',').Length > 0)
             {
-                foreach (string ab in swData.Ability.ToString().Split(','))
-                    abilities.Add(ab);
+                foreach (string ability in swData.Ability.ToString().Split(','))
+                    abilities.Add(ability);
             }
             else
                 abilities.Add(swData.Ability);
@@ -287,16 +287,16 @@ public class CharacterDataController : Singleton<CharacterDataController>
 
     public void SetBonusByGemstone()
     {
-        foreach (var gs in Singleton<GemstoneDataController>.Instance.listGemstoneSet)
+        foreach (var gemstone in Singleton<GemstoneDataController>.Instance.listGemstoneSet)
         {
-            if (gs.BaseID.ToString().Contains("Health"))
-                currentCharacterData.MaxHealth += currentCharacterData.MaxHealth * (float)gs.Value / 100f;
-            if (gs.BaseID.ToString().Contains("Armor"))
-                currentCharacterData.Armor += currentCharacterData.Armor * (float)gs.Value / 100f;
-            if (gs.BaseID.ToString().Contains("MoveSpeed"))
-                currentCharacterData.MoveSpeed += currentCharacterData.MoveSpeed * (float)gs.Value / 100f;
-            if (gs.BaseID.ToString().Contains("Dodge"))
-                currentCharacterData.Dodge += (float)gs.Value;
+            if (gemstone.BaseID.ToString().Contains("Health"))
+                currentCharacterData.MaxHealth += currentCharacterData.MaxHealth * (float)gemstone.Value / 100f;
+            if (gemstone.BaseID.ToString().Contains("Armor"))
+                currentCharacterData.Armor += currentCharacterData.Armor * (float)gemstone.Value / 100f;
+            if (gemstone.BaseID.ToString().Contains("MoveSpeed"))
+                currentCharacterData.MoveSpeed += currentCharacterData.MoveSpeed * (float)gemstone.Value / 100f;
+            if (gemstone.BaseID.ToString().Contains("Dodge"))
+                currentCharacterData.Dodge += (float)gemstone.Value;
         }
     }
 
@@ -305,20 +305,20 @@ public class CharacterDataController : Singleton<CharacterDataController>
         //Set Character Data By Buff Items
         if (Singleton<ItemDataController>.Instance.listBuffItemUsing.Count > 0)
         {
-            foreach (var d in Singleton<ItemDataController>.Instance.listBuffItemUsing)
+            foreach (var buffItem in Singleton<ItemDataController>.Instance.listBuffItemUsing)
             {
-                if (d.ID.ToString().Contains("Health"))
+                if (buffItem.ID.ToString().Contains("Health"))
                 {
-                    currentCharacterDataInMatch.MaxHealth += (float)d.Parameters[0] / 100f * currentCharacterDataInMatch.MaxHealth;
+                    currentCharacterDataInMatch.MaxHealth += (float)buffItem.Parameters[0] / 100f * currentCharacterDataInMatch.MaxHealth;
                     if (isFromBegining)
                         currentCharacterDataInMatch.CurrentHealth = currentCharacterDataInMatch.MaxHealth;
                 }
-                else if (d.ID.ToString().Contains("Armor"))
-                    currentCharacterDataInMatch.Armor += (float)d.Parameters[0] / 100f * currentCharacterDataInMatch.Armor;
-                else if (d.ID.ToString().Contains("MoveSpeed"))
-                    currentCharacterDataInMatch.MoveSpeed += (float)d.Parameters[0] / 100f * currentCharacterDataInMatch.MoveSpeed;
-                else if (d.ID.ToString().Contains("Dodge"))
-                    currentCharacterDataInMatch.Dodge += (float)d.Parameters[0] / 100f * currentCharacterDataInMatch.Dodge;
+                else if (buffItem.ID.ToString().Contains("Armor"))
+                    currentCharacterDataInMatch.Armor += (float)buffItem.Parameters[0] / 100f * currentCharacterDataInMatch.Armor;
+                else if (buffItem.ID.ToString().Contains("MoveSpeed"))
+                    currentCharacterDataInMatch.MoveSpeed += (float)buffItem.Parameters[0] / 100f * currentCharacterDataInMatch.MoveSpeed;
+                else if (buffItem.ID.ToString().Contains("Dodge"))
+                    currentCharacterDataInMatch.Dodge += (float)buffItem.Parameters[0] / 100f * currentCharacterDataInMatch.Dodge;
             }
         }
     }
@@ -366,15 +366,15 @@ public class CharacterDataController : Singleton<CharacterDataController>
 
     public GameContrants.WeaponTypes ChangeDefaultWeapon(bool isSaveOnServer = true, bool isFromBregining = true)
     {
-        var value = GameContrants.WeaponTypes.Gun;
+        var defaultWeapon = GameContrants.WeaponTypes.Gun;
         if (dataOnServer.DefaultWeapon == GameContrants.WeaponTypes.Gun)
-            value = GameContrants.WeaponTypes.SecondWeapon;
+            defaultWeapon = GameContrants.WeaponTypes.SecondWeapon;
         else
-            value = GameContrants.WeaponTypes.Gun;
+            defaultWeapon = GameContrants.WeaponTypes.Gun;
 
-        ChangeDefaultWeaponTo(value, isSaveOnServer, isFromBregining);
+        ChangeDefaultWeaponTo(defaultWeapon, isSaveOnServer, isFromBregining);
 
-        return value;
+        return defaultWeapon;
     }
 
     public void ChangeDefaultWeaponTo(GameContrants.WeaponTypes weaponType, bool isSaveOnServer = true, bool isFromBregining = true)
@@ -397,7 +397,7 @@ public class CharacterDataController : Singleton<CharacterDataController>
 
     public int[] GotEXP(int exp, int currentLevel = -1, bool isShowLevelUpDialog = false)
     {
-        int[] data = new int[2];
+        int[] levelUpResult = new int[2];
 
         if (currentLevel == -1)
             currentLevel = (int)Singleton<CharacterDataController>.Instance.currentCharacterData.Level;
@@ -406,8 +406,8 @@ public class CharacterDataController : Singleton<CharacterDataController>
         var pointIncrease = 0;
         if (dataOnServer.Level >= baseData.MaxLevel)
         {
-            data[0] = pointIncrease;
-            data[1] = currentEXP;
+            levelUpResult[0] = pointIncrease;
+            levelUpResult[1] = currentEXP;
         }
         else
         {
@@ -423,8 +423,8 @@ public class CharacterDataController : Singleton<CharacterDataController>
                 else
                     break;
             }
-            data[0] = pointIncrease;
-            data[1] = currentEXP;
+            levelUpResult[0] = pointIncrease;
+            levelUpResult[1] = currentEXP;
         }
 
         if (pointIncrease > 0)
@@ -443,7 +443,7 @@ public class CharacterDataController : Singleton<CharacterDataController>
             .Set(CongratulationDialog.Type.LevelUp, null);
         }
 
-        return data;
+        return levelUpResult;
     }
 
     public CharacterDataInMatch GetDataPowerUp(CharacterDataInMatch currentData, float increasePercent = -1)
@@ -497,17 +497,17 @@ public class CharacterDataController : Singleton<CharacterDataController>
         aiData.EquippedGunID = randomID;
 
         // Set AI's Second Weapon
-        int minAIWeaponIndex1 = Singleton<SecondWeaponDataController>.Instance.GetMaxOwnSecondWeaponIndex() + baseData.AIBaseData.SecondWeaponIndex[0];
-        if (minAIWeaponIndex1 < 1)
-            minAIWeaponIndex1 = 1;
-        int maxAIWeaponIndex1 = minAIWeaponIndex1 + baseData.AIBaseData.SecondWeaponIndex[1];
-        if (maxAIWeaponIndex1 > 6)
-            maxAIWeaponIndex1 = 6;
+        int minAISecondWeaponIndex = Singleton<SecondWeaponDataController>.Instance.GetMaxOwnSecondWeaponIndex() + baseData.AIBaseData.SecondWeaponIndex[0];
+        if (minAISecondWeaponIndex < 1)
+            minAISecondWeaponIndex = 1;
+        int maxAISecondWeaponIndex = minAISecondWeaponIndex + baseData.AIBaseData.SecondWeaponIndex[1];
+        if (maxAISecondWeaponIndex > 6)
+            maxAISecondWeaponIndex = 6;
 
-        int randomIndex1 = UnityEngine.Random.Range(minAIWeaponIndex1, maxAIWeaponIndex1);
+        int randomSecondWeaponIndex = UnityEngine.Random.Range(minAISecondWeaponIndex, maxAISecondWeaponIndex);
         string randomType = UnityEngine.Random.Range(1, 3) == 1 ? "Sword" : "Axe";
-        string randomID1 = randomType + "_0" + UnityEngine.Random.Range(minAIWeaponIndex1, maxAIWeaponIndex1 + 1).ToString();
-        aiData.EquippedSecondWeaponID = randomID1;
+        string randomSecondWeaponID = randomType + "_0" + UnityEngine.Random.Range(minAISecondWeaponIndex, maxAISecondWeaponIndex + 1).ToString();
+        aiData.EquippedSecondWeaponID = randomSecondWeaponID;
 
         aiData.DefaultWeapon = GameContrants.WeaponTypes.Gun;
 

@@ -95,7 +95,7 @@ public class CharacterControllerInMatch : MonoBehaviour
     {
         changedHealthIndex = 0;
         AssignObjects();
-        firstY = (ObscuredFloat) transform.position.y;
+        firstY = transform.position.y;
         if (photonView != null)
         {
             isMine = photonView.isMine;
@@ -537,11 +537,11 @@ public class CharacterControllerInMatch : MonoBehaviour
 
         if (data.DefaultWeapon == GameContrants.WeaponTypes.Gun)
         {
-            attackSpeed = (float) weapon.Gun.gunData.FireRate.Final;
+            attackSpeed = weapon.Gun.gunData.FireRate.Final;
         }
         else if (data.DefaultWeapon == GameContrants.WeaponTypes.SecondWeapon)
         {
-            attackSpeed = (float) weapon.SecondWeapon.secondWeaponData.AttackSpeed.Final;
+            attackSpeed = weapon.SecondWeapon.secondWeaponData.AttackSpeed.Final;
         }
 
         attackSpeedTime = (110 - attackSpeed) / 100;
@@ -1023,10 +1023,10 @@ public class CharacterControllerInMatch : MonoBehaviour
 
             if (isMine)
             {
-                float exp = Singleton<RewardDataController>.Instance.GetEXPKilledEnemy((int) data.Level,
-                    (int) enemyWereKilled.data.Level);
-                int gold = Singleton<RewardDataController>.Instance.GetGoldKilledEnemy((int) data.Level,
-                    (int) enemyWereKilled.data.Level);
+                float exp = Singleton<RewardDataController>.Instance.GetEXPKilledEnemy(data.Level,
+                    enemyWereKilled.data.Level);
+                int gold = Singleton<RewardDataController>.Instance.GetGoldKilledEnemy(data.Level,
+                    enemyWereKilled.data.Level);
                 Singleton<RewardDataController>.Instance.EarnEXP(exp);
                 Singleton<RewardDataController>.Instance.EarnGold(gold);
 
@@ -1055,7 +1055,7 @@ public class CharacterControllerInMatch : MonoBehaviour
     {
         if (isMine)
         {
-            int goldBonus = (int) Singleton<RewardDataController>.Instance.baseData.rewardInMatch
+            int goldBonus = Singleton<RewardDataController>.Instance.baseData.rewardInMatch
                 .GoldBonusPerKill[
                     Random.Range(0,
                         Singleton<RewardDataController>.Instance.baseData.rewardInMatch.GoldBonusPerKill.Length)];
@@ -1220,7 +1220,7 @@ public class CharacterControllerInMatch : MonoBehaviour
         }
 
         float damage = bulletData.Damage;
-        damage = damage - (damage * (((float) ((float) data.Armor / 10)) / 100));
+        damage = damage - (damage * (((float) data.Armor / 10) / 100));
 
         if (bulletData.RandomNumberForCritical <= bulletData.Critical)
         {
@@ -1259,7 +1259,7 @@ public class CharacterControllerInMatch : MonoBehaviour
     {
         if (percentHeal == -1)
         {
-            percentHeal = (float) Singleton<ItemDataController>.Instance.GetItemDataByID("Item_Health").Parameters[0];
+            percentHeal = Singleton<ItemDataController>.Instance.GetItemDataByID("Item_Health").Parameters[0];
         }
 
         float healAmount = percentHeal / 100 * data.MaxHealth;
@@ -1275,7 +1275,7 @@ public class CharacterControllerInMatch : MonoBehaviour
     {
         if (time == -1)
         {
-            time = (float) Singleton<ItemDataController>.Instance.GetItemDataByID("Item_Shield").Parameters[0];
+            time = Singleton<ItemDataController>.Instance.GetItemDataByID("Item_Shield").Parameters[0];
         }
 
         status.UsingShield = true;
@@ -1289,7 +1289,7 @@ public class CharacterControllerInMatch : MonoBehaviour
     {
         if (time == -1)
         {
-            time = (float) Singleton<ItemDataController>.Instance.GetItemDataByID("Item_Magnet").Parameters[0];
+            time = Singleton<ItemDataController>.Instance.GetItemDataByID("Item_Magnet").Parameters[0];
         }
 
         alertRoot.SetActive(true);
@@ -1482,8 +1482,8 @@ public class CharacterControllerInMatch : MonoBehaviour
 
     public virtual void SendChangeFullData()
     {
-        object[] obj = new object[] {data, status, action};
-        byte[] sendData = Master.ObjectToByteArray(obj);
+        object[] fullData = new object[] {data, status, action};
+        byte[] sendData = Master.ObjectToByteArray(fullData);
         ChangeFullData(sendData);
     }
 
@@ -1704,9 +1704,9 @@ public class CharacterControllerInMatch : MonoBehaviour
 
     public bool CheckAnimationIsRunning(string animationName, int layerIndex = 0)
     {
-        var anim = animator.GetCurrentAnimatorStateInfo(layerIndex);
+        var stateInfo = animator.GetCurrentAnimatorStateInfo(layerIndex);
         int currentAnimHash = Animator.StringToHash(animationName);
-        if (anim.shortNameHash == currentAnimHash)
+        if (stateInfo.shortNameHash == currentAnimHash)
         {
             return true;
         }

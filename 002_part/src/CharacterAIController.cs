@@ -1,12 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 using Pathfinding;
-using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using ExtensionPlugins;
-using Pathfinding.RVO;
 
 public class CharacterAIController : MonoBehaviour {
     private UnityEngine.AI.NavMeshAgent navMeshAgent;
@@ -229,11 +226,11 @@ public class CharacterAIController : MonoBehaviour {
             return;
         }
 
-        var healthItemInBag = characterController.data.ItemsHaving.Find(x => x.ID == "Item_Health");
-        var shieldItemInBag = characterController.data.ItemsHaving.Find(x => x.ID == "Item_Shield");
-        var bombItemInBag = characterController.data.ItemsHaving.Find(x => x.ID == "Item_Bomb");
-        var rocketItemInBag = characterController.data.ItemsHaving.Find(x => x.ID == "Item_Rocket");
-        var magnetItemInBag = characterController.data.ItemsHaving.Find(x => x.ID == "Item_Magnet");
+        var healthItemInBag = characterController.data.ItemsHaving.Find(item => item.ID == "Item_Health");
+        var shieldItemInBag = characterController.data.ItemsHaving.Find(item => item.ID == "Item_Shield");
+        var bombItemInBag = characterController.data.ItemsHaving.Find(item => item.ID == "Item_Bomb");
+        var rocketItemInBag = characterController.data.ItemsHaving.Find(item => item.ID == "Item_Rocket");
+        var magnetItemInBag = characterController.data.ItemsHaving.Find(item => item.ID == "Item_Magnet");
 
         //Use Health
         if (healthItemInBag != null && healthItemInBag.Quantity > 0 && characterController.data.CurrentHealth <= (int)characterController.data.MaxHealth * 0.5f) {

@@ -4,7 +4,6 @@ using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using ExtensionPlugins;
 using Newtonsoft.Json;
-using PlayFab.ClientModels;
 using PlayFab.ServerModels;
 using UnityEngine;
 
@@ -212,14 +211,14 @@ public class RankingDataController : Singleton<RankingDataController>
     {
         CharacterDataController.PublisherData thisMyRankingData = new CharacterDataController.PublisherData();
 
-        Singleton<PlayFabManager>.Instance.GetMyPositionInLeaderBoard(rankingType.ToString(), (obj) =>
+        Singleton<PlayFabManager>.Instance.GetMyPositionInLeaderBoard(rankingType.ToString(), (myEntry) =>
             {
                 Debug.Log("GetMyRanking Finish");
 
                 // Only the position and the stat value come from the leaderboard. The rest is
                 // taken from the local character and stats data.
                 thisMyRankingData.PlayerID = Singleton<PlayFabManager>.Instance.playerProfile.PlayerId;
-                thisMyRankingData.RankPosition = obj.Position + 1;
+                thisMyRankingData.RankPosition = myEntry.Position + 1;
                 thisMyRankingData.DisplayName =
                     Singleton<CharacterDataController>.Instance.currentCharacterData.Name;
                 thisMyRankingData.CountryCode =
@@ -227,7 +226,7 @@ public class RankingDataController : Singleton<RankingDataController>
                 thisMyRankingData.Level = Singleton<CharacterDataController>.Instance.currentCharacterData.Level;
                 thisMyRankingData.AchievementRank =
                     Singleton<CharacterDataController>.Instance.currentCharacterData.AchievementRank;
-                thisMyRankingData.Kills = obj.StatValue;
+                thisMyRankingData.Kills = myEntry.StatValue;
                 thisMyRankingData.Dead = Singleton<StatsDataController>.Instance.dataOnServer.TotalDead;
                 thisMyRankingData.Wins = Singleton<StatsDataController>.Instance.dataOnServer.TotalWins;
                 thisMyRankingData.Losses = Singleton<StatsDataController>.Instance.dataOnServer.TotalLosses;
@@ -258,8 +257,8 @@ public class RankingDataController : Singleton<RankingDataController>
 
             if (result.Data.Count > 0)
             {
-                thisPublisherData.DisplayName = (string)result.Data["DisplayName"].Value;
-                thisPublisherData.CountryCode = (string)result.Data["CountryCode"].Value;
+                thisPublisherData.DisplayName = result.Data["DisplayName"].Value;
+                thisPublisherData.CountryCode = result.Data["CountryCode"].Value;
                 thisPublisherData.Level = int.Parse(result.Data["Level"].Value);
                 thisPublisherData.AchievementRank = int.Parse(result.Data["AchievementRank"].Value);
                 thisPublisherData.Kills = int.Parse(result.Data["Kills"].Value);
@@ -358,10 +357,10 @@ public class RankingDataController : Singleton<RankingDataController>
     /// </summary>
     public void CheckCanGetRankingRewards(Action onComplete = null, Action onFail = null)
     {
-        GetMyRanking(RankingType.TotalKills, (res) =>
+        GetMyRanking(RankingType.TotalKills, (killsRanking) =>
         {
             // A player with zero kills never qualifies for PVP rewards, whatever their rank.
-            if (res.Kills > 0)
+            if (killsRanking.Kills > 0)
             {
                 isCanGetRankingRewardsPVP = false;
                 foreach (var reward in Singleton<RankingDataController>.Instance.baseData.ListRewardPVP)
@@ -387,9 +386,9 @@ public class RankingDataController : Singleton<RankingDataController>
                 isCanGetRankingRewardsPVP = false;
             }
 
-            GetMyRanking(RankingType.TotalScores, (res1) =>
+            GetMyRanking(RankingType.TotalScores, (scoresRanking) =>
             {
-                if (res1.Scores > 0)
+                if (scoresRanking.Scores > 0)
                 {
                     isCanGetRankingRewardsZombie = false;
                     foreach (var reward in Singleton<RankingDataController>.Instance.baseData.ListRewardZombie)

@@ -193,7 +193,7 @@ public class GemstoneDialog : MonoBehaviour
 
 	GemstoneDataController.GemstoneData GetGemstoneInSlot(int slotIndex)
 	{
-		return Singleton<GemstoneDataController>.Instance.listGemstoneSet.Find(x => (int)x.Slot == slotIndex);
+		return Singleton<GemstoneDataController>.Instance.listGemstoneSet.Find(gemstone => (int)gemstone.Slot == slotIndex);
 	}
 
 	// With a slot type, only the unset gems that fit it; without one, every unset gem.

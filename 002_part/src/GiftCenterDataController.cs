@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 using ExtensionPlugins;
@@ -189,7 +188,7 @@ public class GiftCenterDataController : Singleton<GiftCenterDataController>
     public DailyOnlineBaseData.Gift GetDailyOnlineGiftByID(string giftID)
     {
         // Null when no gift has this ID.
-        return baseData.dailyOnline.listGift.Find(x => x.GiftID == giftID);
+        return baseData.dailyOnline.listGift.Find(gift => gift.GiftID == giftID);
     }
 
     /// <summary>
@@ -199,28 +198,28 @@ public class GiftCenterDataController : Singleton<GiftCenterDataController>
     /// </summary>
     public bool IsCanGetDailyOnlineGift()
     {
-        var flag = false;
-        foreach (var item in Singleton<GiftCenterDataController>.Instance.baseData.dailyOnline.listGift)
+        var canGet = false;
+        foreach (var gift in Singleton<GiftCenterDataController>.Instance.baseData.dailyOnline.listGift)
         {
-            if (item.Time <= (Singleton<StatsDataController>.Instance.onlineTime.DailyOnlineTime / 60))
+            if (gift.Time <= (Singleton<StatsDataController>.Instance.onlineTime.DailyOnlineTime / 60))
             {
                 // With no claimed IDs, the first reached gift is enough.
                 if (Singleton<GiftCenterDataController>.Instance.dataOnServer.listDailyOnlineGiftClaimedID.Count > 0)
                 {
-                    if (!Singleton<GiftCenterDataController>.Instance.dataOnServer.listDailyOnlineGiftClaimedID.Contains(item.GiftID))
+                    if (!Singleton<GiftCenterDataController>.Instance.dataOnServer.listDailyOnlineGiftClaimedID.Contains(gift.GiftID))
                     {
-                        flag = true;
-                        return flag;
+                        canGet = true;
+                        return canGet;
                     }
                 }
                 else
                 {
-                    flag = true;
-                    return flag;
+                    canGet = true;
+                    return canGet;
                 }
             }
         }
-        return flag;
+        return canGet;
     }
 
     /// <summary>
@@ -229,7 +228,7 @@ public class GiftCenterDataController : Singleton<GiftCenterDataController>
     /// </summary>
     public bool IsCanGetDailyLoginReward()
     {
-        var flag = false;
+        var canGet = false;
         if (Singleton<GiftCenterDataController>.Instance.dataOnServer.firstDayCheckIn != System.String.Empty && Singleton<GiftCenterDataController>.Instance.dataOnServer.lastDayCheckIn != System.String.Empty)
         {
             // DateTime.Parse throws FormatException if the stored string cannot be read as a date
@@ -240,23 +239,23 @@ public class GiftCenterDataController : Singleton<GiftCenterDataController>
             var nowDay = DateTime.Parse(Singleton<StatsDataController>.Instance.serverTime.ToShortDateString());
             if (lastCheckInDay != nowDay)
             {
-                flag = true;
+                canGet = true;
             }
         }
         else
         {
-            flag = true;
+            canGet = true;
         }
-        return flag;
+        return canGet;
     }
 
     public bool IsCanGetShareFacebookGift()
     {
-        var flag = false;
+        var canGet = false;
         // Empty means the player has never shared, so the gift is available.
         if (Singleton<GiftCenterDataController>.Instance.dataOnServer.lastDayShareFacebook == System.String.Empty)
         {
-            flag = true;
+            canGet = true;
         }
         else
         {
@@ -264,19 +263,19 @@ public class GiftCenterDataController : Singleton<GiftCenterDataController>
             var nowDay = DateTime.Parse(Singleton<StatsDataController>.Instance.serverTime.ToShortDateString());
             if (lastDayShareFacebook != nowDay)
             {
-                flag = true;
+                canGet = true;
             }
         }
-        return flag;
+        return canGet;
     }
 
     public bool IsCanGetInviteFriendsGift()
     {
-        var flag = false;
+        var canGet = false;
         // Empty means the player has never invited, so the gift is available.
         if (Singleton<GiftCenterDataController>.Instance.dataOnServer.lastDayInviteFriend == System.String.Empty)
         {
-            flag = true;
+            canGet = true;
         }
         else
         {
@@ -284,10 +283,10 @@ public class GiftCenterDataController : Singleton<GiftCenterDataController>
             var nowDay = DateTime.Parse(Singleton<StatsDataController>.Instance.serverTime.ToShortDateString());
             if (lastDayInviteFriend != nowDay)
             {
-                flag = true;
+                canGet = true;
             }
         }
-        return flag;
+        return canGet;
     }
 
     public bool IsCanGetSocialGift()

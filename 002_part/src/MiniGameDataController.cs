@@ -147,10 +147,10 @@ public class MiniGameDataController : Singleton<MiniGameDataController>
         {
             RewardDataController.RewardData rewardData = new RewardDataController.RewardData();
             rewardData.RewardID = "Gold";
-            rewardData.Quantity = baseData.luckyWheelBaseData.ListRewardDetail.Find(x => x.RewardID == "Gold").Quantity[UnityEngine.Random.Range(0, baseData.luckyWheelBaseData.ListRewardDetail.Find(x => x.RewardID == "Gold").Quantity.Length)];
+            rewardData.Quantity = baseData.luckyWheelBaseData.ListRewardDetail.Find(detail => detail.RewardID == "Gold").Quantity[UnityEngine.Random.Range(0, baseData.luckyWheelBaseData.ListRewardDetail.Find(detail => detail.RewardID == "Gold").Quantity.Length)];
             while (Singleton<RewardDataController>.Instance.CheckRewardInListReward(listRewards, rewardData, true))
             {
-                rewardData.Quantity = baseData.luckyWheelBaseData.ListRewardDetail.Find(x => x.RewardID == "Gold").Quantity[UnityEngine.Random.Range(0, baseData.luckyWheelBaseData.ListRewardDetail.Find(x => x.RewardID == "Gold").Quantity.Length)];
+                rewardData.Quantity = baseData.luckyWheelBaseData.ListRewardDetail.Find(detail => detail.RewardID == "Gold").Quantity[UnityEngine.Random.Range(0, baseData.luckyWheelBaseData.ListRewardDetail.Find(detail => detail.RewardID == "Gold").Quantity.Length)];
             }
 
             listRewards.Add(rewardData);
@@ -162,10 +162,10 @@ public class MiniGameDataController : Singleton<MiniGameDataController>
         {
             RewardDataController.RewardData rewardData = new RewardDataController.RewardData();
             rewardData.RewardID = "Gem";
-            rewardData.Quantity = baseData.luckyWheelBaseData.ListRewardDetail.Find(x => x.RewardID == "Gem").Quantity[UnityEngine.Random.Range(0, baseData.luckyWheelBaseData.ListRewardDetail.Find(x => x.RewardID == "Gem").Quantity.Length)];
+            rewardData.Quantity = baseData.luckyWheelBaseData.ListRewardDetail.Find(detail => detail.RewardID == "Gem").Quantity[UnityEngine.Random.Range(0, baseData.luckyWheelBaseData.ListRewardDetail.Find(detail => detail.RewardID == "Gem").Quantity.Length)];
             while (Singleton<RewardDataController>.Instance.CheckRewardInListReward(listRewards, rewardData, true))
             {
-                rewardData.Quantity = baseData.luckyWheelBaseData.ListRewardDetail.Find(x => x.RewardID == "Gem").Quantity[UnityEngine.Random.Range(0, baseData.luckyWheelBaseData.ListRewardDetail.Find(x => x.RewardID == "Gem").Quantity.Length)];
+                rewardData.Quantity = baseData.luckyWheelBaseData.ListRewardDetail.Find(detail => detail.RewardID == "Gem").Quantity[UnityEngine.Random.Range(0, baseData.luckyWheelBaseData.ListRewardDetail.Find(detail => detail.RewardID == "Gem").Quantity.Length)];
             }
 
             listRewards.Add(rewardData);
@@ -181,14 +181,14 @@ public class MiniGameDataController : Singleton<MiniGameDataController>
             {
                 RewardDataController.RewardData rewardData = new RewardDataController.RewardData();
                 rewardData.RewardID = Singleton<RewardDataController>.Instance.baseData.giftPackRewards.listGiftPack[UnityEngine.Random.Range(0, Singleton<RewardDataController>.Instance.baseData.giftPackRewards.listGiftPack.Count)].GiftPackID;
-                rewardData.Quantity = baseData.luckyWheelBaseData.ListRewardDetail.Find(x => x.RewardID.ToString().Contains("GiftPack")).Quantity[UnityEngine.Random.Range(0, baseData.luckyWheelBaseData.ListRewardDetail.Find(x => x.RewardID.ToString().Contains("GiftPack")).Quantity.Length)];
+                rewardData.Quantity = baseData.luckyWheelBaseData.ListRewardDetail.Find(detail => detail.RewardID.ToString().Contains("GiftPack")).Quantity[UnityEngine.Random.Range(0, baseData.luckyWheelBaseData.ListRewardDetail.Find(detail => detail.RewardID.ToString().Contains("GiftPack")).Quantity.Length)];
                 listRewards.Add(rewardData);
             }
             if (i == 1)
             {
                 RewardDataController.RewardData rewardData = new RewardDataController.RewardData();
                 rewardData.RewardID = "MiniGameTicket";
-                rewardData.Quantity = baseData.luckyWheelBaseData.ListRewardDetail.Find(x => x.RewardID == "MiniGameTicket").Quantity[UnityEngine.Random.Range(0, baseData.luckyWheelBaseData.ListRewardDetail.Find(x => x.RewardID == "MiniGameTicket").Quantity.Length)];
+                rewardData.Quantity = baseData.luckyWheelBaseData.ListRewardDetail.Find(detail => detail.RewardID == "MiniGameTicket").Quantity[UnityEngine.Random.Range(0, baseData.luckyWheelBaseData.ListRewardDetail.Find(detail => detail.RewardID == "MiniGameTicket").Quantity.Length)];
                 listRewards.Add(rewardData);
             }
             if (i == 2)
@@ -199,24 +199,24 @@ public class MiniGameDataController : Singleton<MiniGameDataController>
                 {
                     rewardData.RewardID = Singleton<ItemDataController>.Instance.baseData.listItem[UnityEngine.Random.Range(0, Singleton<ItemDataController>.Instance.baseData.listItem.Count)].ID;
                 }
-                rewardData.Quantity = baseData.luckyWheelBaseData.ListRewardDetail.Find(x => x.RewardID == "Item").Quantity[UnityEngine.Random.Range(0, baseData.luckyWheelBaseData.ListRewardDetail.Find(x => x.RewardID == "Item").Quantity.Length)];
+                rewardData.Quantity = baseData.luckyWheelBaseData.ListRewardDetail.Find(detail => detail.RewardID == "Item").Quantity[UnityEngine.Random.Range(0, baseData.luckyWheelBaseData.ListRewardDetail.Find(detail => detail.RewardID == "Item").Quantity.Length)];
                 listRewards.Add(rewardData);
             }
             if (i == 3)
             {
                 RewardDataController.RewardData rewardData = new RewardDataController.RewardData();
                 rewardData.RewardID = Singleton<ItemDataController>.Instance.baseData.listBuffItem[UnityEngine.Random.Range(0, Singleton<ItemDataController>.Instance.baseData.listBuffItem.Count)].ID;
-                rewardData.Quantity = baseData.luckyWheelBaseData.ListRewardDetail.Find(x => x.RewardID == "BuffItem").Quantity[UnityEngine.Random.Range(0, baseData.luckyWheelBaseData.ListRewardDetail.Find(x => x.RewardID == "BuffItem").Quantity.Length)];
+                rewardData.Quantity = baseData.luckyWheelBaseData.ListRewardDetail.Find(detail => detail.RewardID == "BuffItem").Quantity[UnityEngine.Random.Range(0, baseData.luckyWheelBaseData.ListRewardDetail.Find(detail => detail.RewardID == "BuffItem").Quantity.Length)];
                 listRewards.Add(rewardData);
             }
             if (i >= 4)
             {
                 RewardDataController.RewardData rewardData = new RewardDataController.RewardData();
                 rewardData.RewardID = "Gold";
-                rewardData.Quantity = baseData.luckyWheelBaseData.ListRewardDetail.Find(x => x.RewardID == "Gold").Quantity[UnityEngine.Random.Range(0, baseData.luckyWheelBaseData.ListRewardDetail.Find(x => x.RewardID == "Gold").Quantity.Length)];
+                rewardData.Quantity = baseData.luckyWheelBaseData.ListRewardDetail.Find(detail => detail.RewardID == "Gold").Quantity[UnityEngine.Random.Range(0, baseData.luckyWheelBaseData.ListRewardDetail.Find(detail => detail.RewardID == "Gold").Quantity.Length)];
                 while (Singleton<RewardDataController>.Instance.CheckRewardInListReward(listRewards, rewardData, true))
                 {
-                    rewardData.Quantity = baseData.luckyWheelBaseData.ListRewardDetail.Find(x => x.RewardID == "Gold").Quantity[UnityEngine.Random.Range(0, baseData.luckyWheelBaseData.ListRewardDetail.Find(x => x.RewardID == "Gold").Quantity.Length)];
+                    rewardData.Quantity = baseData.luckyWheelBaseData.ListRewardDetail.Find(detail => detail.RewardID == "Gold").Quantity[UnityEngine.Random.Range(0, baseData.luckyWheelBaseData.ListRewardDetail.Find(detail => detail.RewardID == "Gold").Quantity.Length)];
                 }
                 listRewards.Add(rewardData);
             }

@@ -29,12 +29,12 @@ public class SecondWeaponValueItem : MonoBehaviour
         this.valueType = valueType;
 
         // Enum names have no spaces, but the translation keys for these two stats do.
-        string v2 = valueType.ToString();
-        if (v2 == "AttackSpeed") v2 = "Attack Speed";
-        if (v2 == "FireRate") v2 = "Fire Rate";
+        string titleKey = valueType.ToString();
+        if (titleKey == "AttackSpeed") titleKey = "Attack Speed";
+        if (titleKey == "FireRate") titleKey = "Fire Rate";
 
         SecondWeaponDataController.SecondWeaponData.ValueDetail valueDetail = SecondWeaponDataController.Instance.GetValueDetail(valueType, secondWeaponData);
-        assignObjects.txtTitle.text = I2.Loc.ScriptLocalization.Get(v2.ToString());
+        assignObjects.txtTitle.text = I2.Loc.ScriptLocalization.Get(titleKey.ToString());
         assignObjects.txtBaseValue.text = (valueDetail.Base + valueDetail.Breakthrough).ToString();
         assignObjects.txtUpgradeValue.text = "+" + valueDetail.Upgrade.ToString();
         assignObjects.imgBgTitle.color = colorsTitle[(int)valueType];

@@ -26,10 +26,10 @@ public class FirstTopUpPanel : MonoBehaviour
 		// appending to it.
 		assignObjects.listRewardRoot.ClearAllChilds();
 
-		foreach (var item in Singleton<TopUpDataController>.Instance.baseData.FirstTopUp.ListReward)
+		foreach (var reward in Singleton<TopUpDataController>.Instance.baseData.FirstTopUp.ListReward)
 		{
 			RewardItem rewardItem = assignObjects.listRewardRoot.AddChild(assignObjects.pf_rewardItem, 1.2f).GetComponent<RewardItem>();
-			rewardItem.Set(item, false, false);
+			rewardItem.Set(reward, false, false);
 		}
 	}
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using ExtensionPlugins;
-using I2.Loc;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 #pragma warning disable 0414
@@ -30,11 +29,10 @@ public class GetGemstonePanel : MonoBehaviour
 		// adding duplicate chests.
 		assignObjects.listGemstoneChestRoot.ClearAllChilds();
 
-		GameObject preb = Resources.Load<GameObject>("GemstoneChestSelect");
+		GameObject chestPrefab = Resources.Load<GameObject>("GemstoneChestSelect");
 		foreach (GemstoneDataController.GemstoneChestData chestData in Singleton<GemstoneDataController>.Instance.listGemstoneChest)
 		{
-			GemstoneChestSelect item = assignObjects.listGemstoneChestRoot.AddChild(preb).GetComponent<GemstoneChestSelect>();
-			item.Set(chestData);
+			assignObjects.listGemstoneChestRoot.AddChild(chestPrefab).GetComponent<GemstoneChestSelect>().Set(chestData);
 		}
 	}
 

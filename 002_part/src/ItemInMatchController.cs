@@ -102,12 +102,12 @@ public class ItemInMatchController : MonoBehaviour
         var x3 = pointsCount / 2f;
         var y3 = mPos.y;
 
-        var demo = (x1 - x2) * (x1 - x3) * (x2 - x3);
+        var denominator = (x1 - x2) * (x1 - x3) * (x2 - x3);
         var unitX = (arrivingPos.z - startingPos.z) / pointsCount;
         var unitZ = (arrivingPos.x - startingPos.x) / pointsCount;
-        var A = (x3 * (y2 - y1) + x2 * (y1 - y3) + x1 * (y3 - y2)) / demo;
-        var B = (float)(System.Math.Pow(x3, 2) * (y1 - y2) + System.Math.Pow(x2, 2) * (y3 - y1) + System.Math.Pow(x1, 2) * (y2 - y3)) / demo;
-        var C = (x2 * x3 * (x2 - x3) * y1 + x3 * x1 * (x3 - x1) * y2 + x1 * x2 * (x1 - x2) * y3) / demo;
+        var A = (x3 * (y2 - y1) + x2 * (y1 - y3) + x1 * (y3 - y2)) / denominator;
+        var B = (float)(System.Math.Pow(x3, 2) * (y1 - y2) + System.Math.Pow(x2, 2) * (y3 - y1) + System.Math.Pow(x1, 2) * (y2 - y3)) / denominator;
+        var C = (x2 * x3 * (x2 - x3) * y1 + x3 * x1 * (x3 - x1) * y2 + x1 * x2 * (x1 - x2) * y3) / denominator;
 
         var x = startingPos.z;
         var z = startingPos.x;

@@ -20,10 +20,10 @@ public class OpenTreasureChestPanel : MonoBehaviour {
 		InvokeRepeating("SetTimeRemaining", 0, 1);
 		blockTouch.SetActive(false);
 
-		string temp = I2.Loc.LocalizationManager.GetTermTranslation("OpenTreasureChestDescription");
+		string descriptionText = I2.Loc.LocalizationManager.GetTermTranslation("OpenTreasureChestDescription");
 		// "[value]" in the translated term is replaced by the minutes needed to get the chest.
-		temp = temp.Replace("[value]", Singleton<GiftCenterDataController>.Instance.baseData.treasureChest.MinutesToGet.ToString());
-		description.text = temp;
+		descriptionText = descriptionText.Replace("[value]", Singleton<GiftCenterDataController>.Instance.baseData.treasureChest.MinutesToGet.ToString());
+		description.text = descriptionText;
 	}
 
 	void OnDestroy() {

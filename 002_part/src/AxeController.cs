@@ -1,6 +1,3 @@
-using UnityEngine;
-using Photon;
-
 /// <summary>
 /// Uses base behaviour unchanged; IDs without "sword" get axe attack sounds.
 /// </summary>

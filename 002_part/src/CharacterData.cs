@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using ExtensionPlugins;
 using Newtonsoft.Json;

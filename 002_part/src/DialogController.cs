@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 
 // The base of the game's dialogs. Show puts the dialog prefab of that name under DialogRoot at once;
 // the static helpers open the shared alert, loading and congratulation dialogs.

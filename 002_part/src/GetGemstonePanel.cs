@@ -1,6 +1,5 @@
 using UnityEngine;
 using ExtensionPlugins;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 #pragma warning disable 0414
 #pragma warning disable 0162

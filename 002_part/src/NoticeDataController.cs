@@ -1,4 +1,3 @@
-using UnityEngine;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using CodeStage.AntiCheat.ObscuredTypes;

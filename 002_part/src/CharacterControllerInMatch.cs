@@ -78,16 +78,16 @@ public class CharacterControllerInMatch : MonoBehaviour
 
     private void RemoveAllRigidbody()
     {
-        CharacterJoint[] cjs = GetComponentsInChildren<CharacterJoint>();
-        foreach (CharacterJoint cj in cjs)
+        CharacterJoint[] joints = GetComponentsInChildren<CharacterJoint>();
+        foreach (CharacterJoint joint in joints)
         {
-            Destroy(cj);
+            Destroy(joint);
         }
 
-        Rigidbody[] rbs = this.transform.Find("Root").transform.GetComponentsInChildren<Rigidbody>();
-        foreach (Rigidbody rb in rbs)
+        Rigidbody[] bodies = this.transform.Find("Root").transform.GetComponentsInChildren<Rigidbody>();
+        foreach (Rigidbody body in bodies)
         {
-            GameObject.Destroy(rb);
+            GameObject.Destroy(body);
         }
     }
 

@@ -399,7 +399,7 @@ public class CharacterDataController : Singleton<CharacterDataController>
         int[] levelUpResult = new int[2];
 
         if (currentLevel == -1)
-            currentLevel = (int)Singleton<CharacterDataController>.Instance.currentCharacterData.Level;
+            currentLevel = Singleton<CharacterDataController>.Instance.currentCharacterData.Level;
 
         var currentEXP = exp + currentCharacterData.CurrentEXP;
         var pointIncrease = 0;

@@ -508,17 +508,17 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
 
             if (isMine || useAI)
             {
-                bool isPressingAttack_ = true;
+                bool keepAttacking = true;
                 if (isMine && !useAI)
                 {
-                    isPressingAttack_ = JoystickController.isPressingAttack;
+                    keepAttacking = JoystickController.isPressingAttack;
                 }
                 else if (useAI && !isMine)
                 {
-                    isPressingAttack_ = this.GetComponent<CharacterAIControllerInZombieMatch>().isStartAttack;
+                    keepAttacking = this.GetComponent<CharacterAIControllerInZombieMatch>().isStartAttack;
                 }
 
-                if (isPressingAttack_)
+                if (keepAttacking)
                 {
                     if (data.DefaultWeapon == GameContrants.WeaponTypes.Gun)
                     {
@@ -537,8 +537,7 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
         bulletSpawnPositions = new Vector3[weapon.Gun.bulletSpawns.Count()];
         for (int i = 0; i < weapon.Gun.bulletSpawns.Count(); i++)
         {
-            ref Vector3 bulletSpawnPoint = ref bulletSpawnPositions[i];
-            bulletSpawnPoint = weapon.Gun.bulletSpawns[i].position;
+            bulletSpawnPositions[i] = weapon.Gun.bulletSpawns[i].position;
         }
 
         doShoot(transform.position, transform.rotation, bulletSpawnPositions, randomNumberForCritical, randomNumberForDodge);
@@ -568,17 +567,17 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
 
             if (isMine || useAI)
             {
-                bool isPressingAttack_ = true;
+                bool keepAttacking = true;
                 if (isMine && !useAI)
                 {
-                    isPressingAttack_ = JoystickController.isPressingAttack;
+                    keepAttacking = JoystickController.isPressingAttack;
                 }
                 else if (useAI && !isMine)
                 {
-                    isPressingAttack_ = this.GetComponent<CharacterAIControllerInZombieMatch>().isStartAttack;
+                    keepAttacking = this.GetComponent<CharacterAIControllerInZombieMatch>().isStartAttack;
                 }
 
-                if (isPressingAttack_)
+                if (keepAttacking)
                 {
                     if (data.DefaultWeapon == GameContrants.WeaponTypes.Gun)
                     {
@@ -1048,7 +1047,7 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
     [PunRPC]
     public virtual void SlowMovement(float percentSlow, float time)
     {
-        offerMoveSpeed = (float)percentSlow / 100f;
+        offerMoveSpeed = percentSlow / 100f;
         CancelInvoke("ToNormalMoveSpeed");
         Invoke("ToNormalMoveSpeed", time);
         ShowAlert("SlowMovementAlert", true);

@@ -274,15 +274,15 @@ public class GemstoneDataController : Singleton<GemstoneDataController>
         listGemstoneChest.Clear();
 
         if (dataOnServer.ListGemstone.Count > 0)
-            foreach (var dataGet in dataOnServer.ListGemstone)
+            foreach (var savedGemstone in dataOnServer.ListGemstone)
             {
                 // Every saved BaseID must exist in base data. A missing one returns null and the
                 // next lines throw.
-                var gemstoneBaseDataGet = GetGemstoneBaseData(dataGet.BaseID);
+                var gemstoneBaseDataGet = GetGemstoneBaseData(savedGemstone.BaseID);
 
                 var gemStone = new GemstoneData();
-                gemStone.ID = dataGet.ID;
-                gemStone.BaseID = dataGet.BaseID;
+                gemStone.ID = savedGemstone.ID;
+                gemStone.BaseID = savedGemstone.BaseID;
                 // The base Type string must be exactly Main, ExtraBase or ExtraAttack.
                 gemStone.Type =
                     (GemstoneType) Enum.Parse(typeof(GemstoneType), gemstoneBaseDataGet.Type.ToString());
@@ -290,16 +290,16 @@ public class GemstoneDataController : Singleton<GemstoneDataController>
                 gemStone.Description = gemstoneBaseDataGet.Description;
                 if (gemstoneBaseDataGet.IsPercentIncreaseValue)
                     gemStone.Value =
-                        Master.IncreaseValues(gemstoneBaseDataGet.Value, dataGet.Level,
+                        Master.IncreaseValues(gemstoneBaseDataGet.Value, savedGemstone.Level,
                             gemstoneBaseDataGet.IncreaseValue, true);
-                else gemStone.Value = gemstoneBaseDataGet.Value + gemstoneBaseDataGet.IncreaseValue * (dataGet.Level - 1);
+                else gemStone.Value = gemstoneBaseDataGet.Value + gemstoneBaseDataGet.IncreaseValue * (savedGemstone.Level - 1);
 
-                gemStone.Slot = dataGet.Slot;
-                gemStone.Level = dataGet.Level;
-                gemStone.Quantity = dataGet.Quantity;
+                gemStone.Slot = savedGemstone.Slot;
+                gemStone.Level = savedGemstone.Level;
+                gemStone.Quantity = savedGemstone.Quantity;
                 // Example: level 1 with IncreasePriceForUpgrade 1 costs 2 copies; level 3 costs 4.
                 gemStone.PriceForNextUpgrade =
-                    1 + dataGet.Level * gemstoneBaseDataGet.IncreasePriceForUpgrade;
+                    1 + savedGemstone.Level * gemstoneBaseDataGet.IncreasePriceForUpgrade;
 
                 listGemstoneOwns.Add(gemStone);
             }
@@ -443,10 +443,10 @@ public class GemstoneDataController : Singleton<GemstoneDataController>
 
     public List<GemstoneData> GetListGemstoneNotSetByType(GemstoneType type)
     {
-        var listGet = new List<GemstoneData>();
+        var gemstonesOfType = new List<GemstoneData>();
         // Matches the type name anywhere in the ID, not the parsed type.
-        listGet = listGemstoneNotSet.FindAll(x => x.ID.ToString().Contains(type.ToString()));
-        return listGet;
+        gemstonesOfType = listGemstoneNotSet.FindAll(x => x.ID.ToString().Contains(type.ToString()));
+        return gemstonesOfType;
     }
 
     public void SetGemstoneToSlot(GemstoneData gemstoneData, int slot)
@@ -682,16 +682,16 @@ public class GemstoneDataController : Singleton<GemstoneDataController>
     
     private void TimeRemainingToOpenChestManager()
     {
-        foreach (var data in listGemstoneChest)
+        foreach (var chest in listGemstoneChest)
         {
-            if (data.TimeRemainingToFreeOpen > 0)
-                data.TimeRemainingToFreeOpen--;
-            else if (data.TimeRemainingToFreeOpen == 0)
+            if (chest.TimeRemainingToFreeOpen > 0)
+                chest.TimeRemainingToFreeOpen--;
+            else if (chest.TimeRemainingToFreeOpen == 0)
             {
                 // -1 marks a chest that is ready and already announced, so the alert check runs
                 // once per countdown rather than every second. 0 means ready but not yet
                 // announced.
-                data.TimeRemainingToFreeOpen = -1;
+                chest.TimeRemainingToFreeOpen = -1;
                 if (FindObjectOfType<GemstoneDialog>() != null)
                     FindObjectOfType<GemstoneDialog>().CheckAlert();
                 if (FindObjectOfType<UIMenuController>() != null && Singleton<UIMenuController>.Instance.assignObjects.panels.current == null)
@@ -703,14 +703,14 @@ public class GemstoneDataController : Singleton<GemstoneDataController>
 
     public bool IsCanOpenAnyGemstoneChest()
     {
-        foreach (var dataGet in listGemstoneChest)
+        foreach (var chest in listGemstoneChest)
         {
             // A TimeToFree of -1 marks a chest with no free opening.
-            if (dataGet.TimeToFree == -1)
+            if (chest.TimeToFree == -1)
                 continue;
 
             // Both 0 and -1 count as ready.
-            if (dataGet.TimeRemainingToFreeOpen <= 0)
+            if (chest.TimeRemainingToFreeOpen <= 0)
                 return true;
         }
 
@@ -722,9 +722,9 @@ public class GemstoneDataController : Singleton<GemstoneDataController>
     /// </summary>
     public bool IsCanUpgradeAnyGemstone()
     {
-        foreach (var dataGet in listGemstoneNotSet)
+        foreach (var gemstone in listGemstoneNotSet)
         {
-            if (dataGet.Quantity >= dataGet.PriceForNextUpgrade)
+            if (gemstone.Quantity >= gemstone.PriceForNextUpgrade)
                 return true;
         }
 

@@ -83,13 +83,12 @@ public class ZombieMatchSelectionDialog : DialogController
     {
         listZombieLevelSelectionButtons.Clear();
 
-        GameObject obj = Resources.Load<GameObject>("ZombieLevelSelectionButton");
+        GameObject buttonPrefab = Resources.Load<GameObject>("ZombieLevelSelectionButton");
         assignObjects.levelSelectionButtonGrid.ClearAllChilds();
 
         foreach (ZombieMatchDataController.BaseData.LevelData levelData in Singleton<ZombieMatchDataController>.Instance.baseData.ListLevelData)
         {
-            GameObject btn = assignObjects.levelSelectionButtonGrid.AddChild(obj);
-            ZombieLevelSelectionButton zombieLevelSelectionButton = btn.GetComponent<ZombieLevelSelectionButton>();
+            ZombieLevelSelectionButton zombieLevelSelectionButton = assignObjects.levelSelectionButtonGrid.AddChild(buttonPrefab).GetComponent<ZombieLevelSelectionButton>();
             zombieLevelSelectionButton.Set(levelData);
 
             listZombieLevelSelectionButtons.Add(levelData.LevelID, zombieLevelSelectionButton);

@@ -136,21 +136,19 @@ public class ZombieUIMatchController : Singleton<ZombieUIMatchController>
         foreach (ItemDataController.BuffItemData itemBuffData in Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.BuffItemsUsing)
         {
             GameObject listItemObject = this.assignObjects.listItemRoot.AddChild(Resources.Load<GameObject>("ItemIcon"), 0.9f);
-            var icon = listItemObject.GetChildByName("Icon").GetComponent<Image>();
-            icon.sprite = Resources.Load<Sprite>((string)itemBuffData.ID + "_Icon");
+            listItemObject.GetChildByName("Icon").GetComponent<Image>().sprite = Resources.Load<Sprite>((string)itemBuffData.ID + "_Icon");
         }
     }
 
     public void SetListItemInMatch()
     {
         this.assignObjects.listItemInMatchRoot.ClearAllChilds();
-        GameObject listItemInMatchObject = Resources.Load<GameObject>("ItemInMatchUI");
+        GameObject itemInMatchPrefab = Resources.Load<GameObject>("ItemInMatchUI");
         foreach (var item in Singleton<ItemDataController>.Instance.listItem)
         {
             if (item.ID.ToString().ToLower().Contains("energy"))
                 continue;
-            ItemInMatchUI itemInMatchUI = this.assignObjects.listItemInMatchRoot.AddChild(listItemInMatchObject).GetComponent<ItemInMatchUI>();
-            itemInMatchUI.Set(item.ID.ToString(), false);
+            this.assignObjects.listItemInMatchRoot.AddChild(itemInMatchPrefab).GetComponent<ItemInMatchUI>().Set(item.ID.ToString(), false);
         }
     }
 

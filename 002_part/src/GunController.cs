@@ -62,8 +62,8 @@ public class GunController : MonoBehaviour
             // visible body sits where the pivot was. For example, a pivot at (0,0,0) with centre
             // (0.2,0.1,0) moves to (-0.2,-0.1,0). This needs a "Body" child with a MeshRenderer.
             Vector3 centerPoit = body.GetComponent<MeshRenderer>().bounds.center;
-            Vector3 a = centerPoit - transform.position;
-            transform.position -= a;
+            Vector3 pivotOffset = centerPoit - transform.position;
+            transform.position -= pivotOffset;
         }
     }
 
@@ -124,8 +124,7 @@ public class GunController : MonoBehaviour
 
     public virtual void CreatBullet(float randomNumberForCritical, float randomNumberForDodge)
     {
-        GameObject temp = Extension.Instance.GetGameObjectInPool(gameObject.GetInstanceID() + "Bullet_" + gunData.ID, 0f, false, null);
-        BulletController bullet = temp.GetComponent<BulletController>();
+        BulletController bullet = Extension.Instance.GetGameObjectInPool(gameObject.GetInstanceID() + "Bullet_" + gunData.ID, 0f, false, null).GetComponent<BulletController>();
 
         // Detach the bullet so it moves in world space regardless of the gun. ReturnBullet parents
         // it back.

@@ -10,10 +10,8 @@ public class ItemBombController : ItemInMatchController
 		{
 			if (player.isMine)
 			{
-				DailyQuestDataController.DailyQuestID dailyQuestID = DailyQuestDataController.DailyQuestID.DailyQuest_UsingItem_Bomb;
-				Singleton<DailyQuestDataController>.Instance.IncreaseProgressDailyQuest(dailyQuestID.ToString(), 1);
-				AchievementDataController.AchievementID id = AchievementDataController.AchievementID.Achievement_UsingItem_Bomb;
-				Singleton<AchievementDataController>.Instance.IncreaseProgressAchievement(id.ToString(), 1);
+				Singleton<DailyQuestDataController>.Instance.IncreaseProgressDailyQuest(DailyQuestDataController.DailyQuestID.DailyQuest_UsingItem_Bomb.ToString(), 1);
+				Singleton<AchievementDataController>.Instance.IncreaseProgressAchievement(AchievementDataController.AchievementID.Achievement_UsingItem_Bomb.ToString(), 1);
 			}
 			EffectController.CreateEffect("Eff_BombExplosion", transform.position, null, 1f, 2.0f);
 			Singleton<EffectController>.Instance.Shake(Extension.GetChildByName((GameObject)null, "PlayerCamera", false), 0.5f, 0.3f, 1f);
@@ -36,7 +34,7 @@ public class ItemBombController : ItemInMatchController
 						{
 							continue;
 						}
-						hit.collider.gameObject.GetComponent<CharacterControllerInMatch>().GetHit((float)this.data.Parameters[0], (string)player.data.ID, false);
+						hit.collider.gameObject.GetComponent<CharacterControllerInMatch>().GetHit(this.data.Parameters[0], player.data.ID, false);
 					}
 				}
 				if (hit.collider.gameObject.tag == "Zombie")
@@ -44,7 +42,7 @@ public class ItemBombController : ItemInMatchController
 					var victimController = hit.collider.gameObject.GetComponent<ZombieController>();
 					if (victimController != null)
 					{
-						victimController.GetHit((float)this.data.Parameters[0], (string)player.data.ID, true);
+						victimController.GetHit(this.data.Parameters[0], player.data.ID, true);
 					}
 				}
 			}

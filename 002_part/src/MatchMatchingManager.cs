@@ -35,7 +35,7 @@ public class MatchMatchingManager : Singleton<MatchMatchingManager>
         }
 
         // The int overload of Random.Range excludes its upper bound, so the delay is 1, 2 or 3.
-        Extension.WaitAndDo(Random.Range((int)1, (int)4), delegate ()
+        Extension.WaitAndDo(Random.Range(1, 4), delegate ()
         {
             if (!isOffline)
             {

@@ -437,11 +437,11 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
         float attackSpeed = 0f;
         if (data.DefaultWeapon == GameContrants.WeaponTypes.Gun)
         {
-            attackSpeed = (float)weapon.Gun.gunData.FireRate.Final;
+            attackSpeed = weapon.Gun.gunData.FireRate.Final;
         }
         else if (data.DefaultWeapon == GameContrants.WeaponTypes.SecondWeapon)
         {
-            attackSpeed = (float)weapon.SecondWeapon.secondWeaponData.AttackSpeed.Final;
+            attackSpeed = weapon.SecondWeapon.secondWeaponData.AttackSpeed.Final;
         }
 
         attackSpeedTime = ((110f - attackSpeed) / 100f);
@@ -840,7 +840,7 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
     {
         if (isMine)
         {
-            int goldBonus = (int)RewardDataController.Instance.baseData.rewardInMatch.GoldBonusPerKill[UnityEngine.Random.Range(0, RewardDataController.Instance.baseData.rewardInMatch.GoldBonusPerKill.Length)];
+            int goldBonus = RewardDataController.Instance.baseData.rewardInMatch.GoldBonusPerKill[UnityEngine.Random.Range(0, RewardDataController.Instance.baseData.rewardInMatch.GoldBonusPerKill.Length)];
             GoldDropController.DropGold(position + new Vector3(0f, 4f, 0f), goldBonus);
         }
     }
@@ -969,7 +969,7 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
     {
         if (percentHeal == -1f)
         {
-            percentHeal = (float)ItemDataController.Instance.GetItemDataByID("Item_Health", false).Parameters[0];
+            percentHeal = ItemDataController.Instance.GetItemDataByID("Item_Health", false).Parameters[0];
         }
         float heal = (percentHeal / 100f) * data.MaxHealth;
         ChangeHealth((float)data.CurrentHealth + heal);
@@ -982,7 +982,7 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
     {
         if (time == -1f)
         {
-            time = (float)ItemDataController.Instance.GetItemDataByID("Item_Shield", false).Parameters[0];
+            time = ItemDataController.Instance.GetItemDataByID("Item_Shield", false).Parameters[0];
         }
         status.UsingShield = true;
         EffectController.CreateEffect("Eff_Shield", Vector3.zero, effectRoot, 1f, time).GetComponent<Animator>().Play("ScaleShow");
@@ -1000,7 +1000,7 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
     {
         if (time == -1f)
         {
-            time = (float)ItemDataController.Instance.GetItemDataByID("Item_Magnet", false).Parameters[0];
+            time = ItemDataController.Instance.GetItemDataByID("Item_Magnet", false).Parameters[0];
         }
         alertRoot.SetActive(true);
         status.UsingMagnet = true;

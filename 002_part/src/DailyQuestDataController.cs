@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
 using ExtensionPlugins;
 using Newtonsoft.Json;

@@ -3,8 +3,6 @@ using ExtensionPlugins;
 using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-using UnityEngine;
 
 public class ItemDataController : Singleton<ItemDataController>
 {

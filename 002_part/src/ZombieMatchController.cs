@@ -4,7 +4,6 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Pathfinding;
 using System.Collections;
-using Newtonsoft.Json;
 using ExtensionPlugins;
 
 public class ZombieMatchController : Singleton<ZombieMatchController>

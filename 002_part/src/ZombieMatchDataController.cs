@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Newtonsoft.Json;
-using UnityEngine;
 using ExtensionPlugins;
 
 // The zombie mode's settings and levels (waves of each difficulty), read from title data.

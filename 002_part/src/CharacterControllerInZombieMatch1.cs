@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using UnityEngine;
-using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine.UI;
 using ExtensionPlugins;
 public class CharacterControllerInZombieMatch1 : MonoBehaviour

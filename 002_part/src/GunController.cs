@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using Pathfinding;
 using ExtensionPlugins;
-using CodeStage.AntiCheat.ObscuredTypes;
-using UnityEngine.AI;
 
 public class GunController : MonoBehaviour
 {

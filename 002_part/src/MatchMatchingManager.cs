@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 using ExtensionPlugins;
 using I2.Loc;
 

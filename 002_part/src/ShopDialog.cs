@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 using ExtensionPlugins;
 
 // The shop, opened on the category named in parameters[0]: gem packs for money, gold packs, items and buff items for gems.

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 // A sword: the shared melee behaviour, with sword attack sounds (its ID contains "sword").
 public class SwordController : SecondWeaponController
 {

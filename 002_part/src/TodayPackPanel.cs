@@ -1,9 +1,6 @@
-using System;
-using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
 using ExtensionPlugins;
-using CodeStage.AntiCheat.ObscuredTypes;
 public class TodayPackPanel : MonoBehaviour
 {
     public TopUpDataController.TodayPack todayPack;

@@ -1,9 +1,6 @@
 using System;
 using CodeStage.AntiCheat.ObscuredTypes;
-using I2.Loc;
 using UnityEngine;
-using UnityEngine.UI;
-using ExtensionPlugins;
 
 public class TreasureChestController : Singleton<TreasureChestController>
 {

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using I2.Loc;
-using ExitGames.Client.Photon;
 using ExtensionPlugins;
-using System;
 
 public class ZombieMatchSelectionDialog : DialogController
 {

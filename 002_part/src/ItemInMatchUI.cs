@@ -368,8 +368,7 @@ public class ItemInMatchUI : MonoBehaviour
 				{
 					mousePointOnMap = hit.point;
 					// Only x and z follow the aim point; the mark keeps its own height.
-					var pos = new Vector3(mousePointOnMap.x, itemMarkInMap.transform.position.y, mousePointOnMap.z);
-					itemMarkInMap.transform.position = pos;
+					itemMarkInMap.transform.position = new Vector3(mousePointOnMap.x, itemMarkInMap.transform.position.y, mousePointOnMap.z);
 					itemMarkInMap.transform.localScale = new Vector3(scale, 1f, scale);
 
 					this.characterController.Rotate(Quaternion.LookRotation(mousePointOnMap - this.characterController.gameObject.transform.position));

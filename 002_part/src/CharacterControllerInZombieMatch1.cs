@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using UnityEngine;
-using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine.UI;
 using ExtensionPlugins;
 public class CharacterControllerInZombieMatch1 : MonoBehaviour
@@ -437,11 +436,11 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
         float attackSpeed = 0f;
         if (data.DefaultWeapon == GameContrants.WeaponTypes.Gun)
         {
-            attackSpeed = (float)weapon.Gun.gunData.FireRate.Final;
+            attackSpeed = weapon.Gun.gunData.FireRate.Final;
         }
         else if (data.DefaultWeapon == GameContrants.WeaponTypes.SecondWeapon)
         {
-            attackSpeed = (float)weapon.SecondWeapon.secondWeaponData.AttackSpeed.Final;
+            attackSpeed = weapon.SecondWeapon.secondWeaponData.AttackSpeed.Final;
         }
 
         attackSpeedTime = ((110f - attackSpeed) / 100f);
@@ -508,17 +507,17 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
 
             if (isMine || useAI)
             {
-                bool isPressingAttack_ = true;
+                bool keepAttacking = true;
                 if (isMine && !useAI)
                 {
-                    isPressingAttack_ = JoystickController.isPressingAttack;
+                    keepAttacking = JoystickController.isPressingAttack;
                 }
                 else if (useAI && !isMine)
                 {
-                    isPressingAttack_ = this.GetComponent<CharacterAIControllerInZombieMatch>().isStartAttack;
+                    keepAttacking = this.GetComponent<CharacterAIControllerInZombieMatch>().isStartAttack;
                 }
 
-                if (isPressingAttack_)
+                if (keepAttacking)
                 {
                     if (data.DefaultWeapon == GameContrants.WeaponTypes.Gun)
                     {
@@ -537,8 +536,7 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
         bulletSpawnPositions = new Vector3[weapon.Gun.bulletSpawns.Count()];
         for (int i = 0; i < weapon.Gun.bulletSpawns.Count(); i++)
         {
-            ref Vector3 bulletSpawnPoint = ref bulletSpawnPositions[i];
-            bulletSpawnPoint = weapon.Gun.bulletSpawns[i].position;
+            bulletSpawnPositions[i] = weapon.Gun.bulletSpawns[i].position;
         }
 
         doShoot(transform.position, transform.rotation, bulletSpawnPositions, randomNumberForCritical, randomNumberForDodge);
@@ -568,17 +566,17 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
 
             if (isMine || useAI)
             {
-                bool isPressingAttack_ = true;
+                bool keepAttacking = true;
                 if (isMine && !useAI)
                 {
-                    isPressingAttack_ = JoystickController.isPressingAttack;
+                    keepAttacking = JoystickController.isPressingAttack;
                 }
                 else if (useAI && !isMine)
                 {
-                    isPressingAttack_ = this.GetComponent<CharacterAIControllerInZombieMatch>().isStartAttack;
+                    keepAttacking = this.GetComponent<CharacterAIControllerInZombieMatch>().isStartAttack;
                 }
 
-                if (isPressingAttack_)
+                if (keepAttacking)
                 {
                     if (data.DefaultWeapon == GameContrants.WeaponTypes.Gun)
                     {
@@ -841,7 +839,7 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
     {
         if (isMine)
         {
-            int goldBonus = (int)RewardDataController.Instance.baseData.rewardInMatch.GoldBonusPerKill[UnityEngine.Random.Range(0, RewardDataController.Instance.baseData.rewardInMatch.GoldBonusPerKill.Length)];
+            int goldBonus = RewardDataController.Instance.baseData.rewardInMatch.GoldBonusPerKill[UnityEngine.Random.Range(0, RewardDataController.Instance.baseData.rewardInMatch.GoldBonusPerKill.Length)];
             GoldDropController.DropGold(position + new Vector3(0f, 4f, 0f), goldBonus);
         }
     }
@@ -970,7 +968,7 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
     {
         if (percentHeal == -1f)
         {
-            percentHeal = (float)ItemDataController.Instance.GetItemDataByID("Item_Health", false).Parameters[0];
+            percentHeal = ItemDataController.Instance.GetItemDataByID("Item_Health", false).Parameters[0];
         }
         float heal = (percentHeal / 100f) * data.MaxHealth;
         ChangeHealth((float)data.CurrentHealth + heal);
@@ -983,7 +981,7 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
     {
         if (time == -1f)
         {
-            time = (float)ItemDataController.Instance.GetItemDataByID("Item_Shield", false).Parameters[0];
+            time = ItemDataController.Instance.GetItemDataByID("Item_Shield", false).Parameters[0];
         }
         status.UsingShield = true;
         EffectController.CreateEffect("Eff_Shield", Vector3.zero, effectRoot, 1f, time).GetComponent<Animator>().Play("ScaleShow");
@@ -1001,7 +999,7 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
     {
         if (time == -1f)
         {
-            time = (float)ItemDataController.Instance.GetItemDataByID("Item_Magnet", false).Parameters[0];
+            time = ItemDataController.Instance.GetItemDataByID("Item_Magnet", false).Parameters[0];
         }
         alertRoot.SetActive(true);
         status.UsingMagnet = true;
@@ -1048,7 +1046,7 @@ public class CharacterControllerInZombieMatch1 : MonoBehaviour
     [PunRPC]
     public virtual void SlowMovement(float percentSlow, float time)
     {
-        offerMoveSpeed = (float)percentSlow / 100f;
+        offerMoveSpeed = percentSlow / 100f;
         CancelInvoke("ToNormalMoveSpeed");
         Invoke("ToNormalMoveSpeed", time);
         ShowAlert("SlowMovementAlert", true);

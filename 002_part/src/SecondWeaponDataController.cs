@@ -460,25 +460,17 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
             secondWeaponData.AttackSpeed = GetValueDetailUpgraded(item.FireRate, baseData.percentIncreasePerUpgrade.FireRate, upgradedTimes[1], baseData.percentIncreasePerBreakthrough.FireRate, breakthroughTimes);
             secondWeaponData.Accuracy = GetValueDetailUpgraded(item.Accuracy, baseData.percentIncreasePerUpgrade.Accuracy, upgradedTimes[2], baseData.percentIncreasePerBreakthrough.Accuracy, breakthroughTimes);
             secondWeaponData.Critical = GetValueDetailUpgraded(item.Critical, baseData.percentIncreasePerUpgrade.Critical, upgradedTimes[3], baseData.percentIncreasePerBreakthrough.Critical, breakthroughTimes);
-            SecondWeaponData.ValueDetail value = secondWeaponData.Damage;
             // The gemstone bonus for Damage, AttackSpeed and Accuracy is a percent of Base, added
             // to both Upgrade and Final. Base 30 with a gemstone Damage of 10 adds 3 to each.
-            value.Upgrade = (float)value.Upgrade + (float)secondWeaponData.Damage.Base * (float)Singleton<GemstoneDataController>.Instance.totalValuesGet.Damage / 100f;
-            SecondWeaponData.ValueDetail value2 = secondWeaponData.Damage;
-            value2.Final = (float)value2.Final + (float)secondWeaponData.Damage.Base * (float)Singleton<GemstoneDataController>.Instance.totalValuesGet.Damage / 100f;
-            SecondWeaponData.ValueDetail value3 = secondWeaponData.AttackSpeed;
-            value3.Upgrade = (float)value3.Upgrade + (float)secondWeaponData.AttackSpeed.Base * (float)Singleton<GemstoneDataController>.Instance.totalValuesGet.AttackSpeed / 100f;
-            SecondWeaponData.ValueDetail value4 = secondWeaponData.AttackSpeed;
-            value4.Final = (float)value4.Final + (float)secondWeaponData.AttackSpeed.Base * (float)Singleton<GemstoneDataController>.Instance.totalValuesGet.AttackSpeed / 100f;
-            SecondWeaponData.ValueDetail value5 = secondWeaponData.Accuracy;
-            value5.Upgrade = (float)value5.Upgrade + (float)secondWeaponData.Accuracy.Base * (float)Singleton<GemstoneDataController>.Instance.totalValuesGet.Accuracy / 100f;
-            SecondWeaponData.ValueDetail value6 = secondWeaponData.Accuracy;
-            value6.Final = (float)value6.Final + (float)secondWeaponData.Accuracy.Base * (float)Singleton<GemstoneDataController>.Instance.totalValuesGet.Accuracy / 100f;
-            SecondWeaponData.ValueDetail value7 = secondWeaponData.Critical;
+            secondWeaponData.Damage.Upgrade += (float)secondWeaponData.Damage.Base * (float)Singleton<GemstoneDataController>.Instance.totalValuesGet.Damage / 100f;
+            secondWeaponData.Damage.Final += (float)secondWeaponData.Damage.Base * (float)Singleton<GemstoneDataController>.Instance.totalValuesGet.Damage / 100f;
+            secondWeaponData.AttackSpeed.Upgrade += (float)secondWeaponData.AttackSpeed.Base * (float)Singleton<GemstoneDataController>.Instance.totalValuesGet.AttackSpeed / 100f;
+            secondWeaponData.AttackSpeed.Final += (float)secondWeaponData.AttackSpeed.Base * (float)Singleton<GemstoneDataController>.Instance.totalValuesGet.AttackSpeed / 100f;
+            secondWeaponData.Accuracy.Upgrade += (float)secondWeaponData.Accuracy.Base * (float)Singleton<GemstoneDataController>.Instance.totalValuesGet.Accuracy / 100f;
+            secondWeaponData.Accuracy.Final += (float)secondWeaponData.Accuracy.Base * (float)Singleton<GemstoneDataController>.Instance.totalValuesGet.Accuracy / 100f;
             // Critical takes the gemstone value as flat points rather than as a percent of Base.
-            value7.Upgrade = (float)value7.Upgrade + (float)Singleton<GemstoneDataController>.Instance.totalValuesGet.Critical;
-            SecondWeaponData.ValueDetail value8 = secondWeaponData.Critical;
-            value8.Final = (float)value8.Final + (float)Singleton<GemstoneDataController>.Instance.totalValuesGet.Critical;
+            secondWeaponData.Critical.Upgrade += (float)Singleton<GemstoneDataController>.Instance.totalValuesGet.Critical;
+            secondWeaponData.Critical.Final += (float)Singleton<GemstoneDataController>.Instance.totalValuesGet.Critical;
             // Rounding happens after the gemstone bonus so the displayed numbers stay at two
             // decimals.
             secondWeaponData.Damage.Upgrade = (float)Math.Round((float)secondWeaponData.Damage.Upgrade, 2);
@@ -936,18 +928,14 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
             increasePercent = Singleton<CharacterDataController>.Instance.baseData.IncreasePercentPowerUp;
         }
         SecondWeaponData secondWeaponData = (SecondWeaponData)Master.CloneObject(currentSecondWeaponData);
-        SecondWeaponData.ValueDetail value = secondWeaponData.Damage;
-        value.Final = (float)value.Final + (float)secondWeaponData.Damage.Final * (increasePercent / 100f);
-        SecondWeaponData.ValueDetail value2 = secondWeaponData.AttackSpeed;
-        value2.Final = (float)value2.Final + (float)secondWeaponData.AttackSpeed.Final * (increasePercent / 100f);
+        secondWeaponData.Damage.Final += (float)secondWeaponData.Damage.Final * (increasePercent / 100f);
+        secondWeaponData.AttackSpeed.Final += (float)secondWeaponData.AttackSpeed.Final * (increasePercent / 100f);
         if ((float)secondWeaponData.AttackSpeed.Final > 100f)
         {
             secondWeaponData.AttackSpeed.Final = 100f;
         }
-        SecondWeaponData.ValueDetail value3 = secondWeaponData.Accuracy;
-        value3.Final = (float)value3.Final + (float)secondWeaponData.Accuracy.Final * (increasePercent / 100f);
-        SecondWeaponData.ValueDetail value4 = secondWeaponData.Critical;
-        value4.Final = (float)value4.Final + (float)secondWeaponData.Critical.Final * (increasePercent / 100f);
+        secondWeaponData.Accuracy.Final += (float)secondWeaponData.Accuracy.Final * (increasePercent / 100f);
+        secondWeaponData.Critical.Final += (float)secondWeaponData.Critical.Final * (increasePercent / 100f);
         return secondWeaponData;
     }
 

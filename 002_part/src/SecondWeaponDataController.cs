@@ -409,10 +409,10 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
         // and stays locked. Save entries whose ID is absent from base data are left out of the
         // derived list.
         listSecondWeaponData.Clear();
-        foreach (SecondWeaponBaseData item in baseData.listSecondWeapon)
+        foreach (SecondWeaponBaseData secondWeaponBaseData in baseData.listSecondWeapon)
         {
             SecondWeaponData secondWeaponData = new SecondWeaponData();
-            string secondWeaponID = item.ID;
+            string secondWeaponID = secondWeaponBaseData.ID;
             int breakthroughTimes = 0;
             int frags = 0;
             List<ObscuredInt> upgradedTimes = new List<ObscuredInt>
@@ -422,7 +422,7 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
                 0,
                 0
             };
-            SecondWeaponDataOnServer secondWeaponDataOnServer = dataOnServer.ListSecondWeapon.Find((SecondWeaponDataOnServer x) => x.SecondWeaponID == item.ID);
+            SecondWeaponDataOnServer secondWeaponDataOnServer = dataOnServer.ListSecondWeapon.Find((SecondWeaponDataOnServer x) => x.SecondWeaponID == secondWeaponBaseData.ID);
             if (secondWeaponDataOnServer != null)
             {
                 // This is a reference assignment, so the derived UpgradedTimes and the save entry
@@ -438,7 +438,7 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
             }
             // The type comes from the ID text before the first '_'. Any prefix other than "Sword"
             // becomes Axe.
-            if (item.ID.ToString().Split('_')[0] == "Sword")
+            if (secondWeaponBaseData.ID.ToString().Split('_')[0] == "Sword")
             {
                 secondWeaponData.Type = Types.Sword;
             }
@@ -446,20 +446,20 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
             {
                 secondWeaponData.Type = Types.Axe;
             }
-            secondWeaponData.ID = item.ID;
-            secondWeaponData.Name = item.Name;
-            secondWeaponData.Ability = item.Ability;
-            secondWeaponData.OtherParameters = item.OtherParameters;
-            secondWeaponData.LevelRequire = item.LevelRequire;
-            secondWeaponData.Price = item.Price;
+            secondWeaponData.ID = secondWeaponBaseData.ID;
+            secondWeaponData.Name = secondWeaponBaseData.Name;
+            secondWeaponData.Ability = secondWeaponBaseData.Ability;
+            secondWeaponData.OtherParameters = secondWeaponBaseData.OtherParameters;
+            secondWeaponData.LevelRequire = secondWeaponBaseData.LevelRequire;
+            secondWeaponData.Price = secondWeaponBaseData.Price;
             secondWeaponData.UpgradedTimes = upgradedTimes;
             secondWeaponData.BreakthroughTimes = breakthroughTimes;
             // Example: Damage 30, 3% per upgrade, 5 damage upgrades gives Upgrade = 30 * 0.03 * 5
             // = 4.5 and Final = 34.5.
-            secondWeaponData.Damage = GetValueDetailUpgraded(item.Damage, baseData.percentIncreasePerUpgrade.Damage, upgradedTimes[0], baseData.percentIncreasePerBreakthrough.Damage, breakthroughTimes);
-            secondWeaponData.AttackSpeed = GetValueDetailUpgraded(item.FireRate, baseData.percentIncreasePerUpgrade.FireRate, upgradedTimes[1], baseData.percentIncreasePerBreakthrough.FireRate, breakthroughTimes);
-            secondWeaponData.Accuracy = GetValueDetailUpgraded(item.Accuracy, baseData.percentIncreasePerUpgrade.Accuracy, upgradedTimes[2], baseData.percentIncreasePerBreakthrough.Accuracy, breakthroughTimes);
-            secondWeaponData.Critical = GetValueDetailUpgraded(item.Critical, baseData.percentIncreasePerUpgrade.Critical, upgradedTimes[3], baseData.percentIncreasePerBreakthrough.Critical, breakthroughTimes);
+            secondWeaponData.Damage = GetValueDetailUpgraded(secondWeaponBaseData.Damage, baseData.percentIncreasePerUpgrade.Damage, upgradedTimes[0], baseData.percentIncreasePerBreakthrough.Damage, breakthroughTimes);
+            secondWeaponData.AttackSpeed = GetValueDetailUpgraded(secondWeaponBaseData.FireRate, baseData.percentIncreasePerUpgrade.FireRate, upgradedTimes[1], baseData.percentIncreasePerBreakthrough.FireRate, breakthroughTimes);
+            secondWeaponData.Accuracy = GetValueDetailUpgraded(secondWeaponBaseData.Accuracy, baseData.percentIncreasePerUpgrade.Accuracy, upgradedTimes[2], baseData.percentIncreasePerBreakthrough.Accuracy, breakthroughTimes);
+            secondWeaponData.Critical = GetValueDetailUpgraded(secondWeaponBaseData.Critical, baseData.percentIncreasePerUpgrade.Critical, upgradedTimes[3], baseData.percentIncreasePerBreakthrough.Critical, breakthroughTimes);
             // The gemstone bonus for Damage, AttackSpeed and Accuracy is a percent of Base, added
             // to both Upgrade and Final. Base 30 with a gemstone Damage of 10 adds 3 to each.
             secondWeaponData.Damage.Upgrade += (float)secondWeaponData.Damage.Base * (float)Singleton<GemstoneDataController>.Instance.totalValuesGet.Damage / 100f;
@@ -486,29 +486,29 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
             secondWeaponData.Critical.Final = (float)Math.Round((float)secondWeaponData.Critical.Final, 2);
             secondWeaponData.Critical.Breakthrough = (float)Math.Round((float)secondWeaponData.Critical.Breakthrough, 2);
             secondWeaponData.Frags = frags;
-            secondWeaponData.RequireFragsToUnlock = item.RequireFragsToUnlock;
-            secondWeaponData.FirstPriceUpgrade = item.FirstPriceUpgrade;
-            secondWeaponData.FirstPriceBreakthrough = item.FirstPriceBreakthrough;
-            secondWeaponData.IncreasePricePerBreakthough = item.IncreasePricePerBreakthough;
+            secondWeaponData.RequireFragsToUnlock = secondWeaponBaseData.RequireFragsToUnlock;
+            secondWeaponData.FirstPriceUpgrade = secondWeaponBaseData.FirstPriceUpgrade;
+            secondWeaponData.FirstPriceBreakthrough = secondWeaponBaseData.FirstPriceBreakthrough;
+            secondWeaponData.IncreasePricePerBreakthough = secondWeaponBaseData.IncreasePricePerBreakthough;
             listSecondWeaponData.Add(secondWeaponData);
             GetRatingOfValuesOfSecondWeapons();
         }
         listFragsBox.Clear();
-        foreach (BaseData.FragsData.FragsBox listFrags in baseData.fragsData.ListFragsBox)
+        foreach (BaseData.FragsData.FragsBox baseFragsBox in baseData.fragsData.ListFragsBox)
         {
             FragsBoxData fragsBoxData = new FragsBoxData();
-            fragsBoxData.ID = listFrags.ID;
-            fragsBoxData.Name = listFrags.Name;
-            fragsBoxData.Price = listFrags.Price;
-            fragsBoxData.PriceCurrencyCode = listFrags.PriceCurrencyCode;
-            fragsBoxData.TimeToFree = listFrags.TimeToFree;
-            fragsBoxData.RandomFragsData = listFrags.RandomFragsData;
+            fragsBoxData.ID = baseFragsBox.ID;
+            fragsBoxData.Name = baseFragsBox.Name;
+            fragsBoxData.Price = baseFragsBox.Price;
+            fragsBoxData.PriceCurrencyCode = baseFragsBox.PriceCurrencyCode;
+            fragsBoxData.TimeToFree = baseFragsBox.TimeToFree;
+            fragsBoxData.RandomFragsData = baseFragsBox.RandomFragsData;
             ObscuredString personalDateTimeToOpenFree = string.Empty;
             // Each chest's personal timer is matched by chest ID. A chest with no saved timer gets
             // an empty string.
-            if (dataOnServer.ListDateTimeToOpenFragsBoxFree.Find((DateTimeToOpenFragsBoxFree x) => x.FragsBoxID == listFrags.ID) != null)
+            if (dataOnServer.ListDateTimeToOpenFragsBoxFree.Find((DateTimeToOpenFragsBoxFree x) => x.FragsBoxID == baseFragsBox.ID) != null)
             {
-                personalDateTimeToOpenFree = dataOnServer.ListDateTimeToOpenFragsBoxFree.Find((DateTimeToOpenFragsBoxFree x) => x.FragsBoxID == listFrags.ID).DateTimeToOpenFree;
+                personalDateTimeToOpenFree = dataOnServer.ListDateTimeToOpenFragsBoxFree.Find((DateTimeToOpenFragsBoxFree x) => x.FragsBoxID == baseFragsBox.ID).DateTimeToOpenFree;
             }
             fragsBoxData.DateTimeToOpenFree = personalDateTimeToOpenFree;
             ObscuredInt timeRemainingToFreeOpen = 0;
@@ -539,15 +539,15 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
     /// </summary>
     private void TimeRemainingToOpenFragsBox()
     {
-        foreach (FragsBoxData item in listFragsBox)
+        foreach (FragsBoxData fragsBox in listFragsBox)
         {
-            if ((int)item.TimeRemainingToFreeOpen > 0)
+            if ((int)fragsBox.TimeRemainingToFreeOpen > 0)
             {
-                item.TimeRemainingToFreeOpen = (int)item.TimeRemainingToFreeOpen - 1;
+                fragsBox.TimeRemainingToFreeOpen = (int)fragsBox.TimeRemainingToFreeOpen - 1;
             }
-            else if ((int)item.TimeRemainingToFreeOpen == 0)
+            else if ((int)fragsBox.TimeRemainingToFreeOpen == 0)
             {
-                item.TimeRemainingToFreeOpen = -1;
+                fragsBox.TimeRemainingToFreeOpen = -1;
                 if (UnityEngine.Object.FindObjectOfType<SecondWeaponPanelController>() != null)
                 {
                     UnityEngine.Object.FindObjectOfType<SecondWeaponPanelController>().CheckAlert();
@@ -653,11 +653,11 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
     public List<SecondWeaponData> GetListSecondWeaponBought()
     {
         List<SecondWeaponData> list = new List<SecondWeaponData>();
-        foreach (SecondWeaponData listSecondWeaponDatum in listSecondWeaponData)
+        foreach (SecondWeaponData secondWeaponData in listSecondWeaponData)
         {
-            if ((bool)listSecondWeaponDatum.IsUnlocked)
+            if (secondWeaponData.IsUnlocked)
             {
-                list.Add(listSecondWeaponDatum);
+                list.Add(secondWeaponData);
             }
         }
         return list;
@@ -666,11 +666,11 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
     public List<SecondWeaponData> GetListSecondWeaponNotBought()
     {
         List<SecondWeaponData> list = new List<SecondWeaponData>();
-        foreach (SecondWeaponData listSecondWeaponDatum in listSecondWeaponData)
+        foreach (SecondWeaponData secondWeaponData in listSecondWeaponData)
         {
-            if (!listSecondWeaponDatum.IsUnlocked)
+            if (!secondWeaponData.IsUnlocked)
             {
-                list.Add(listSecondWeaponDatum);
+                list.Add(secondWeaponData);
             }
         }
         return list;
@@ -749,14 +749,14 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
         maxAttackSpeed += maxAttackSpeed * 0.2f;
         maxAccuracy += maxAccuracy * 0.3f;
         maxCritical += maxCritical * 0.7f;
-        foreach (SecondWeaponData listSecondWeaponDatum in listSecondWeaponData)
+        foreach (SecondWeaponData secondWeaponData in listSecondWeaponData)
         {
             RatingValuesOfSecondWeapon ratingValuesOfSecondWeapon = new RatingValuesOfSecondWeapon();
-            ratingValuesOfSecondWeapon.SecondWeaponID = listSecondWeaponDatum.ID;
-            ratingValuesOfSecondWeapon.Damage = ((float)listSecondWeaponDatum.Damage.Base - minDamage) / (maxDamage - minDamage);
-            ratingValuesOfSecondWeapon.AttackSpeed = ((float)listSecondWeaponDatum.AttackSpeed.Base - minAttackSpeed) / (maxAttackSpeed - minAttackSpeed);
-            ratingValuesOfSecondWeapon.Accuracy = ((float)listSecondWeaponDatum.Accuracy.Base - minAccuracy) / (maxAccuracy - minAccuracy);
-            ratingValuesOfSecondWeapon.Critical = ((float)listSecondWeaponDatum.Critical.Base - minCritical) / (maxCritical - minCritical);
+            ratingValuesOfSecondWeapon.SecondWeaponID = secondWeaponData.ID;
+            ratingValuesOfSecondWeapon.Damage = ((float)secondWeaponData.Damage.Base - minDamage) / (maxDamage - minDamage);
+            ratingValuesOfSecondWeapon.AttackSpeed = ((float)secondWeaponData.AttackSpeed.Base - minAttackSpeed) / (maxAttackSpeed - minAttackSpeed);
+            ratingValuesOfSecondWeapon.Accuracy = ((float)secondWeaponData.Accuracy.Base - minAccuracy) / (maxAccuracy - minAccuracy);
+            ratingValuesOfSecondWeapon.Critical = ((float)secondWeaponData.Critical.Base - minCritical) / (maxCritical - minCritical);
             ratingValuesOfSecondWeapons.Add(ratingValuesOfSecondWeapon);
         }
     }
@@ -1052,16 +1052,16 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
         Singleton<StatsDataController>.Instance.GetDateTimeOnServer(delegate(DateTime dateTime)
         {
             int timeToFree = baseData.fragsData.ListFragsBox.Find((BaseData.FragsData.FragsBox x) => x.ID == secondWeaponBoxID).TimeToFree;
-            DateTime dateTime2 = Singleton<StatsDataController>.Instance.serverTime.AddSeconds(timeToFree);
+            DateTime openTime = Singleton<StatsDataController>.Instance.serverTime.AddSeconds(timeToFree);
             if (timeToOpen != null)
             {
-                timeToOpen.DateTimeToOpenFree = dateTime2.ToString("s");
+                timeToOpen.DateTimeToOpenFree = openTime.ToString("s");
             }
             else
             {
                 DateTimeToOpenFragsBoxFree dateTimeToOpenFragsBoxFree = new DateTimeToOpenFragsBoxFree();
                 dateTimeToOpenFragsBoxFree.FragsBoxID = secondWeaponBoxID;
-                dateTimeToOpenFragsBoxFree.DateTimeToOpenFree = dateTime2.ToString("s");
+                dateTimeToOpenFragsBoxFree.DateTimeToOpenFree = openTime.ToString("s");
                 dataOnServer.ListDateTimeToOpenFragsBoxFree.Add(dateTimeToOpenFragsBoxFree);
             }
             SetData();
@@ -1079,9 +1079,9 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
         FragsBoxData fragsBoxData = listFragsBox.Find((FragsBoxData x) => x.ID == secondWeaponFragsBoxID);
         if (fragsBoxData != null)
         {
-            foreach (RewardDataController.RandomRewardData.RewardDetail listRewardDetail in fragsBoxData.RandomFragsData.ListRewardDetail)
+            foreach (RewardDataController.RandomRewardData.RewardDetail rewardDetail in fragsBoxData.RandomFragsData.ListRewardDetail)
             {
-                string rewardID = listRewardDetail.RewardID;
+                string rewardID = rewardDetail.RewardID;
                 if (!list.Contains(rewardID))
                 {
                     list.Add(rewardID);
@@ -1107,14 +1107,14 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
             if (oldSecondWeaponDataOnServer.ListSecondWeapon.Count > 0)
             {
                 dataOnServer.ListSecondWeapon.Clear();
-                foreach (OldSecondWeaponDataOnServer.SecondWeaponData listSecondWeapon in oldSecondWeaponDataOnServer.ListSecondWeapon)
+                foreach (OldSecondWeaponDataOnServer.SecondWeaponData oldSecondWeapon in oldSecondWeaponDataOnServer.ListSecondWeapon)
                 {
                     SecondWeaponDataOnServer secondWeaponDataOnServer = new SecondWeaponDataOnServer();
-                    secondWeaponDataOnServer.SecondWeaponID = listSecondWeapon.SecondWeaponID;
-                    secondWeaponDataOnServer.UpgradedTimes[0] = listSecondWeapon.UpgradedTimes;
-                    secondWeaponDataOnServer.UpgradedTimes[1] = listSecondWeapon.UpgradedTimes;
-                    secondWeaponDataOnServer.UpgradedTimes[2] = listSecondWeapon.UpgradedTimes;
-                    secondWeaponDataOnServer.UpgradedTimes[3] = listSecondWeapon.UpgradedTimes;
+                    secondWeaponDataOnServer.SecondWeaponID = oldSecondWeapon.SecondWeaponID;
+                    secondWeaponDataOnServer.UpgradedTimes[0] = oldSecondWeapon.UpgradedTimes;
+                    secondWeaponDataOnServer.UpgradedTimes[1] = oldSecondWeapon.UpgradedTimes;
+                    secondWeaponDataOnServer.UpgradedTimes[2] = oldSecondWeapon.UpgradedTimes;
+                    secondWeaponDataOnServer.UpgradedTimes[3] = oldSecondWeapon.UpgradedTimes;
                     secondWeaponDataOnServer.IsUnlocked = true;
                     dataOnServer.ListSecondWeapon.Add(secondWeaponDataOnServer);
                     dataOnServer.EquippedSecondWeaponID = oldSecondWeaponDataOnServer.EquippedSecondWeaponID;
@@ -1147,13 +1147,13 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
     /// </summary>
     public bool IsCanOpenAnyFragsBox()
     {
-        foreach (FragsBoxData item in Singleton<SecondWeaponDataController>.Instance.listFragsBox)
+        foreach (FragsBoxData fragsBox in Singleton<SecondWeaponDataController>.Instance.listFragsBox)
         {
-            if (item.TimeToFree == -1)
+            if (fragsBox.TimeToFree == -1)
             {
                 continue;
             }
-            if ((int)item.TimeRemainingToFreeOpen <= 0)
+            if ((int)fragsBox.TimeRemainingToFreeOpen <= 0)
             {
                 return true;
             }
@@ -1163,13 +1163,13 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
 
     public bool IsCanUnlockAnySecondWeapon()
     {
-        foreach (SecondWeaponData listSecondWeaponDatum in listSecondWeaponData)
+        foreach (SecondWeaponData secondWeaponData in listSecondWeaponData)
         {
-            if (listSecondWeaponDatum.IsUnlocked)
+            if (secondWeaponData.IsUnlocked)
             {
                 continue;
             }
-            if (!listSecondWeaponDatum.IsUnlocked && (int)listSecondWeaponDatum.Frags >= (int)listSecondWeaponDatum.Price)
+            if (!secondWeaponData.IsUnlocked && (int)secondWeaponData.Frags >= (int)secondWeaponData.Price)
             {
                 return true;
             }
@@ -1179,18 +1179,18 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
 
     public bool IsCanBreakthroughAnySecondWeapon()
     {
-        foreach (SecondWeaponData listSecondWeaponDatum in listSecondWeaponData)
+        foreach (SecondWeaponData secondWeaponData in listSecondWeaponData)
         {
-            if (!listSecondWeaponDatum.IsUnlocked)
+            if (!secondWeaponData.IsUnlocked)
             {
                 continue;
             }
-            if (listSecondWeaponDatum.IsUnlocked)
+            if (secondWeaponData.IsUnlocked)
             {
-                int priceBreakthrough = GetPriceBreakthrough(listSecondWeaponDatum.ID);
+                int priceBreakthrough = GetPriceBreakthrough(secondWeaponData.ID);
                 // A weapon counts only with enough frags for the next breakthrough and fewer
                 // breakthroughs than MaxBreakthroughTimes.
-                if ((int)listSecondWeaponDatum.Frags >= priceBreakthrough && (int)listSecondWeaponDatum.BreakthroughTimes < (int)baseData.MaxBreakthroughTimes)
+                if ((int)secondWeaponData.Frags >= priceBreakthrough && (int)secondWeaponData.BreakthroughTimes < (int)baseData.MaxBreakthroughTimes)
                 {
                     return true;
                 }
@@ -1205,16 +1205,16 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
     /// </summary>
     public bool IsCanUpgradeSecondWeapon()
     {
-        foreach (SecondWeaponData listSecondWeaponDatum in listSecondWeaponData)
+        foreach (SecondWeaponData secondWeaponData in listSecondWeaponData)
         {
-            if (!listSecondWeaponDatum.IsUnlocked)
+            if (!secondWeaponData.IsUnlocked)
             {
                 continue;
             }
             for (int i = 0; i < 4; i++)
             {
-                int priceForNextUpgrade = GetPriceForNextUpgrade(listSecondWeaponDatum.ID, (ValueType)i);
-                if (priceForNextUpgrade <= (int)Singleton<CurrencyController>.Instance.Gold && (int)listSecondWeaponDatum.UpgradedTimes[i] < (int)baseData.MaxUpgradeTimes)
+                int priceForNextUpgrade = GetPriceForNextUpgrade(secondWeaponData.ID, (ValueType)i);
+                if (priceForNextUpgrade <= (int)Singleton<CurrencyController>.Instance.Gold && (int)secondWeaponData.UpgradedTimes[i] < (int)baseData.MaxUpgradeTimes)
                 {
                     return true;
                 }
@@ -1230,14 +1230,14 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
     public int GetMaxOwnSecondWeaponIndex()
     {
         int result = 0;
-        foreach (SecondWeaponData listSecondWeaponDatum in listSecondWeaponData)
+        foreach (SecondWeaponData secondWeaponData in listSecondWeaponData)
         {
-            if (listSecondWeaponDatum.IsUnlocked)
+            if (secondWeaponData.IsUnlocked)
             {
-                int num = int.Parse(listSecondWeaponDatum.ID.ToString().Split('_')[1]);
-                if (num > result)
+                int index = int.Parse(secondWeaponData.ID.ToString().Split('_')[1]);
+                if (index > result)
                 {
-                    result = num;
+                    result = index;
                 }
             }
         }

@@ -617,16 +617,14 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
             {
                 // These entries are added to the current dataOnServer instead of a new object, so
                 // anything already in its list stays.
-                DataOnServer firstData = dataOnServer;
                 SecondWeaponDataOnServer secondWeaponDataOnServer = new SecondWeaponDataOnServer();
                 secondWeaponDataOnServer.SecondWeaponID = "Sword_01";
                 secondWeaponDataOnServer.IsUnlocked = true;
-                firstData.ListSecondWeapon.Add(secondWeaponDataOnServer);
-                DataOnServer secondData = dataOnServer;
+                dataOnServer.ListSecondWeapon.Add(secondWeaponDataOnServer);
                 secondWeaponDataOnServer = new SecondWeaponDataOnServer();
                 secondWeaponDataOnServer.SecondWeaponID = "Axe_01";
                 secondWeaponDataOnServer.IsUnlocked = true;
-                secondData.ListSecondWeapon.Add(secondWeaponDataOnServer);
+                dataOnServer.ListSecondWeapon.Add(secondWeaponDataOnServer);
                 dataOnServer.EquippedSecondWeaponID = "Sword_01";
                 SaveDataOnServer(delegate
                 {
@@ -763,8 +761,7 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
 
     public RatingValuesOfSecondWeapon GetRatingValuesOfSecondWeapon(string secondWeaponID)
     {
-        RatingValuesOfSecondWeapon ratingValuesOfSecondWeapon = ratingValuesOfSecondWeapons.Find((RatingValuesOfSecondWeapon x) => x.SecondWeaponID == secondWeaponID);
-        return ratingValuesOfSecondWeapon;
+        return ratingValuesOfSecondWeapons.Find((RatingValuesOfSecondWeapon x) => x.SecondWeaponID == secondWeaponID);
     }
 
     /// <summary>
@@ -817,8 +814,7 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
         Debug.Log("Price:" + priceForNextUpgrade);
         if ((int)Singleton<CurrencyController>.Instance.Gold >= priceForNextUpgrade)
         {
-            CurrencyController currencyController = Singleton<CurrencyController>.Instance;
-            currencyController.Gold = (int)currencyController.Gold - priceForNextUpgrade;
+            Singleton<CurrencyController>.Instance.Gold -= priceForNextUpgrade;
             dataOnServer.ListSecondWeapon.Find((SecondWeaponDataOnServer x) => x.SecondWeaponID == secondWeaponID).UpgradedTimes[(int)valueType]++;
             SetData();
             SaveDataOnServer();
@@ -961,8 +957,7 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
     /// </summary>
     public List<SecondWeaponData> GetListSecondWeaponAvaiableAtLevel(ObscuredInt level)
     {
-        List<SecondWeaponData> list = listSecondWeaponData.Where((SecondWeaponData x) => x.LevelRequire <= level).ToList();
-        return list;
+        return listSecondWeaponData.Where((SecondWeaponData x) => x.LevelRequire <= level).ToList();
     }
 
     /// <summary>
@@ -973,8 +968,7 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
     {
         if (dataOnServer.ListSecondWeapon.Find((SecondWeaponDataOnServer x) => x.SecondWeaponID == secondWeaponID) != null)
         {
-            SecondWeaponDataOnServer existingData = dataOnServer.ListSecondWeapon.Find((SecondWeaponDataOnServer x) => x.SecondWeaponID == secondWeaponID);
-            existingData.Frags = (int)existingData.Frags + amount;
+            dataOnServer.ListSecondWeapon.Find((SecondWeaponDataOnServer x) => x.SecondWeaponID == secondWeaponID).Frags += amount;
         }
         else
         {
@@ -1007,8 +1001,7 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
     {
         if (dataOnServer.ListSecondWeapon.Find((SecondWeaponDataOnServer x) => x.SecondWeaponID == secondWeaponID) != null)
         {
-            SecondWeaponDataOnServer secondWeaponDataOnServer = dataOnServer.ListSecondWeapon.Find((SecondWeaponDataOnServer x) => x.SecondWeaponID == secondWeaponID);
-            secondWeaponDataOnServer.Frags = (int)secondWeaponDataOnServer.Frags - amount;
+            dataOnServer.ListSecondWeapon.Find((SecondWeaponDataOnServer x) => x.SecondWeaponID == secondWeaponID).Frags -= amount;
             SetData();
             if (saveOnServer)
             {

@@ -262,39 +262,39 @@ public class GunPanelController : MonoBehaviour
 		listGunItems.Clear();
 		listGunItemsByIndex.Clear();
 		listGunsGrid.ClearAllChilds();
-		int num = 0;
+		int index = 0;
 		// Unlocked guns are added first and locked guns second, so owned guns always take the
 		// lowest indexes. The index map follows the grid's child order.
-		foreach (GunDataController.GunData listGunDatum in Singleton<GunDataController>.Instance.listGunData)
+		foreach (GunDataController.GunData gunData in Singleton<GunDataController>.Instance.listGunData)
 		{
-			if ((bool)listGunDatum.IsUnlocked)
+			if (gunData.IsUnlocked)
 			{
-				GameObject gameObject = listGunsGrid.AddChild(pfListGunItem, -1f);
-				gameObject.GetComponent<ListGunItem>().Set(listGunDatum.ID);
+				GameObject gunItem = listGunsGrid.AddChild(pfListGunItem, -1f);
+				gunItem.GetComponent<ListGunItem>().Set(gunData.ID);
 				// Dictionary.Add throws if two entries share an ID.
-				listGunItems.Add(listGunDatum.ID, gameObject);
-				listGunItemsByIndex.Add(num, gameObject);
-				num++;
+				listGunItems.Add(gunData.ID, gunItem);
+				listGunItemsByIndex.Add(index, gunItem);
+				index++;
 			}
 		}
-		foreach (GunDataController.GunData listGunDatum2 in Singleton<GunDataController>.Instance.listGunData)
+		foreach (GunDataController.GunData gunData in Singleton<GunDataController>.Instance.listGunData)
 		{
-			if (!(bool)listGunDatum2.IsUnlocked)
+			if (!gunData.IsUnlocked)
 			{
-				GameObject gameObject2 = listGunsGrid.AddChild(pfListGunItem, -1f);
-				gameObject2.GetComponent<ListGunItem>().Set(listGunDatum2.ID, false);
-				listGunItems.Add(listGunDatum2.ID, gameObject2);
-				listGunItemsByIndex.Add(num, gameObject2);
-				num++;
+				GameObject gunItem = listGunsGrid.AddChild(pfListGunItem, -1f);
+				gunItem.GetComponent<ListGunItem>().Set(gunData.ID, false);
+				listGunItems.Add(gunData.ID, gunItem);
+				listGunItemsByIndex.Add(index, gunItem);
+				index++;
 			}
 		}
 	}
 
 	public void SetSelectedGun(string gunID)
 	{
-		foreach (GameObject value in listGunItems.Values)
+		foreach (GameObject gunItem in listGunItems.Values)
 		{
-			value.GetComponent<ListGunItem>().SetSelected(false);
+			gunItem.GetComponent<ListGunItem>().SetSelected(false);
 		}
 		// gunID must be a key from the current list, or the indexer throws.
 		listGunItems[gunID].GetComponent<ListGunItem>().SetSelected(true);
@@ -312,8 +312,8 @@ public class GunPanelController : MonoBehaviour
 		// was.
 		if (currentSelectedGunItemIndex >= 2)
 		{
-			int num = currentSelectedGunItemIndex - 2;
-			newListGunGridPositionX = firstListGunGridPositionX - 265 * num;
+			int stepCount = currentSelectedGunItemIndex - 2;
+			newListGunGridPositionX = firstListGunGridPositionX - 265 * stepCount;
 			selectChanged = true;
 		}
 		CheckAlert();

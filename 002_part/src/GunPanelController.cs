@@ -144,12 +144,10 @@ public class GunPanelController : MonoBehaviour
 		// it passes it, and only then clears the flag.
 		if (selectChanged)
 		{
-			Vector2 anchoredPosition = listGunsGrid.GetComponent<RectTransform>().anchoredPosition;
-			if (anchoredPosition.x > newListGunGridPositionX)
+			if (listGunsGrid.GetComponent<RectTransform>().anchoredPosition.x > newListGunGridPositionX)
 			{
 				listGunsGrid.GetComponent<RectTransform>().anchoredPosition = new Vector2(listGunsGrid.GetComponent<RectTransform>().anchoredPosition.x - 1000f * Time.deltaTime, listGunsGrid.GetComponent<RectTransform>().anchoredPosition.y);
-				Vector2 anchoredPosition2 = listGunsGrid.GetComponent<RectTransform>().anchoredPosition;
-				if (anchoredPosition2.x <= newListGunGridPositionX)
+				if (listGunsGrid.GetComponent<RectTransform>().anchoredPosition.x <= newListGunGridPositionX)
 				{
 					listGunsGrid.GetComponent<RectTransform>().anchoredPosition = new Vector2(newListGunGridPositionX, listGunsGrid.GetComponent<RectTransform>().anchoredPosition.y);
 					selectChanged = false;
@@ -157,12 +155,10 @@ public class GunPanelController : MonoBehaviour
 			}
 			else
 			{
-				Vector2 anchoredPosition3 = listGunsGrid.GetComponent<RectTransform>().anchoredPosition;
-				if (anchoredPosition3.x < newListGunGridPositionX)
+				if (listGunsGrid.GetComponent<RectTransform>().anchoredPosition.x < newListGunGridPositionX)
 				{
 					listGunsGrid.GetComponent<RectTransform>().anchoredPosition = new Vector2(listGunsGrid.GetComponent<RectTransform>().anchoredPosition.x + 1000f * Time.deltaTime, listGunsGrid.GetComponent<RectTransform>().anchoredPosition.y);
-					Vector2 anchoredPosition4 = listGunsGrid.GetComponent<RectTransform>().anchoredPosition;
-					if (anchoredPosition4.x >= newListGunGridPositionX)
+					if (listGunsGrid.GetComponent<RectTransform>().anchoredPosition.x >= newListGunGridPositionX)
 					{
 						listGunsGrid.GetComponent<RectTransform>().anchoredPosition = new Vector2(newListGunGridPositionX, listGunsGrid.GetComponent<RectTransform>().anchoredPosition.y);
 						selectChanged = false;
@@ -224,21 +220,18 @@ public class GunPanelController : MonoBehaviour
 		}
 		if (currentGunData != null)
 		{
-			if (!(bool)currentGunData.IsUnlocked)
+			if (!currentGunData.IsUnlocked)
 			{
-				ObscuredInt frags = currentGunData.Frags;
-				ObscuredInt price = currentGunData.Price;
-				if ((int)frags >= (int)price)
+				if ((int)currentGunData.Frags >= (int)currentGunData.Price)
 				{
 					alerts.unlockGunAlert.SetActive(true);
 				}
 			}
 			else
 			{
-				ObscuredInt frags2 = currentGunData.Frags;
-				ObscuredString iD = currentGunID;
-				ObscuredInt priceBreakthrough = Singleton<GunDataController>.Instance.GetPriceBreakthrough(iD);
-				if ((int)frags2 >= (int)priceBreakthrough)
+				ObscuredInt frags = currentGunData.Frags;
+				ObscuredInt priceBreakthrough = Singleton<GunDataController>.Instance.GetPriceBreakthrough(currentGunID);
+				if ((int)frags >= (int)priceBreakthrough)
 				{
 					alerts.breakthroughAlert.SetActive(true);
 				}
@@ -247,9 +240,7 @@ public class GunPanelController : MonoBehaviour
 			// the gun has reached the cap.
 			if (alerts.breakthroughAlert.activeSelf && (int)Singleton<GunDataController>.Instance.baseData.MaxBreakthroughTimes != -1)
 			{
-				ObscuredInt breakthroughTimes = currentGunData.BreakthroughTimes;
-				ObscuredInt maxBreakthroughTimes = Singleton<GunDataController>.Instance.baseData.MaxBreakthroughTimes;
-				if ((int)breakthroughTimes >= (int)maxBreakthroughTimes)
+				if ((int)currentGunData.BreakthroughTimes >= (int)Singleton<GunDataController>.Instance.baseData.MaxBreakthroughTimes)
 				{
 					alerts.breakthroughAlert.SetActive(false);
 				}
@@ -346,7 +337,6 @@ public class GunPanelController : MonoBehaviour
 
 	public void SetGunDetailInfo()
 	{
-		ObscuredInt price;
 		buyPrice = currentGunData.Price;
 		gunDetailInfoObjects.txtGunName.text = currentGunData.Name;
 		gunDetailInfoObjects.txtBreakthroughTimes.text = "+" + currentGunData.BreakthroughTimes.ToString();
@@ -356,7 +346,7 @@ public class GunPanelController : MonoBehaviour
 		gunDetailInfoObjects.buttons.btnBreakthrough.SetActive(false);
 		gunDetailInfoObjects.buttons.btnEquiped.SetActive(false);
 		gunDetailInfoObjects.buttons.btnMaxLevel.SetActive(false);
-		if ((bool)currentGunData.IsUnlocked)
+		if (currentGunData.IsUnlocked)
 		{
 			gunDetailInfoObjects.buttons.btnBuy.SetActive(false);
 			gunDetailInfoObjects.buttons.btnBreakthrough.SetActive(true);
@@ -372,8 +362,7 @@ public class GunPanelController : MonoBehaviour
 				gunDetailInfoObjects.buttons.btnEquip.SetActive(true);
 			}
 			ObscuredInt priceBreakthrough = Singleton<GunDataController>.Instance.GetPriceBreakthrough(currentGunData.ID);
-			price = priceBreakthrough;
-			gunDetailInfoObjects.fragsRequireToBreakthrough.Set("GunFrags_" + (string)currentGunData.ID, currentGunData.Frags, price);
+			gunDetailInfoObjects.fragsRequireToBreakthrough.Set("GunFrags_" + (string)currentGunData.ID, currentGunData.Frags, priceBreakthrough);
 		}
 		else
 		{
@@ -381,10 +370,8 @@ public class GunPanelController : MonoBehaviour
 			gunDetailInfoObjects.buttons.btnEquip.SetActive(false);
 			gunDetailInfoObjects.buttons.btnBreakthrough.SetActive(false);
 			gunDetailInfoObjects.buttons.btnEquiped.SetActive(false);
-			ObscuredInt level = Singleton<CharacterDataController>.Instance.currentCharacterData.Level;
-			ObscuredInt levelRequire = currentGunData.LevelRequire;
 			// The required level is shown only while the player is below it.
-			if ((int)level < (int)levelRequire)
+			if ((int)Singleton<CharacterDataController>.Instance.currentCharacterData.Level < (int)currentGunData.LevelRequire)
 			{
 				gunDetailInfoObjects.txtUnlockAtLevelAlert.gameObject.SetActive(true);
 				gunDetailInfoObjects.txtUnlockAtLevelVale.text = currentGunData.LevelRequire.ToString();
@@ -396,23 +383,18 @@ public class GunPanelController : MonoBehaviour
 			gunDetailInfoObjects.fragsRequireToUnlock.Set("GunFrags_" + (string)currentGunData.ID, currentGunData.Frags, currentGunData.Price);
 		}
 		gunDetailInfoObjects.goValuesRoot.ClearAllChilds();
-		int num = 0;
-		GunValueItem component;
+		int row = 0;
 		// Rows 0 to 3 are the first four ValueType entries. The fifth row shows the ability and
 		// uses slot 4.
-		while (num < 4)
+		while (row < 4)
 		{
-			component = gunDetailInfoObjects.goValuesRoot.AddChild(gunDetailInfoObjects.pfvalueItem).GetComponent<GunValueItem>();
-			component.Set((GunDataController.ValueType)num, currentGunData);
-			num++;
+			gunDetailInfoObjects.goValuesRoot.AddChild(gunDetailInfoObjects.pfvalueItem).GetComponent<GunValueItem>().Set((GunDataController.ValueType)row, currentGunData);
+			row++;
 		}
-		component = gunDetailInfoObjects.goValuesRoot.AddChild(gunDetailInfoObjects.pfvalueItem).GetComponent<GunValueItem>();
-		component.Set("Ability", currentGunData.Ability, currentGunData.OtherParameters, 4);
-		ObscuredInt breakthroughTimes = currentGunData.BreakthroughTimes;
-		ObscuredInt maxBreakthroughTimes = Singleton<GunDataController>.Instance.baseData.MaxBreakthroughTimes;
+		gunDetailInfoObjects.goValuesRoot.AddChild(gunDetailInfoObjects.pfvalueItem).GetComponent<GunValueItem>().Set("Ability", currentGunData.Ability, currentGunData.OtherParameters, 4);
 		// With no cap, the breakthrough button stays usable. At the cap it is disabled and "max"
 		// replaces the fragment cost.
-		if ((int)maxBreakthroughTimes == -1)
+		if ((int)Singleton<GunDataController>.Instance.baseData.MaxBreakthroughTimes == -1)
 		{
 			gunDetailInfoObjects.buttons.btnBreakthrough.GetComponent<ButtonController>().enabled = true;
 			gunDetailInfoObjects.buttons.fragsRequire.SetActive(true);
@@ -420,9 +402,7 @@ public class GunPanelController : MonoBehaviour
 		}
 		else
 		{
-			breakthroughTimes = currentGunData.BreakthroughTimes;
-			maxBreakthroughTimes = Singleton<GunDataController>.Instance.baseData.MaxBreakthroughTimes;
-			if ((int)breakthroughTimes >= (int)maxBreakthroughTimes)
+			if ((int)currentGunData.BreakthroughTimes >= (int)Singleton<GunDataController>.Instance.baseData.MaxBreakthroughTimes)
 			{
 				gunDetailInfoObjects.buttons.btnBreakthrough.GetComponent<ButtonController>().enabled = false;
 				gunDetailInfoObjects.buttons.fragsRequire.SetActive(false);
@@ -442,20 +422,15 @@ public class GunPanelController : MonoBehaviour
 		// The cap and fragment checks are repeated here so the action is refused even if the
 		// button was reached anyway.
 		TutorialController.CheckAndHide(TutorialDataController.TutorialID.Tutorial_BreakthroughGun, true, true);
-		ObscuredInt maxBreakthroughTimes = Singleton<GunDataController>.Instance.baseData.MaxBreakthroughTimes;
-		if ((int)maxBreakthroughTimes != -1)
+		if ((int)Singleton<GunDataController>.Instance.baseData.MaxBreakthroughTimes != -1)
 		{
-			ObscuredInt breakthroughTimes = currentGunData.BreakthroughTimes;
-			maxBreakthroughTimes = Singleton<GunDataController>.Instance.baseData.MaxBreakthroughTimes;
-			if ((int)breakthroughTimes >= (int)maxBreakthroughTimes)
+			if ((int)currentGunData.BreakthroughTimes >= (int)Singleton<GunDataController>.Instance.baseData.MaxBreakthroughTimes)
 			{
 				return;
 			}
 		}
 		ObscuredInt priceBreakthrough = Singleton<GunDataController>.Instance.GetPriceBreakthrough(currentGunData.ID);
-		ObscuredInt frags = currentGunData.Frags;
-		ObscuredInt obscuredInt = priceBreakthrough;
-		if ((int)frags >= (int)obscuredInt)
+		if ((int)currentGunData.Frags >= (int)priceBreakthrough)
 		{
 			// Touch stays blocked for the whole sequence. It is released only when the completion
 			// dialog's close callback runs.
@@ -472,8 +447,7 @@ public class GunPanelController : MonoBehaviour
 			{
 				gunDetailInfoObjects.blackPanel.SetActive(true);
 				gunDetailInfoObjects.blackPanel.GetComponent<Animator>().Play("ShowBlackPanel");
-				string upgrading = ScriptLocalization.Get("Upgrading");
-				SetStatus(upgrading);
+				SetStatus(ScriptLocalization.Get("Upgrading"));
 				GameObject rechargeEffect = EffectController.CreateEffect("Eff_UpgradeRecharge", Vector3.zero, Singleton<UIMenuController>.Instance.assignObjects.showRoot.Gun.EffectRoot, 1.2f);
 				Singleton<AudioController>.Instance.PlaySound("snd_upgrading", -1f, true);
 				this.WaitAndDo(1.6f, delegate
@@ -525,19 +499,15 @@ public class GunPanelController : MonoBehaviour
 
 	public void BuyGunButtonOnClick()
 	{
-		ObscuredInt levelRequire = currentGunData.LevelRequire;
-		ObscuredInt level = Singleton<CharacterDataController>.Instance.currentCharacterData.Level;
 		// The level requirement is checked before fragments, so a player who is under-levelled
 		// sees the level message even when they have enough fragments.
-		if ((int)levelRequire > (int)level)
+		if ((int)currentGunData.LevelRequire > (int)Singleton<CharacterDataController>.Instance.currentCharacterData.Level)
 		{
 			DialogController.ShowConfirmAlertDialog(ScriptLocalization.Get("AlertDialog/Can not buy"), ScriptLocalization.Get("AlertDialog/Can not buy gun content"), true, false, null, null, "Ok", "No");
 		}
 		else
 		{
-			ObscuredInt frags = currentGunData.Frags;
-			ObscuredInt price = currentGunData.Price;
-			if ((int)frags >= (int)price)
+			if ((int)currentGunData.Frags >= (int)currentGunData.Price)
 			{
 				// After buying, only this list item is refreshed as unlocked. It keeps its place
 				// among the locked guns until Set rebuilds the list.

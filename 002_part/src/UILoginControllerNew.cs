@@ -69,11 +69,11 @@ public class UILoginControllerNew : MonoBehaviour
 	{
 		// Returning players are logged in automatically with the type saved on their last success.
 		// Any stored value other than Facebook falls back to CustomID.
-		bool flag = PlayerPrefs.GetInt("isLoggedInBefore", 0) != 0;
-		if (flag)
+		bool isLoggedInBefore = PlayerPrefs.GetInt("isLoggedInBefore", 0) != 0;
+		if (isLoggedInBefore)
 		{
-			string @string = PlayerPrefs.GetString("loggedInType", string.Empty);
-			if (@string == PlayFabManager.LoginType.Facebook.ToString())
+			string savedLoginType = PlayerPrefs.GetString("loggedInType", string.Empty);
+			if (savedLoginType == PlayFabManager.LoginType.Facebook.ToString())
 			{
 				StartLogin(PlayFabManager.LoginType.Facebook);
 			}
@@ -101,12 +101,12 @@ public class UILoginControllerNew : MonoBehaviour
 		// Skips opening a second loading dialog if one is already on screen.
 		if (UnityEngine.Object.FindObjectOfType<LoadingAlertDialog>() == null)
 		{
-			string text = ScriptLocalization.Get("LoginWithFacebook") + "...";
+			string message = ScriptLocalization.Get("LoginWithFacebook") + "...";
 			if (loginType == PlayFabManager.LoginType.CustomID)
 			{
-				text = ScriptLocalization.Get("LoginAsGuest") + "...";
+				message = ScriptLocalization.Get("LoginAsGuest") + "...";
 			}
-			DialogController.ShowLoadingAlertDialog(text, false);
+			DialogController.ShowLoadingAlertDialog(message, false);
 		}
 		if (loginType == PlayFabManager.LoginType.Facebook)
 		{
@@ -182,7 +182,7 @@ public class UILoginControllerNew : MonoBehaviour
 		Singleton<PlayFabManager>.Instance.GetPlayerProfile(delegate(GetPlayerProfileResult res)
 		{
 			IncreaseProgress();
-			Singleton<PlayFabManager>.Instance.GetUserAccountInfo(delegate(PlayFab.ServerModels.GetUserAccountInfoResult res1)
+			Singleton<PlayFabManager>.Instance.GetUserAccountInfo(delegate(PlayFab.ServerModels.GetUserAccountInfoResult accountInfo)
 			{
 				IncreaseProgress();
 				// These loads run in parallel and only set their flag. The progress chain
@@ -292,15 +292,15 @@ public class UILoginControllerNew : MonoBehaviour
 											// The chain can finish before the parallel loads do.
 											// In that case Go is polled every second until all
 											// flags are set.
-											bool flag = true;
-											foreach (bool flag2 in separateLoaded)
+											bool isLoaded = true;
+											foreach (bool isPartLoaded in separateLoaded)
 											{
-												if (!flag2)
+												if (!isPartLoaded)
 												{
-													flag = false;
+													isLoaded = false;
 												}
 											}
-											if (flag)
+											if (isLoaded)
 											{
 												Go();
 											}
@@ -329,21 +329,20 @@ public class UILoginControllerNew : MonoBehaviour
 		{
 			totalTask = 9;
 		}
-		float num = 1f / totalTask;
-		loadingAmount += num;
+		loadingAmount += 1f / totalTask;
 	}
 
 	private void Go()
 	{
-		bool flag = true;
-		foreach (bool flag2 in separateLoaded)
+		bool isLoaded = true;
+		foreach (bool isPartLoaded in separateLoaded)
 		{
-			if (!flag2)
+			if (!isPartLoaded)
 			{
-				flag = false;
+				isLoaded = false;
 			}
 		}
-		if (flag)
+		if (isLoaded)
 		{
 			CancelInvoke("Go");
 		}

@@ -386,8 +386,7 @@ public class UILoginController : Singleton<UILoginController>
         {
             totalTask = 32;
         }
-        float value = (float)(1.0f / totalTask);
-        loadingAmount += value;
+        loadingAmount += 1.0f / totalTask;
     }
     #endregion
 

@@ -3,9 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using ExtensionPlugins;
 using I2.Loc;
-using EnhancedUI.EnhancedScroller;
 using CodeStage.AntiCheat.ObscuredTypes;
-using InApp = UnityEngine.Purchasing;
 
 /// <summary>
 /// One card in the random bonus reward dialog. It shows a reward title and icon and plays its open

@@ -1,7 +1,5 @@
 using UnityEngine;
 using I2.Loc;
-using EnhancedUI;
-using EnhancedUI.EnhancedScroller;
 using ExtensionPlugins;
 using UnityEngine.UI;
 

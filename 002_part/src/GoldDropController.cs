@@ -27,10 +27,10 @@ public class GoldDropController : MonoBehaviour
     {
         if (obj.tag == "Player")
         {
-            var photonPlayer = obj.GetComponent<CharacterControllerInMatch>().isMine;
+            var isMine = obj.GetComponent<CharacterControllerInMatch>().isMine;
             // Only a character whose isMine is true collects; other players' contacts leave the
             // coin in place.
-            if (photonPlayer)
+            if (isMine)
             {
                 // Each pickup adds exactly 1, whatever goldValue was passed to DropGold.
                 Singleton<RewardDataController>.Instance.currentRewardInMatch.GoldEarned += 1;

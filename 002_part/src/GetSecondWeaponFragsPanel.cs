@@ -32,10 +32,9 @@ public class GetSecondWeaponFragsPanel : MonoBehaviour
         // Cleared first so that calling FirstSet again rebuilds the list instead of adding a
         // second copy of every box.
         assignObjects.listFragsBoxGrid.ClearAllChilds();
-        foreach (var item in Singleton<SecondWeaponDataController>.Instance.listFragsBox)
+        foreach (var fragsBoxData in Singleton<SecondWeaponDataController>.Instance.listFragsBox)
         {
-            var fragsBox = Instantiate(prefab, assignObjects.listFragsBoxGrid.transform).GetComponent<SecondWeaponFragsBoxController>();
-            fragsBox.Set(item.ID);
+            Instantiate(prefab, assignObjects.listFragsBoxGrid.transform).GetComponent<SecondWeaponFragsBoxController>().Set(fragsBoxData.ID);
         }
     }
 

@@ -69,8 +69,7 @@ public class GunFragsBoxController : MonoBehaviour
 		GameObject preb = Resources.Load<GameObject>("FragsIcon");
 		foreach (string fragsID in listGunFragsID)
 		{
-			FragsIcon item = assignObjects.listGunFragsGrid.AddChild(preb).GetComponent<FragsIcon>();
-			item.Set(fragsID);
+			assignObjects.listGunFragsGrid.AddChild(preb).GetComponent<FragsIcon>().Set(fragsID);
 		}
 
 		assignObjects.openButton.SetActive(false);

@@ -503,8 +503,7 @@ public class MatchOverDialog : MonoBehaviour
             {
                 for (int i = 0; i < missingPlayer; i++)
                 {
-                    var item = assignObjects.listPlayerLeftRoot.AddChild(assignObjects.listPlayerItemInZombieMatch).GetComponent<ListPlayerInZombieMatchItem>();
-                    item.SetNoPlayer();
+                    assignObjects.listPlayerLeftRoot.AddChild(assignObjects.listPlayerItemInZombieMatch).GetComponent<ListPlayerInZombieMatchItem>().SetNoPlayer();
                 }
             }
         }

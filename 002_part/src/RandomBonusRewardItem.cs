@@ -49,8 +49,7 @@ public class RandomBonusRewardItem : MonoBehaviour
 		} else if (rewardData.RewardID.ToString ().Contains ("Gemstone")) {
 			ID = "Gemstone";
 		}
-		string title = ScriptLocalization.Get (ID);
-		assignObjects.title.text = title;
+		assignObjects.title.text = ScriptLocalization.Get (ID);
 		assignObjects.rewardItem.Set (rewardData, false, true);
 	}
 	public void OpenByPlayer()

@@ -75,7 +75,7 @@ public class GunValueItem : MonoBehaviour
 		bool isAtMax = IsAtMaxUpgrade();
 		assignObjects.priceRoot.SetActive(!isAtMax);
 		assignObjects.maxRoot.SetActive(isAtMax);
-		bool canUpgrade = (bool)gunData.IsUnlocked && !isAtMax;
+		bool canUpgrade = gunData.IsUnlocked && !isAtMax;
 		SetUpgradeButtonEnabled(canUpgrade);
 		assignObjects.upgradeIcon.color = canUpgrade ? Color.white : Color.gray;
 	}
@@ -137,7 +137,7 @@ public class GunValueItem : MonoBehaviour
 	{
 		// Any press ends the upgrade step of the tutorial.
 		TutorialController.CheckAndHide(TutorialDataController.TutorialID.Tutorial_UpgradeGun, true, true);
-		if (gunData == null || !(bool)gunData.IsUnlocked || IsAtMaxUpgrade())
+		if (gunData == null || !gunData.IsUnlocked || IsAtMaxUpgrade())
 		{
 			return;
 		}

@@ -77,7 +77,7 @@ public class ToBool : PlainValueConverter<ObscuredBool>
 	protected override ObscuredBool FromPlain(object value)
 	{
 		if (value is string text)
-			return bool.TryParse(text, out bool flag) ? flag : double.Parse(text, CultureInfo.InvariantCulture) != 0;
+			return bool.TryParse(text, out bool parsed) ? parsed : double.Parse(text, CultureInfo.InvariantCulture) != 0;
 		return Convert.ToBoolean(value, CultureInfo.InvariantCulture);
 	}
 }

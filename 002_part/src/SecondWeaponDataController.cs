@@ -793,14 +793,14 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
     /// </summary>
     public int GetPriceForNextUpgrade(string secondWeaponID, ValueType valueType)
     {
-        SecondWeaponData secondWeaponDataByID = GetSecondWeaponDataByID(secondWeaponID);
-        return (int)Master.IncreaseValues(secondWeaponDataByID.FirstPriceUpgrade, secondWeaponDataByID.UpgradedTimes[(int)valueType], baseData.percentPriceIncreasePerUpgrade, true);
+        SecondWeaponData secondWeaponData = GetSecondWeaponDataByID(secondWeaponID);
+        return (int)Master.IncreaseValues(secondWeaponData.FirstPriceUpgrade, secondWeaponData.UpgradedTimes[(int)valueType], baseData.percentPriceIncreasePerUpgrade, true);
     }
 
     public int GetPriceBreakthrough(string secondWeaponID)
     {
-        SecondWeaponData secondWeaponDataByID = GetSecondWeaponDataByID(secondWeaponID);
-        return secondWeaponDataByID.FirstPriceBreakthrough + (int)secondWeaponDataByID.BreakthroughTimes * (int)secondWeaponDataByID.IncreasePricePerBreakthough;
+        SecondWeaponData secondWeaponData = GetSecondWeaponDataByID(secondWeaponID);
+        return secondWeaponData.FirstPriceBreakthrough + (int)secondWeaponData.BreakthroughTimes * (int)secondWeaponData.IncreasePricePerBreakthough;
     }
 
     /// <summary>
@@ -809,7 +809,7 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
     /// </summary>
     public void UpgradeSecondWeapon(string secondWeaponID, ValueType valueType, Action onComplete = null, Action onFail = null)
     {
-        SecondWeaponData secondWeaponDataByID = GetSecondWeaponDataByID(secondWeaponID);
+        SecondWeaponData secondWeaponData = GetSecondWeaponDataByID(secondWeaponID);
         int priceForNextUpgrade = GetPriceForNextUpgrade(secondWeaponID, valueType);
         Debug.Log("Price:" + priceForNextUpgrade);
         if ((int)Singleton<CurrencyController>.Instance.Gold >= priceForNextUpgrade)
@@ -836,9 +836,9 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
     /// </summary>
     public void BreakthroughSecondWeapon(string secondWeaponID, Action onComplete = null, Action onFail = null)
     {
-        SecondWeaponData secondWeaponDataByID = GetSecondWeaponDataByID(secondWeaponID);
+        SecondWeaponData secondWeaponData = GetSecondWeaponDataByID(secondWeaponID);
         int priceBreakthrough = GetPriceBreakthrough(secondWeaponID);
-        if ((int)secondWeaponDataByID.Frags >= priceBreakthrough)
+        if ((int)secondWeaponData.Frags >= priceBreakthrough)
         {
             dataOnServer.ListSecondWeapon.Find((SecondWeaponDataOnServer x) => x.SecondWeaponID == secondWeaponID).BreakthroughTimes++;
             SetData();
@@ -861,12 +861,12 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
     /// </summary>
     public void BuySecondWeapon(string secondWeaponID, Action onComplete = null, Action onFail = null)
     {
-        SecondWeaponData secondWeaponDataByID = GetSecondWeaponDataByID(secondWeaponID);
-        ObscuredInt price = secondWeaponDataByID.Price;
-        if ((int)secondWeaponDataByID.Frags >= (int)price)
+        SecondWeaponData secondWeaponData = GetSecondWeaponDataByID(secondWeaponID);
+        ObscuredInt price = secondWeaponData.Price;
+        if ((int)secondWeaponData.Frags >= (int)price)
         {
             UnlockSecondWeapon(secondWeaponID, false);
-            SubtractSecondWeaponFrags(secondWeaponID, (int)secondWeaponDataByID.Price);
+            SubtractSecondWeaponFrags(secondWeaponID, (int)secondWeaponData.Price);
             SaveDataOnServer();
             if (onComplete != null)
             {

@@ -248,9 +248,9 @@ public class UILoginController : Singleton<UILoginController>
                                                     IncreaseProgress();
 
                                                     bool isLoaded = true;
-                                                    foreach (var isContinue in separateLoaded)
+                                                    foreach (var isPartLoaded in separateLoaded)
                                                     {
-                                                        if (isContinue == false)
+                                                        if (isPartLoaded == false)
                                                         {
                                                             isLoaded = false;
                                                         }
@@ -393,9 +393,9 @@ public class UILoginController : Singleton<UILoginController>
     void Go()
     {
         bool isLoaded = true;
-        foreach (var isContinue in separateLoaded)
+        foreach (var isPartLoaded in separateLoaded)
         {
-            if (isContinue == false)
+            if (isPartLoaded == false)
             {
                 isLoaded = false;
             }

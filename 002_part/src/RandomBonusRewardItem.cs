@@ -3,9 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using ExtensionPlugins;
 using I2.Loc;
-using EnhancedUI.EnhancedScroller;
 using CodeStage.AntiCheat.ObscuredTypes;
-using InApp = UnityEngine.Purchasing;
 
 /// <summary>
 /// One card in the random bonus reward dialog. It shows a reward title and icon and plays its open
@@ -51,8 +49,7 @@ public class RandomBonusRewardItem : MonoBehaviour
 		} else if (rewardData.RewardID.ToString ().Contains ("Gemstone")) {
 			ID = "Gemstone";
 		}
-		string title = ScriptLocalization.Get (ID);
-		assignObjects.title.text = title;
+		assignObjects.title.text = ScriptLocalization.Get (ID);
 		assignObjects.rewardItem.Set (rewardData, false, true);
 	}
 	public void OpenByPlayer()

@@ -248,9 +248,9 @@ public class UILoginController : Singleton<UILoginController>
                                                     IncreaseProgress();
 
                                                     bool isLoaded = true;
-                                                    foreach (var isContinue in separateLoaded)
+                                                    foreach (var isPartLoaded in separateLoaded)
                                                     {
-                                                        if (isContinue == false)
+                                                        if (isPartLoaded == false)
                                                         {
                                                             isLoaded = false;
                                                         }
@@ -386,17 +386,16 @@ public class UILoginController : Singleton<UILoginController>
         {
             totalTask = 32;
         }
-        float value = (float)(1.0f / totalTask);
-        loadingAmount += value;
+        loadingAmount += 1.0f / totalTask;
     }
     #endregion
 
     void Go()
     {
         bool isLoaded = true;
-        foreach (var isContinue in separateLoaded)
+        foreach (var isPartLoaded in separateLoaded)
         {
-            if (isContinue == false)
+            if (isPartLoaded == false)
             {
                 isLoaded = false;
             }

@@ -314,15 +314,15 @@ public class ZombieController : MonoBehaviour
         // This sentinel distance is larger than any expected gap. Dead players are skipped, and if
         // every player is dead the zombie wanders to a random spawn point.
         float minDistance = 100000000;
-        foreach (CharacterControllerInMatch p in ZombieMatchController.Instance.listPlayer)
+        foreach (CharacterControllerInMatch candidate in ZombieMatchController.Instance.listPlayer)
         {
-            if (p.action == CharacterControllerInMatch.Actions.Dead) continue;
+            if (candidate.action == CharacterControllerInMatch.Actions.Dead) continue;
 
-            float d = Vector3.Distance(transform.position, p.transform.position);
-            if (d < minDistance)
+            float distance = Vector3.Distance(transform.position, candidate.transform.position);
+            if (distance < minDistance)
             {
-                minDistance = d;
-                player = p.gameObject;
+                minDistance = distance;
+                player = candidate.gameObject;
             }
         }
 
@@ -378,10 +378,10 @@ public class ZombieController : MonoBehaviour
         }
         else
         {
-            float distance2 = Vector3.Distance(transform.position, moveToPosition);
+            float wanderPointDistance = Vector3.Distance(transform.position, moveToPosition);
 
             // Within 0.8 units of the wander point, a new random spawn point is chosen.
-            if (distance2 <= 0.8f)
+            if (wanderPointDistance <= 0.8f)
             {
                 moveToPosition = ZombieMatchController.Instance.listSpawnPoint[Random.Range(0, ZombieMatchController.Instance.listSpawnPoint.Count)];
             }
@@ -720,7 +720,7 @@ public class ZombieController : MonoBehaviour
         lastHitByPlayerID = hitByPlayerID;
         // Armour cuts damage by Armor/500 of itself. Armor 100 removes 20%, so 50 damage becomes
         // 40. Armor 500 removes all of it.
-        damage -= damage * ((float)((float)data.Armor / 10f) / 50f);
+        damage -= damage * (((float)data.Armor / 10f) / 50f);
 
         CharacterControllerInMatch player = ZombieMatchController.Instance.GetPlayerByID(hitByPlayerID);
         // Score gains the damage after crit, dodge and armour, truncated to an integer.
@@ -729,7 +729,7 @@ public class ZombieController : MonoBehaviour
 
         if (player.isMine)
         {
-            GameObject healthLost = Instantiate(assignObjects.healthLost, assignObjects.healthLostRoot.transform) as GameObject;
+            GameObject healthLost = Instantiate(assignObjects.healthLost, assignObjects.healthLostRoot.transform);
             healthLost.GetComponentInChildren<Text>(true).text = "-" + (int)damage;
 
             healthLost.GetComponent<Animation>().clip = healthLost.GetComponent<Animation>().GetClip("HealthLostZombie_" + Random.Range(1, 3));
@@ -881,8 +881,7 @@ public class ZombieController : MonoBehaviour
             // passed to LookRotation.
             if (lookDirection != Vector3.zero)
             {
-                Quaternion lookRotation = Quaternion.LookRotation(lookDirection);
-                transform.rotation = lookRotation;
+                transform.rotation = Quaternion.LookRotation(lookDirection);
             }
         }
     }

@@ -167,8 +167,8 @@ public class UIMenuController : Singleton<UIMenuController>
 			// FindObjectsOfType returns only active colliders, so this disables those present
 			// after the 0.5 s wait; colliders activated later stay enabled.
 			var colliders = FindObjectsOfType<Collider>();
-			foreach (var item in colliders)
-				item.enabled = false;
+			foreach (var collider in colliders)
+				collider.enabled = false;
 
 			// CheckTutorial runs first so that a started tutorial sets currentTutorialID; the
 			// top-up, notice and rating checks after it each open nothing while a tutorial is
@@ -408,19 +408,19 @@ public class UIMenuController : Singleton<UIMenuController>
 	{
 		if (usingAnimation)
 		{
-			string isString = isShow ? "Show" : "Hide";
+			string showOrHide = isShow ? "Show" : "Hide";
 			string partString = part.ToString();
 			if (part == UIPart.All)
 			{
 				// Animator layers 0, 1 and 2 line up with the Upper, Middle and Bottom enum
 				// values. All is -1, so it plays each layer by hand. State names look like
 				// "HideUpperUIMenu".
-				assignObjects.animator.Play(isString + "UpperUIMenu", 0);
-				assignObjects.animator.Play(isString + "MiddleUIMenu", 1);
-				assignObjects.animator.Play(isString + "BottomUIMenu", 2);
+				assignObjects.animator.Play(showOrHide + "UpperUIMenu", 0);
+				assignObjects.animator.Play(showOrHide + "MiddleUIMenu", 1);
+				assignObjects.animator.Play(showOrHide + "BottomUIMenu", 2);
 			}
 			else
-				assignObjects.animator.Play(isString + partString + "UIMenu", (int)part);
+				assignObjects.animator.Play(showOrHide + partString + "UIMenu", (int)part);
 		}
 		else
 		{

@@ -401,16 +401,16 @@ public class RewardDataController : Singleton<RewardDataController> {
         }
     }
 
-    public void EarnEXP(float val)
+    public void EarnEXP(float exp)
     {
         // These accumulate over the current match in currentRewardInMatch. Nothing here resets
         // them.
-        currentRewardInMatch.EXPEarned += val;
+        currentRewardInMatch.EXPEarned += exp;
     }
 
-    public void EarnGold(int val)
+    public void EarnGold(int gold)
     {
-        currentRewardInMatch.GoldEarned += val;
+        currentRewardInMatch.GoldEarned += gold;
     }
 
     public ObscuredFloat GetEXPKilledEnemy(int levelPlayerKilled, int levelPlayerWereKilled)
@@ -418,11 +418,11 @@ public class RewardDataController : Singleton<RewardDataController> {
         // A bonus applies only when the victim outranks the killer. With defaults 10, 1 and max
         // 10, a gap of 5 gives 15 EXP, a gap of 20 gives the capped 20, and a lower-level victim
         // gives the base 10.
-        var temp = levelPlayerWereKilled - levelPlayerKilled;
+        var levelGap = levelPlayerWereKilled - levelPlayerKilled;
         var bonus = 0f;
-        if (temp > 0)
+        if (levelGap > 0)
         {
-            bonus = temp * (float)baseData.rewardInMatch.EXPChangingPerKillPerDiffLevel;
+            bonus = levelGap * (float)baseData.rewardInMatch.EXPChangingPerKillPerDiffLevel;
             if (bonus > (float)baseData.rewardInMatch.MaxEXPChangingPerKillPerDiffLevel)
             {
                 bonus = (float)baseData.rewardInMatch.MaxEXPChangingPerKillPerDiffLevel;
@@ -454,11 +454,11 @@ public class RewardDataController : Singleton<RewardDataController> {
     {
         // With defaults 20, 2 and max 20, a gap of 4 gives 28 gold, a gap of 15 gives the capped
         // 40, and no positive gap gives the base 20.
-        var temp = levelPlayerWereKilled - levelPlayerKilled;
+        var levelGap = levelPlayerWereKilled - levelPlayerKilled;
         var bonus = 0;
-        if (temp > 0)
+        if (levelGap > 0)
         {
-            bonus = temp * (int)baseData.rewardInMatch.GoldChangingPerKillPerDiffLevel;
+            bonus = levelGap * (int)baseData.rewardInMatch.GoldChangingPerKillPerDiffLevel;
             if (bonus > (int)baseData.rewardInMatch.MaxGoldChangingPerKillPerDiffLevel)
             {
                 bonus = (int)baseData.rewardInMatch.MaxGoldChangingPerKillPerDiffLevel;
@@ -490,21 +490,21 @@ public class RewardDataController : Singleton<RewardDataController> {
         List<RewardData> listReturn = new List<RewardData>();
         for (int i = 0; i < numberOfReward; i++)
         {
-            int random = UnityEngine.Random.Range(0, 100);
+            int roll = UnityEngine.Random.Range(0, 100);
             int tempTotalRate = 0;
-            float temp = 0;
+            float bandStart = 0;
             RandomRewardData.RewardDetail rewardDetail = new RandomRewardData.RewardDetail();
             for (int j = 0; j < randomRewardData.ListRewardDetail.Count; j++)
             {
                 // Bands are cumulative over RatePick. For rates 50, 30, 20 the roll 0–49 picks the
                 // first, 50–79 the second and 80–99 the third. The int Range is exclusive at the
                 // top, so the roll stops at 99.
-                if (random >= temp && random < temp + (float)randomRewardData.ListRewardDetail[j].RatePick)
+                if (roll >= bandStart && roll < bandStart + (float)randomRewardData.ListRewardDetail[j].RatePick)
                 {
                     rewardDetail = randomRewardData.ListRewardDetail[j];
                     break;
                 }
-                temp += (float)randomRewardData.ListRewardDetail[j].RatePick;
+                bandStart += (float)randomRewardData.ListRewardDetail[j].RatePick;
             }
 
             // The placeholder still has its default ID when no band was hit. That happens when
@@ -514,40 +514,40 @@ public class RewardDataController : Singleton<RewardDataController> {
             {
                 rewardDetail = randomRewardData.ListRewardDetail[UnityEngine.Random.Range(0, randomRewardData.ListRewardDetail.Count)];
             }
-            var tempRewardID = rewardDetail.RewardID;
+            var rewardID = rewardDetail.RewardID;
             // The quantity is one uniformly chosen element of the entry's Quantity array, so every
             // entry that can be picked needs at least one element.
-            var tempQuantity = rewardDetail.Quantity[UnityEngine.Random.Range(0, rewardDetail.Quantity.Length)];
+            var quantity = rewardDetail.Quantity[UnityEngine.Random.Range(0, rewardDetail.Quantity.Length)];
             if (((string)rewardDetail.RewardID).Contains("BuffItem"))
             {
                 // An ID with an underscore names a concrete buff item. A bare "BuffItem" is
                 // replaced by a random one from the buff item catalog.
                 if (((string)rewardDetail.RewardID).Contains("_"))
                 {
-                    tempRewardID = rewardDetail.RewardID;
+                    rewardID = rewardDetail.RewardID;
                 }
                 else
                 {
-                    var data = Singleton<ItemDataController>.Instance.baseData.listBuffItem[UnityEngine.Random.Range(0, Singleton<ItemDataController>.Instance.baseData.listBuffItem.Count)];
-                    tempRewardID = data.ID;
+                    var buffItem = Singleton<ItemDataController>.Instance.baseData.listBuffItem[UnityEngine.Random.Range(0, Singleton<ItemDataController>.Instance.baseData.listBuffItem.Count)];
+                    rewardID = buffItem.ID;
                 }
             }
             else if (((string)rewardDetail.RewardID).Contains("Item"))
             {
                 if (((string)rewardDetail.RewardID).Contains("_"))
                 {
-                    tempRewardID = rewardDetail.RewardID;
+                    rewardID = rewardDetail.RewardID;
                 }
                 else
                 {
-                    var data = Singleton<ItemDataController>.Instance.baseData.listItem[UnityEngine.Random.Range(0, Singleton<ItemDataController>.Instance.baseData.listItem.Count)];
+                    var item = Singleton<ItemDataController>.Instance.baseData.listItem[UnityEngine.Random.Range(0, Singleton<ItemDataController>.Instance.baseData.listItem.Count)];
                     // Items whose ID contains "Energy" are rerolled until a different item comes
                     // up. This keeps them out of random item rewards.
-                    while (((string)data.ID).Contains("Energy"))
+                    while (((string)item.ID).Contains("Energy"))
                     {
-                        data = Singleton<ItemDataController>.Instance.baseData.listItem[UnityEngine.Random.Range(0, Singleton<ItemDataController>.Instance.baseData.listItem.Count)];
+                        item = Singleton<ItemDataController>.Instance.baseData.listItem[UnityEngine.Random.Range(0, Singleton<ItemDataController>.Instance.baseData.listItem.Count)];
                     }
-                    tempRewardID = data.ID;
+                    rewardID = item.ID;
                 }
             }
             else if (((string)rewardDetail.RewardID).Contains("GunFragsBox"))
@@ -556,15 +556,15 @@ public class RewardDataController : Singleton<RewardDataController> {
                 // Boxes are resolved now by a recursive draw, and only the first fragment drawn is
                 // kept, so the returned list never holds a box ID.
                 var frags = GetRandomRewards(boxData.RandomFragsData);
-                tempRewardID = frags[0].RewardID;
-                tempQuantity = frags[0].Quantity;
+                rewardID = frags[0].RewardID;
+                quantity = frags[0].Quantity;
             }
             else if (((string)rewardDetail.RewardID).Contains("SecondWeaponFragsBox"))
             {
                 var boxData = Singleton<SecondWeaponDataController>.Instance.GetFragsBoxDataByID(rewardDetail.RewardID);
                 var frags = GetRandomRewards(boxData.RandomFragsData);
-                tempRewardID = frags[0].RewardID;
-                tempQuantity = frags[0].Quantity;
+                rewardID = frags[0].RewardID;
+                quantity = frags[0].Quantity;
             }
             else if(((string)rewardDetail.RewardID).Contains("GemstoneChest"))
             {
@@ -572,23 +572,23 @@ public class RewardDataController : Singleton<RewardDataController> {
                 // chest as the reward.
                 var result = Singleton<GemstoneDataController>.Instance.GetGemstoneFromChest(rewardDetail.RewardID);
                 Debug.Log("Random GemstoneChest : " + result[0].RewardID + "-" + result[0].Quantity);
-                tempRewardID = result[0].RewardID;
-                tempQuantity = result[0].Quantity;
+                rewardID = result[0].RewardID;
+                quantity = result[0].Quantity;
             }
             else if (((string)rewardDetail.RewardID).Contains("GiftPack"))
             {
                 if (((string)rewardDetail.RewardID).Split('_').Length > 1)
                 {
-                    tempRewardID = rewardDetail.RewardID;
+                    rewardID = rewardDetail.RewardID;
                 }
                 else
                 {
                     // A bare GiftPack ID becomes one of GiftPack_00 to GiftPack_04, because the
                     // int Range excludes 5.
-                    tempRewardID = "GiftPack_0" + UnityEngine.Random.Range(0, 5);
+                    rewardID = "GiftPack_0" + UnityEngine.Random.Range(0, 5);
                 }
             }
-            listReturn.Add(new RewardData() { RewardID = tempRewardID, Quantity = tempQuantity });
+            listReturn.Add(new RewardData() { RewardID = rewardID, Quantity = quantity });
         }
         return listReturn;
     }

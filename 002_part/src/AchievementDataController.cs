@@ -399,21 +399,21 @@ public class AchievementDataController : Singleton<AchievementDataController>
         // values go through Master.IncreaseValues.
         if (((float)achievementItemBase.IncreaseValueAfterComplete).ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.').Length > 1)
         {
-            float highVal = 0;
-            float val = (int)achievementItemBase.FirstRequirementValue;
-            float inc = (float)achievementItemBase.IncreaseValueAfterComplete;
+            float previousRequirement = 0;
+            float requirement = (int)achievementItemBase.FirstRequirementValue;
+            float increasePercent = (float)achievementItemBase.IncreaseValueAfterComplete;
             
-            // Each step adds inc% of the previous step's increase, not of the whole value. With
+            // Each step adds increasePercent% of the previous step's increase, not of the whole value. With
             // FirstRequirementValue 100 and 10.5, step 2 gives 110.5 and step 3 gives 110.5 + 10.5
             // * 0.105 = 111.6025. The cast then truncates these to 110 and 111.
             for (int i = 1; i < step; i++)
             {
-                float range = val - highVal;
-                float incVal = (float)((float) range * (inc/100));
-                highVal = val;
-                val += incVal;
+                float lastIncrease = requirement - previousRequirement;
+                float increase = lastIncrease * (increasePercent/100);
+                previousRequirement = requirement;
+                requirement += increase;
             }
-            return (int) val;
+            return (int) requirement;
         }
         else
         {
@@ -450,18 +450,18 @@ public class AchievementDataController : Singleton<AchievementDataController>
     /// The save is not awaited, and the merged list is rebuilt at once. The local step changes
     /// whatever the save result.
     /// </summary>
-    public void IncreaseStepAchievement(string achievementID, int val = 1)
+    public void IncreaseStepAchievement(string achievementID, int amount = 1)
     {
         if (GetAchievementItemDataOnServer(achievementID) != null)
         {
-            GetAchievementItemDataOnServer(achievementID).Step += val;
+            GetAchievementItemDataOnServer(achievementID).Step += amount;
         }
         else
         {
             AchievementItemDataOnServer achievementItemDataOnServer = new AchievementItemDataOnServer();
             achievementItemDataOnServer.ID = achievementID;
             achievementItemDataOnServer.ProgressValue = 0;
-            achievementItemDataOnServer.Step += val;
+            achievementItemDataOnServer.Step += amount;
                     
             dataOnServer.ListAchievementItem.Add(achievementItemDataOnServer);   
         }
@@ -472,20 +472,20 @@ public class AchievementDataController : Singleton<AchievementDataController>
     }
     
     /// <summary>
-    /// An unknown ID gets a new entry at step 1 holding val. The save and rebuild work as in
+    /// An unknown ID gets a new entry at step 1 holding amount. The save and rebuild work as in
     /// IncreaseStepAchievement.
     /// </summary>
-    public void IncreaseProgressAchievement(string achievementID, int val = 1)
+    public void IncreaseProgressAchievement(string achievementID, int amount = 1)
     {
         if (GetAchievementItemDataOnServer(achievementID) != null)
         {
-            GetAchievementItemDataOnServer(achievementID).ProgressValue += val;
+            GetAchievementItemDataOnServer(achievementID).ProgressValue += amount;
         }
         else
         {
             AchievementItemDataOnServer achievementItemDataOnServer = new AchievementItemDataOnServer();
             achievementItemDataOnServer.ID = achievementID;
-            achievementItemDataOnServer.ProgressValue += val;
+            achievementItemDataOnServer.ProgressValue += amount;
             achievementItemDataOnServer.Step = 1;
                     
             dataOnServer.ListAchievementItem.Add(achievementItemDataOnServer);   

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using HashTable = ExitGames.Client.Photon.Hashtable;
 using I2.Loc;
 using ExtensionPlugins;
 using Newtonsoft.Json;
@@ -331,8 +330,7 @@ public class PhotonNetworkManager : Photon.PunBehaviour
         }
         else
         {
-            GameObject prefabLoad = Resources.Load<GameObject>(prefabName) as GameObject;
-            go = Instantiate(prefabLoad, position, rotation) as GameObject;
+            go = Instantiate(Resources.Load<GameObject>(prefabName), position, rotation);
         }
 
         if (parent != null)
@@ -357,8 +355,7 @@ public class PhotonNetworkManager : Photon.PunBehaviour
         }
         else
         {
-            GameObject prefabLoad = Resources.Load<GameObject>(prefabName) as GameObject;
-            go = Instantiate(prefabLoad, Vector3.zero, Quaternion.identity) as GameObject;
+            go = Instantiate(Resources.Load<GameObject>(prefabName), Vector3.zero, Quaternion.identity);
         }
 
         // The object is reset to the parent's local origin with unit scale.

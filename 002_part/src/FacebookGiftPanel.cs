@@ -42,8 +42,7 @@ public class FacebookGiftPanel : MonoBehaviour
 			// reflect the new claim.
 			Set ();
 
-			OpenGiftPackDialog dialog = DialogController.Show ("OpenGiftPackDialog", null, null, true, 1f, false).GetComponent<OpenGiftPackDialog> ();
-			dialog.Set (GiftCenterDataController.Instance.baseData.dailyShare.GiftPackID);
+			DialogController.Show ("OpenGiftPackDialog", null, null, true, 1f, false).GetComponent<OpenGiftPackDialog> ().Set (GiftCenterDataController.Instance.baseData.dailyShare.GiftPackID);
 		}, null);
 
 	}
@@ -56,8 +55,7 @@ public class FacebookGiftPanel : MonoBehaviour
 
 			Set ();
 
-			OpenGiftPackDialog dialog = DialogController.Show ("OpenGiftPackDialog", null, null, true, 1f, false).GetComponent<OpenGiftPackDialog> ();
-			dialog.Set (GiftCenterDataController.Instance.baseData.dailyInviteFriends.GiftPackID);
+			DialogController.Show ("OpenGiftPackDialog", null, null, true, 1f, false).GetComponent<OpenGiftPackDialog> ().Set (GiftCenterDataController.Instance.baseData.dailyInviteFriends.GiftPackID);
 		}, null);
 	}
 

@@ -34,9 +34,9 @@ public class LanguageItem : MonoBehaviour {
 
 		// Every language row in the scene is refreshed after the switch, so the ticks follow the
 		// new current language.
-		LanguageItem[] itemArr = FindObjectsOfType<LanguageItem>();
-		for (int i = 0; i < itemArr.Length; i ++) {
-			itemArr[i].Set(itemArr[i].languageName, itemArr[i].languageCode);
+		LanguageItem[] languageItems = FindObjectsOfType<LanguageItem>();
+		for (int i = 0; i < languageItems.Length; i ++) {
+			languageItems[i].Set(languageItems[i].languageName, languageItems[i].languageCode);
 		}
 	}
 }

@@ -4,7 +4,6 @@ using I2.Loc;
 using ExtensionPlugins;
 using System;
 using System.Collections.Generic;
-using Facebook.MiniJSON;
 
 public class GemstoneChestSelect : MonoBehaviour
 {

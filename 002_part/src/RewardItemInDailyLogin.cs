@@ -4,7 +4,6 @@ using ExtensionPlugins;
 using I2.Loc;
 using EnhancedUI.EnhancedScroller;
 using CodeStage.AntiCheat.ObscuredTypes;
-using InApp = UnityEngine.Purchasing;
 
 public class RewardItemInDailyLogin : RewardItem
 {

@@ -35,12 +35,12 @@ public class ItemRocketController : ItemInMatchController
 				if (target.tag == "Player")
 				{
 					target.GetComponent<CharacterControllerInMatch>().UnlockedTarget("LockedTargetByRocket");
-					target.GetComponent<CharacterControllerInMatch>().GetHit((float)this.data.Parameters[0], (string)player.data.ID, true);
+					target.GetComponent<CharacterControllerInMatch>().GetHit(this.data.Parameters[0], player.data.ID, true);
 				}
 				else if (target.tag == "Zombie")
 				{
 					target.GetComponent<ZombieController>().UnlockedTarget("LockedTargetByRocket");
-					target.GetComponent<ZombieController>().GetHit((float)this.data.Parameters[0], (string)player.data.ID, true);
+					target.GetComponent<ZombieController>().GetHit(this.data.Parameters[0], player.data.ID, true);
 				}
 				isStartFire = false;
 				Destroy(gameObject);

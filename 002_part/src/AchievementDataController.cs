@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using ExtensionPlugins;
 using Newtonsoft.Json;
-using UnityEngine;
 
 /// <summary>
 /// Holds achievement definitions from title data and per-player progress from player data. It

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ExtensionPlugins;
 
 public class FacebookGiftPanel : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using I2.Loc;
-using ExtensionPlugins;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 public class GemstoneInDetailController : MonoBehaviour

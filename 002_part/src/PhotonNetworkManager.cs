@@ -1,8 +1,6 @@
-using System.Collections;
 using UnityEngine;
 using I2.Loc;
 using ExtensionPlugins;
-using Newtonsoft.Json;
 
 /// <summary>
 /// Wraps PUN callbacks in stored actions. Each action is replaced by the next request and cleared

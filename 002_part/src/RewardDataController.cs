@@ -1,12 +1,9 @@
 using CodeStage.AntiCheat.ObscuredTypes;
-using DG.Tweening;
 using Facebook.Unity;
 using Newtonsoft.Json;
-using PlayFab;
 using PlayFab.ClientModels;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 using ExtensionPlugins;

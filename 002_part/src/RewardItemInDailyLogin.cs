@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ExtensionPlugins;
 using I2.Loc;
 using EnhancedUI.EnhancedScroller;
 using CodeStage.AntiCheat.ObscuredTypes;

@@ -1,8 +1,6 @@
-using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 using ExtensionPlugins;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 public class UIMenuController : Singleton<UIMenuController>
 {

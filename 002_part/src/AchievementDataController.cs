@@ -370,7 +370,7 @@ public class AchievementDataController : Singleton<AchievementDataController>
                 int step = 1;
                 if (GetAchievementItemDataOnServer(listAchievementItemData[i].ID) != null)
                 {
-                    step = (int)GetAchievementItemDataOnServer(listAchievementItemData[i].ID).Step;
+                    step = GetAchievementItemDataOnServer(listAchievementItemData[i].ID).Step;
                 }    
                 listAchievementItemData[i].ListReward[j].Quantity =(int) Master.IncreaseValues(
                     listAchievementItemData[i].ListReward[j].Quantity, step - 1,
@@ -390,7 +390,7 @@ public class AchievementDataController : Singleton<AchievementDataController>
         int step = 1;
         if (achievementItemOnServer != null)
         {
-            step = (int)achievementItemOnServer.Step;
+            step = achievementItemOnServer.Step;
         }
 
         // A percentage whose invariant text contains '.' uses the decaying formula below; other

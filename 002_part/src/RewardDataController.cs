@@ -444,7 +444,7 @@ public class RewardDataController : Singleton<RewardDataController> {
             }
             totalEXP += currentEXP;
         }
-        return (ObscuredFloat)totalEXP;
+        return totalEXP;
     }
 
     public int GetGoldKilledEnemy(int levelPlayerKilled, int levelPlayerWereKilled)

@@ -410,12 +410,12 @@ public class RewardDataController : Singleton<RewardDataController> {
         currentRewardInMatch.GoldEarned += gold;
     }
 
-    public ObscuredFloat GetEXPKilledEnemy(int levelPlayerKilled, int levelPlayerWereKilled)
+    public ObscuredFloat GetEXPKilledEnemy(int killerLevel, int victimLevel)
     {
         // A bonus applies only when the victim outranks the killer. With defaults 10, 1 and max
         // 10, a gap of 5 gives 15 EXP, a gap of 20 gives the capped 20, and a lower-level victim
         // gives the base 10.
-        var levelGap = levelPlayerWereKilled - levelPlayerKilled;
+        var levelGap = victimLevel - killerLevel;
         var bonus = 0f;
         if (levelGap > 0)
         {
@@ -447,11 +447,11 @@ public class RewardDataController : Singleton<RewardDataController> {
         return totalEXP;
     }
 
-    public int GetGoldKilledEnemy(int levelPlayerKilled, int levelPlayerWereKilled)
+    public int GetGoldKilledEnemy(int killerLevel, int victimLevel)
     {
         // With defaults 20, 2 and max 20, a gap of 4 gives 28 gold, a gap of 15 gives the capped
         // 40, and no positive gap gives the base 20.
-        var levelGap = levelPlayerWereKilled - levelPlayerKilled;
+        var levelGap = victimLevel - killerLevel;
         var bonus = 0;
         if (levelGap > 0)
         {

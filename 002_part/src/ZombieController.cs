@@ -839,8 +839,8 @@ public class ZombieController : MonoBehaviour
         }
 
         //DeCalculate dodge
-        float playerDodgeCalc = (100 - bulletData.Accuracy) + data.Dodge;
-        if (bulletData.RandomNumberForDodge <= playerDodgeCalc)
+        float dodgeChance = (100 - bulletData.Accuracy) + data.Dodge;
+        if (bulletData.RandomNumberForDodge <= dodgeChance)
         {
             hitDamge = hitDamge * 0.5f;
         }

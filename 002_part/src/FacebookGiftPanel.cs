@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ExtensionPlugins;
 
 public class FacebookGiftPanel : MonoBehaviour
 {
@@ -42,8 +41,7 @@ public class FacebookGiftPanel : MonoBehaviour
 			// reflect the new claim.
 			Set ();
 
-			OpenGiftPackDialog dialog = DialogController.Show ("OpenGiftPackDialog", null, null, true, 1f, false).GetComponent<OpenGiftPackDialog> ();
-			dialog.Set (GiftCenterDataController.Instance.baseData.dailyShare.GiftPackID);
+			DialogController.Show ("OpenGiftPackDialog", null, null, true, 1f, false).GetComponent<OpenGiftPackDialog> ().Set (GiftCenterDataController.Instance.baseData.dailyShare.GiftPackID);
 		}, null);
 
 	}
@@ -56,8 +54,7 @@ public class FacebookGiftPanel : MonoBehaviour
 
 			Set ();
 
-			OpenGiftPackDialog dialog = DialogController.Show ("OpenGiftPackDialog", null, null, true, 1f, false).GetComponent<OpenGiftPackDialog> ();
-			dialog.Set (GiftCenterDataController.Instance.baseData.dailyInviteFriends.GiftPackID);
+			DialogController.Show ("OpenGiftPackDialog", null, null, true, 1f, false).GetComponent<OpenGiftPackDialog> ().Set (GiftCenterDataController.Instance.baseData.dailyInviteFriends.GiftPackID);
 		}, null);
 	}
 

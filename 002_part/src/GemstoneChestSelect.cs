@@ -1,10 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 using I2.Loc;
-using ExtensionPlugins;
 using System;
 using System.Collections.Generic;
-using Facebook.MiniJSON;
 
 public class GemstoneChestSelect : MonoBehaviour
 {

@@ -1,9 +1,6 @@
-using System.Collections;
 using UnityEngine;
-using HashTable = ExitGames.Client.Photon.Hashtable;
 using I2.Loc;
 using ExtensionPlugins;
-using Newtonsoft.Json;
 
 /// <summary>
 /// Wraps PUN callbacks in stored actions. Each action is replaced by the next request and cleared
@@ -331,8 +328,7 @@ public class PhotonNetworkManager : Photon.PunBehaviour
         }
         else
         {
-            GameObject prefabLoad = Resources.Load<GameObject>(prefabName) as GameObject;
-            go = Instantiate(prefabLoad, position, rotation) as GameObject;
+            go = Instantiate(Resources.Load<GameObject>(prefabName), position, rotation);
         }
 
         if (parent != null)
@@ -357,8 +353,7 @@ public class PhotonNetworkManager : Photon.PunBehaviour
         }
         else
         {
-            GameObject prefabLoad = Resources.Load<GameObject>(prefabName) as GameObject;
-            go = Instantiate(prefabLoad, Vector3.zero, Quaternion.identity) as GameObject;
+            go = Instantiate(Resources.Load<GameObject>(prefabName), Vector3.zero, Quaternion.identity);
         }
 
         // The object is reset to the parent's local origin with unit scale.

@@ -1,10 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ExtensionPlugins;
 using I2.Loc;
 using EnhancedUI.EnhancedScroller;
 using CodeStage.AntiCheat.ObscuredTypes;
-using InApp = UnityEngine.Purchasing;
 
 public class RewardItemInDailyLogin : RewardItem
 {

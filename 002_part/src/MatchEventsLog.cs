@@ -51,28 +51,27 @@ public class MatchEventsLog : Singleton<MatchEventsLog>
 		{
 			return;
 		}
-		GameObject gameObject = null;
+		GameObject logEntry = null;
 		if (eventType == EventType.KilledEnemy)
 		{
-			gameObject = eventLogRoot.AddChild(pf_killedEnemyLog);
+			logEntry = eventLogRoot.AddChild(pf_killedEnemyLog);
 			// parameters[0] is the killer and parameters[1] is the victim, matching the "A killed
 			// B" text.
-			CharacterDataController.CharacterDataInMatch data = MatchController.Instance.GetPlayerById(parameters[0]).data;
-			CharacterDataController.CharacterDataInMatch data2 = MatchController.Instance.GetPlayerById(parameters[1]).data;
-			string text = ((data.Team != MatchController.Instance.characterController.data.Team) ? GameContrants.Colors.Red_Hex : GameContrants.Colors.Green_Hex);
-			string text2 = ((data2.Team != MatchController.Instance.characterController.data.Team) ? GameContrants.Colors.Red_Hex : GameContrants.Colors.Green_Hex);
-			if (data.ID == MatchController.Instance.characterController.data.ID)
+			CharacterDataController.CharacterDataInMatch killer = MatchController.Instance.GetPlayerById(parameters[0]).data;
+			CharacterDataController.CharacterDataInMatch victim = MatchController.Instance.GetPlayerById(parameters[1]).data;
+			string killerColor = ((killer.Team != MatchController.Instance.characterController.data.Team) ? GameContrants.Colors.Red_Hex : GameContrants.Colors.Green_Hex);
+			string victimColor = ((victim.Team != MatchController.Instance.characterController.data.Team) ? GameContrants.Colors.Red_Hex : GameContrants.Colors.Green_Hex);
+			if (killer.ID == MatchController.Instance.characterController.data.ID)
 			{
-				text = GameContrants.Colors.Yellow_Hex;
+				killerColor = GameContrants.Colors.Yellow_Hex;
 			}
-			if (data2.ID == MatchController.Instance.characterController.data.ID)
+			if (victim.ID == MatchController.Instance.characterController.data.ID)
 			{
-				text2 = GameContrants.Colors.Yellow_Hex;
+				victimColor = GameContrants.Colors.Yellow_Hex;
 			}
-			string text3 = "<color=" + text + ">" + data.Name + "</color><color=#FF9900FF> " + ScriptLocalization.Get("killed") + " </color><color=" + text2 + ">" + data2.Name + "</color>";
-			Text component = gameObject.GetChildByName("Content").GetComponent<Text>();
-			component.text = text3;
-			Object.Destroy(gameObject, 7f);
+			string message = "<color=" + killerColor + ">" + killer.Name + "</color><color=#FF9900FF> " + ScriptLocalization.Get("killed") + " </color><color=" + victimColor + ">" + victim.Name + "</color>";
+			logEntry.GetChildByName("Content").GetComponent<Text>().text = message;
+			Object.Destroy(logEntry, TimeShowOnScreen);
 		}
 		if (eventType == EventType.PlayerJoinedMatch)
 		{
@@ -82,16 +81,15 @@ public class MatchEventsLog : Singleton<MatchEventsLog>
 				return;
 			}
 
-			gameObject = eventLogRoot.AddChild(pf_playerJoinedLeftLog);
-			CharacterDataController.CharacterDataInMatch data3 = MatchController.Instance.GetPlayerById(parameters[0]).data;
-			string text4 = ((data3.Team != MatchController.Instance.characterController.data.Team) ? GameContrants.Colors.Red_Hex : GameContrants.Colors.Green_Hex);
-			if (data3.ID == MatchController.Instance.characterController.data.ID)
+			logEntry = eventLogRoot.AddChild(pf_playerJoinedLeftLog);
+			CharacterDataController.CharacterDataInMatch joinedPlayer = MatchController.Instance.GetPlayerById(parameters[0]).data;
+			string joinedPlayerColor = ((joinedPlayer.Team != MatchController.Instance.characterController.data.Team) ? GameContrants.Colors.Red_Hex : GameContrants.Colors.Green_Hex);
+			if (joinedPlayer.ID == MatchController.Instance.characterController.data.ID)
 			{
-				text4 = GameContrants.Colors.Yellow_Hex;
+				joinedPlayerColor = GameContrants.Colors.Yellow_Hex;
 			}
-			string text5 = "<color=" + text4 + ">" + data3.Name + "</color> " + ScriptLocalization.Get("joined match");
-			Text component2 = gameObject.GetChildByName("Content").GetComponent<Text>();
-			component2.text = text5;
+			string message = "<color=" + joinedPlayerColor + ">" + joinedPlayer.Name + "</color> " + ScriptLocalization.Get("joined match");
+			logEntry.GetChildByName("Content").GetComponent<Text>().text = message;
 		}
 		if (eventType == EventType.PlayerLeftMatch)
 		{
@@ -100,25 +98,24 @@ public class MatchEventsLog : Singleton<MatchEventsLog>
 				return;
 			}
 
-			gameObject = eventLogRoot.AddChild(pf_playerJoinedLeftLog);
-			CharacterDataController.CharacterDataInMatch data4 = MatchController.Instance.GetPlayerById(parameters[0]).data;
-			string text6 = ((data4.Team != MatchController.Instance.characterController.data.Team) ? GameContrants.Colors.Red_Hex : GameContrants.Colors.Green_Hex);
-			if (data4.ID == MatchController.Instance.characterController.data.ID)
+			logEntry = eventLogRoot.AddChild(pf_playerJoinedLeftLog);
+			CharacterDataController.CharacterDataInMatch leftPlayer = MatchController.Instance.GetPlayerById(parameters[0]).data;
+			string leftPlayerColor = ((leftPlayer.Team != MatchController.Instance.characterController.data.Team) ? GameContrants.Colors.Red_Hex : GameContrants.Colors.Green_Hex);
+			if (leftPlayer.ID == MatchController.Instance.characterController.data.ID)
 			{
-				text6 = GameContrants.Colors.Yellow_Hex;
+				leftPlayerColor = GameContrants.Colors.Yellow_Hex;
 			}
-			string text7 = "<color=" + text6 + ">" + data4.Name + "</color> left match";
-			Text component3 = gameObject.GetChildByName("Content").GetComponent<Text>();
-			component3.text = text7;
+			string message = "<color=" + leftPlayerColor + ">" + leftPlayer.Name + "</color> left match";
+			logEntry.GetChildByName("Content").GetComponent<Text>().text = message;
 		}
 		// Removes the oldest entry before adding, which keeps at most five entries on screen.
-		if (currentLogs.Count >= 5)
+		if (currentLogs.Count >= MaxEventOnScreen)
 		{
 			Object.Destroy(currentLogs[0]);
 			currentLogs.RemoveAt(0);
 		}
-		currentLogs.Add(gameObject);
+		currentLogs.Add(logEntry);
 		// Each entry disappears after seven seconds even if the five-entry cap is never reached.
-		Object.Destroy(gameObject, 7f);
+		Object.Destroy(logEntry, TimeShowOnScreen);
 	}
 }

@@ -168,9 +168,9 @@ public class MatchController : PunBehaviour
         {
             if(isCreateAIFromStartMatch)
             {
-                int temp = UnityEngine.Random.Range((int)Singleton<MatchDataController>.Instance.baseData.InitAIAmount[0], (int)Singleton<MatchDataController>.Instance.baseData.InitAIAmount[1]);
+                int aiCount = UnityEngine.Random.Range((int)Singleton<MatchDataController>.Instance.baseData.InitAIAmount[0], (int)Singleton<MatchDataController>.Instance.baseData.InitAIAmount[1]);
 
-                for(int i = 0; i < temp; i++)
+                for(int i = 0; i < aiCount; i++)
                 {
                     CreateAIPlayer(PhotonNetwork.connected && !PhotonNetwork.offlineMode);
                 }
@@ -195,23 +195,23 @@ public class MatchController : PunBehaviour
             {
                 MatchController.status = Status.Started;
 
-                GameObject temp = null;
+                GameObject playerObject = null;
 
                 if(PhotonNetwork.connected && !PhotonNetwork.offlineMode)
                 {
-                    temp = PhotonNetwork.Instantiate("CharacterInMatchOnline",
+                    playerObject = PhotonNetwork.Instantiate("CharacterInMatchOnline",
                     listSpawnPoint[UnityEngine.Random.Range(0, listSpawnPoint.Count)],
                     Quaternion.identity, 0, new object[] { Master.ObjectToByteArray(Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch) });
                 }
                 else
                 {
-                    temp = Instantiate(Resources.Load<GameObject>("CharacterInMatchOffline"), listSpawnPoint[UnityEngine.Random.Range(0, listSpawnPoint.Count)], Quaternion.identity);
+                    playerObject = Instantiate(Resources.Load<GameObject>("CharacterInMatchOffline"), listSpawnPoint[UnityEngine.Random.Range(0, listSpawnPoint.Count)], Quaternion.identity);
                 }
 
-                characterController = temp.GetComponent<CharacterControllerInMatch>();
-                temp.GetComponent<CharacterControllerInMatch>().data = Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch;
+                characterController = playerObject.GetComponent<CharacterControllerInMatch>();
+                playerObject.GetComponent<CharacterControllerInMatch>().data = Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch;
 
-                FindObjectOfType<CameraPlayerController>().character = temp;
+                FindObjectOfType<CameraPlayerController>().character = playerObject;
 
                 FindObjectOfType<WeaponSelectionDialog>().Set();
 
@@ -231,30 +231,30 @@ public class MatchController : PunBehaviour
 
     public void CreateAIPlayer(bool isOnline = true)
     {
-        string name = isOnline ? "CharacterAIInMatchOnline" : "CharacterAIInMatchOffline";
+        string prefabName = isOnline ? "CharacterAIInMatchOnline" : "CharacterAIInMatchOffline";
 
         CharacterDataController.CharacterDataInMatch data = Singleton<CharacterDataController>.Instance.GetCharacterDataForAI();
 
         data.Team = GetTeam();
 
-        GameObject temp = null;
+        GameObject aiObject = null;
 
         if(isOnline)
         {
-            temp = PhotonNetwork.Instantiate(name,
+            aiObject = PhotonNetwork.Instantiate(prefabName,
                 listSpawnPoint[UnityEngine.Random.Range(0, listSpawnPoint.Count)],
                 Quaternion.identity, 0, new object[] { Master.ObjectToByteArray(data) });
         }
         else
         {
-            temp = Instantiate(Resources.Load<GameObject>(name),
+            aiObject = Instantiate(Resources.Load<GameObject>(prefabName),
                 listSpawnPoint[UnityEngine.Random.Range(0, listSpawnPoint.Count)],
                 Quaternion.identity);
         }
 
 
-        temp.GetComponent<CharacterControllerInMatch>().data = data;
-        temp.GetComponent<CharacterControllerInMatch>().SetInfoByData();
+        aiObject.GetComponent<CharacterControllerInMatch>().data = data;
+        aiObject.GetComponent<CharacterControllerInMatch>().SetInfoByData();
 
         float deflectionValue = 3.5f;
 
@@ -268,7 +268,7 @@ public class MatchController : PunBehaviour
             }
         }
 
-        temp.GetComponent<CharacterAIController>().deflectionValue = deflectionValue;
+        aiObject.GetComponent<CharacterAIController>().deflectionValue = deflectionValue;
     }
 
 
@@ -680,19 +680,19 @@ public class MatchController : PunBehaviour
         }
         else if(MatchController.currentGameMode == MatchController.GameMode.TeamDeathmatch)
         {
-            int total1 = 0;
-            int total2 = 0;
+            int team1Count = 0;
+            int team2Count = 0;
 
             if (ListPlayer.Count > 0)
             {
-                total1 = ListPlayer.Where(x => x.data.Team == 1).ToList().Count();
-                total2 = ListPlayer.Where(x => x.data.Team == 2).ToList().Count();
+                team1Count = ListPlayer.Where(x => x.data.Team == 1).ToList().Count();
+                team2Count = ListPlayer.Where(x => x.data.Team == 2).ToList().Count();
 
-                if (total1 > total2)
+                if (team1Count > team2Count)
                 {
                     team = 2;
                 }
-                else if (total2 > total1)
+                else if (team2Count > team1Count)
                 {
                     team = 1;
                 }
@@ -747,29 +747,29 @@ public class MatchController : PunBehaviour
         }
         else if (currentGameMode == GameMode.TeamDeathmatch)
         {
-            List<CharacterControllerInMatch> temp1 = Instance.ListPlayer.Where(x => x.data.Team == 1).OrderByDescending(x => x.data.Stats.Kills).ToList();
-            List<CharacterControllerInMatch> temp2 = Instance.ListPlayer.Where(x => x.data.Team == 2).OrderByDescending(x => x.data.Stats.Kills).ToList();
+            List<CharacterControllerInMatch> team1Players = Instance.ListPlayer.Where(x => x.data.Team == 1).OrderByDescending(x => x.data.Stats.Kills).ToList();
+            List<CharacterControllerInMatch> team2Players = Instance.ListPlayer.Where(x => x.data.Team == 2).OrderByDescending(x => x.data.Stats.Kills).ToList();
 
             if (Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.Team == 1)
             {
-                foreach (CharacterControllerInMatch currentController in temp1)
+                foreach (CharacterControllerInMatch currentController in team1Players)
                 {
                     totalKillsLeft += currentController.data.Stats.Kills;
                 }
 
-                foreach (CharacterControllerInMatch currentController in temp2)
+                foreach (CharacterControllerInMatch currentController in team2Players)
                 {
                     totalKillsRight += currentController.data.Stats.Kills;
                 }
             }
             else if (Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.Team == 2)
             {
-                foreach (CharacterControllerInMatch currentController in temp2)
+                foreach (CharacterControllerInMatch currentController in team2Players)
                 {
                     totalKillsLeft += currentController.data.Stats.Kills;
                 }
 
-                foreach (CharacterControllerInMatch currentController in temp1)
+                foreach (CharacterControllerInMatch currentController in team1Players)
                 {
                     totalKillsRight += currentController.data.Stats.Kills;
                 }
@@ -841,16 +841,16 @@ public class MatchController : PunBehaviour
                 currentPhotonPlayer.SetCustomProperties(new ExitGames.Client.Photon.Hashtable() { { "PlayerID", (string)Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.ID }, { "Status", "LostFocus" } });
                 if (PhotonNetwork.isMasterClient && PhotonNetwork.otherPlayers.Length > 0)
                 {
-                    foreach (PhotonPlayer temp in PhotonNetwork.otherPlayers)
+                    foreach (PhotonPlayer otherPlayer in PhotonNetwork.otherPlayers)
                     {
-                        if (temp.CustomProperties == null)
+                        if (otherPlayer.CustomProperties == null)
                             continue;
 
-                        if ((temp.CustomProperties["Status"] as string) == "Playing")
+                        if ((otherPlayer.CustomProperties["Status"] as string) == "Playing")
                         {
                             Debug.Log("SetMasterClient: ");
 
-                            PhotonNetwork.SetMasterClient(temp);
+                            PhotonNetwork.SetMasterClient(otherPlayer);
 
                             canSetToOtherPlayerWhenLostForcus = true;
                         }

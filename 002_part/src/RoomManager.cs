@@ -315,10 +315,10 @@ public class RoomManager : PunBehaviour
     void JoinOrCreateRoomCompleted(System.Action onComplete = null)
     {
         PhotonPlayer localPlayer = PhotonNetwork.player;
-        ExitGames.Client.Photon.Hashtable ht = new ExitGames.Client.Photon.Hashtable();
-        ht.Add("PlayerID", (string)Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.ID);
-        ht.Add("Status", "Playing");
-        localPlayer.SetCustomProperties(ht);
+        ExitGames.Client.Photon.Hashtable playerProperties = new ExitGames.Client.Photon.Hashtable();
+        playerProperties.Add("PlayerID", (string)Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.ID);
+        playerProperties.Add("Status", "Playing");
+        localPlayer.SetCustomProperties(playerProperties);
         // A new room starts a new list, however the last one was left; the players already in it
         // come by their buffered join notices.
         PlayersInThisRoom.Clear();
@@ -340,13 +340,13 @@ public class RoomManager : PunBehaviour
             int numOfTeam2 = 0;
             if (PlayersInThisRoom.Count > 0)
             {
-                foreach (CharacterDataController.CharacterDataInMatch cdim in PlayersInThisRoom)
+                foreach (CharacterDataController.CharacterDataInMatch player in PlayersInThisRoom)
                 {
-                    if (cdim.Team == 1)
+                    if (player.Team == 1)
                     {
                         numOfTeam1++;
                     }
-                    else if (cdim.Team == 2)
+                    else if (player.Team == 2)
                     {
                         numOfTeam2++;
                     }
@@ -396,10 +396,10 @@ public class RoomManager : PunBehaviour
     [PunRPC]
     void PlayerJoinedRoom(byte[] byteCharacterData)
     {
-        CharacterDataController.CharacterDataInMatch cdim = (CharacterDataController.CharacterDataInMatch)Master.ByteArrayToObject(byteCharacterData);
-        PlayersInThisRoom.Add(cdim);
+        CharacterDataController.CharacterDataInMatch joinedPlayer = (CharacterDataController.CharacterDataInMatch)Master.ByteArrayToObject(byteCharacterData);
+        PlayersInThisRoom.Add(joinedPlayer);
         PlayerChangeInRoom();
-        Debug.Log("Player Joined Room: " + cdim.Name);
+        Debug.Log("Player Joined Room: " + joinedPlayer.Name);
         if (OnPlayerJoinedRoom != null)
         {
             OnPlayerJoinedRoom();
@@ -409,8 +409,8 @@ public class RoomManager : PunBehaviour
     [PunRPC]
     void PlayerLeftRoom(byte[] byteCharacterData)
     {
-        CharacterDataController.CharacterDataInMatch cdim = (CharacterDataController.CharacterDataInMatch)Master.ByteArrayToObject(byteCharacterData);
-        RemovePlayer(cdim);
+        CharacterDataController.CharacterDataInMatch leftPlayer = (CharacterDataController.CharacterDataInMatch)Master.ByteArrayToObject(byteCharacterData);
+        RemovePlayer(leftPlayer);
     }
 
     void RemovePlayer(CharacterDataController.CharacterDataInMatch characterData)

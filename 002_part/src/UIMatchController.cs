@@ -343,17 +343,13 @@ public class UIMatchController : Singleton<UIMatchController>
     {
         // The root is activated before the alert is added under it.
         assignObjects.killedDeadAlertRoot.SetActive(true);
-        var alert = assignObjects.killedDeadAlertRoot.AddChild(assignObjects.killedEnemyAlert);
-        var alertController = alert.GetComponent<KilledEnemyAndDeadAlert>();
-        alertController.SetKilledEnemy(enemyName, expEarned, goldEarned);
+        assignObjects.killedDeadAlertRoot.AddChild(assignObjects.killedEnemyAlert).GetComponent<KilledEnemyAndDeadAlert>().SetKilledEnemy(enemyName, expEarned, goldEarned);
     }
 
     public void ShowWereKilledByEnemyAlert(string enemyName)
     {
         assignObjects.killedDeadAlertRoot.SetActive(true);
-        var alert = assignObjects.killedDeadAlertRoot.AddChild(assignObjects.wereKilledAlert);
-        var alertController = alert.GetComponent<KilledEnemyAndDeadAlert>();
-        alertController.SetDead(enemyName);
+        assignObjects.killedDeadAlertRoot.AddChild(assignObjects.wereKilledAlert).GetComponent<KilledEnemyAndDeadAlert>().SetDead(enemyName);
     }
 
     /// <summary>

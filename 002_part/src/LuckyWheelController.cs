@@ -193,8 +193,7 @@ public class LuckyWheelController : MonoBehaviour {
 			Singleton<AudioController>.Instance.PlaySound ("snd_wheel");
 			// Force lies between min and max, so the numerator does too. A weaker spin slows the
 			// ticks faster.
-			float a = (Singleton<MiniGameDataController> .Instance.baseData.luckyWheelBaseData.MinMaxWheelForce [1] + Singleton<MiniGameDataController> .Instance.baseData.luckyWheelBaseData.MinMaxWheelForce [0] - rotationForce) / (10000 * changingPlayWheelSound);
-			timeStepWheel += a;
+			timeStepWheel += (Singleton<MiniGameDataController> .Instance.baseData.luckyWheelBaseData.MinMaxWheelForce [1] + Singleton<MiniGameDataController> .Instance.baseData.luckyWheelBaseData.MinMaxWheelForce [0] - rotationForce) / (10000 * changingPlayWheelSound);
 			PlayWheelSound ();
 		}, this, false);
 	}

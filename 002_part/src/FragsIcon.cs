@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using Facebook.MiniJSON;
 using ExtensionPlugins;
 using CodeStage.AntiCheat.ObscuredTypes;
 

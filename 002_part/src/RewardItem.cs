@@ -4,7 +4,6 @@ using ExtensionPlugins;
 using I2.Loc;
 using EnhancedUI.EnhancedScroller;
 using CodeStage.AntiCheat.ObscuredTypes;
-using InApp = UnityEngine.Purchasing;
 
 /// <summary>
 /// Shows one reward: the quantity, an optional background and exactly one child icon under

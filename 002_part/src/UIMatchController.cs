@@ -5,7 +5,6 @@ using ExtensionPlugins;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Random = UnityEngine.Random;
 
 /// <summary>
 /// Match HUD singleton. Player rows, kill totals, timer, item lists, minimap marker colours, alerts

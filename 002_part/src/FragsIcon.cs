@@ -45,7 +45,7 @@ public class FragsIcon : MonoBehaviour
 			// number 9 gives index 8, indexBg 2 and "bg_square_icon_3".
 			if (index >= 4)
 			{
-				indexBg = (int)(index / 4);
+				indexBg = index / 4;
 			}
 			assignObjects.bg.sprite = Resources.Load<Sprite>("bg_square_icon_" + (indexBg + 1));
 			
@@ -58,7 +58,7 @@ public class FragsIcon : MonoBehaviour
 				assignObjects.quantity.text = "x" + quantity;
 				// Unlocked weapons show only the fragment count. Locked ones show the count
 				// against the price, e.g. "Total: 12/30".
-				if ((bool)gunData.IsUnlocked)
+				if (gunData.IsUnlocked)
 				{
 					assignObjects.total.text = "Total: " + gunData.Frags;
 				}
@@ -86,7 +86,7 @@ public class FragsIcon : MonoBehaviour
 			// and "bg_square_icon_2".
 			if (index >= 2)
 			{
-				indexBg = (int)(index / 2);
+				indexBg = index / 2;
 			}
 			assignObjects.bg.sprite = Resources.Load<Sprite>("bg_square_icon_" + (indexBg + 1));
 
@@ -97,7 +97,7 @@ public class FragsIcon : MonoBehaviour
 				assignObjects.total.gameObject.SetActive(true);
 				assignObjects.fragsName.text = weaponData.Name + " Frags";
 				assignObjects.quantity.text = "x" + quantity;
-				if ((bool)weaponData.IsUnlocked)
+				if (weaponData.IsUnlocked)
 				{
 					assignObjects.total.text = "Total: " + weaponData.Frags;
 				}

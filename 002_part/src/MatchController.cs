@@ -258,7 +258,7 @@ public class MatchController : PunBehaviour
 
         float deflectionValue = 3.5f;
 
-        int currentCharacterLevel = (int)Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.Level;
+        int currentCharacterLevel = Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.Level;
 
         foreach (CharacterDataController.AIRatingForEachLevelData currentAIRatingForEachLevel in Singleton<CharacterDataController>.Instance.baseData.AIBaseData.RatingForEachLevel)
         {
@@ -421,7 +421,7 @@ public class MatchController : PunBehaviour
 
             if (PhotonNetwork.isMasterClient)
 			{
-				string itemID = (string)Singleton<ItemDataController>.Instance.baseData.listItem[UnityEngine.Random.Range(0, Singleton<ItemDataController>.Instance.baseData.listItem.Count())].ID;
+				string itemID = Singleton<ItemDataController>.Instance.baseData.listItem[UnityEngine.Random.Range(0, Singleton<ItemDataController>.Instance.baseData.listItem.Count())].ID;
 
 				Vector3 position = listSpawnPoint[UnityEngine.Random.Range(0, listSpawnPoint.Count())];
 
@@ -586,12 +586,12 @@ public class MatchController : PunBehaviour
 
         Debug.Log("Player Left: " + otherPlayer.CustomProperties);
 
-        if ((object)otherPlayer.CustomProperties["PlayerID"] == null)
+        if (otherPlayer.CustomProperties["PlayerID"] == null)
         {
             return;
         }
 
-        string playerID = ((object)otherPlayer.CustomProperties["PlayerID"]).ToString();
+        string playerID = otherPlayer.CustomProperties["PlayerID"].ToString();
 
         CharacterControllerInMatch currentCharacter = GetPlayerById(playerID);
 

@@ -79,7 +79,7 @@ public class UIMatchController : Singleton<UIMatchController>
                 // The starting column comes from the parity of our own rank, and rows then
                 // alternate. For example, rank 4 puts the first listed player on the right, the
                 // second on the left, and so on.
-                int myRank = MatchController.Instance.GetPlayerRank((string)Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.ID);
+                int myRank = MatchController.Instance.GetPlayerRank(Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.ID);
                 int column = 1;
                 if (myRank % 2 == 0)
                 {
@@ -361,7 +361,7 @@ public class UIMatchController : Singleton<UIMatchController>
             assignObjects.respawningRoot.GetComponent<Animator>().Play("ShowRespawning");
             assignObjects.respawningBar.fillAmount = 0;
             assignObjects.respawningRemainingTime.text = Singleton<MatchDataController>.Instance.baseData.PlayerRespawnTime.ToString();
-            currentRespawningTime = (int) Singleton<MatchDataController>.Instance.baseData.PlayerRespawnTime;
+            currentRespawningTime = Singleton<MatchDataController>.Instance.baseData.PlayerRespawnTime;
             // Cancelling first stops a repeated show from stacking a second tick, which would take
             // two seconds off per second.
             CancelInvoke("IntervalRespawning");

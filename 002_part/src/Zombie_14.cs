@@ -115,7 +115,7 @@ public class Zombie_14 : ZombieController
         // above it, so the two points span the collider.
         var position = transform.position + collider.center + Vector3.up * -collider.height * 0.5F;
         var point0 = position;
-        var point1 = (Vector3)(point0 + Vector3.up * collider.height);
+        var point1 = point0 + Vector3.up * collider.height;
 
         // Only the "Zombie" layer is hit. This sweep reaches 100 units forward, while
         // CheckAlliesToHeal sweeps 20. Every hit must carry a ZombieController.
@@ -139,7 +139,7 @@ public class Zombie_14 : ZombieController
         var collider = healingMagic.GetComponent<CapsuleCollider>();
         var position = transform.position + collider.center + Vector3.up * -collider.height * 0.5F;
         var point0 = position;
-        var point1 = (Vector3)(point0 + Vector3.up * collider.height);
+        var point1 = point0 + Vector3.up * collider.height;
 
         RaycastHit[] hits = Physics.CapsuleCastAll(point0, point1, collider.radius, transform.forward, 20f, 1 << LayerMask.NameToLayer("Zombie"));
         bool isHavingAllies = false;

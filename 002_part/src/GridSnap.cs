@@ -84,15 +84,15 @@ public class GridSnap : MonoBehaviour {
 	public void touchUp()
 	{
 		//Make target position
-		float index = Mathf.Round(rect.localPosition.x / (grid.cellSize.x + grid.spacing.x))
+		float targetX = Mathf.Round(rect.localPosition.x / (grid.cellSize.x + grid.spacing.x))
 			* (grid.cellSize.x + grid.spacing.x);
 
 		//Limit target position to prevent going out of scroll bounds
-		index = Mathf.Sign(index) * Mathf.Min(Mathf.Abs(index), (rect.rect.width - scrollRect.GetComponent<RectTransform>().rect.width) / 2);
+		targetX = Mathf.Sign(targetX) * Mathf.Min(Mathf.Abs(targetX), (rect.rect.width - scrollRect.GetComponent<RectTransform>().rect.width) / 2);
 
 		// The target is rounded to a whole step of cell + spacing, then clamped to half the extra
 		// width. Example: cell 100, spacing 10, x = -234 gives round(-2.13) * 110 = -220.
-		targetPos = new Vector2(index , 0);
+		targetPos = new Vector2(targetX , 0);
 
 		done = false;
 	}

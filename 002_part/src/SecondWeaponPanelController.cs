@@ -353,9 +353,7 @@ public class SecondWeaponPanelController : MonoBehaviour
             return;
         }
 
-        Vector3 positionX = currentSelectedSecondWeaponItem.transform.position;
-
-        Debug.Log(positionX.x);
+        Debug.Log(currentSelectedSecondWeaponItem.transform.position.x);
 
         SimpleMove.MoveTo(listSecondWeaponsGrid, new Vector3(currentSelectedSecondWeaponItem.transform.position.x, listSecondWeaponsGrid.transform.position.y, listSecondWeaponsGrid.transform.position.z), 10000);
     }

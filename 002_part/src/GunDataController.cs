@@ -559,8 +559,7 @@ public class GunDataController : Singleton<GunDataController>
     }
     public RatingValuesOfGun GetRatingValuesOfGun(string gunID)
     {
-        RatingValuesOfGun ratingValuesOfGun = ratingValuesOfGuns.Find((RatingValuesOfGun x) => { return x.GunID == gunID; });
-        return ratingValuesOfGun;
+        return ratingValuesOfGuns.Find((RatingValuesOfGun x) => { return x.GunID == gunID; });
     }
     public float GetRatingValueOfGun(string gunID, ValueType valueType)
     {

@@ -5,7 +5,6 @@ using ExtensionPlugins;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Random = UnityEngine.Random;
 
 /// <summary>
 /// Match HUD singleton. Player rows, kill totals, timer, item lists, minimap marker colours, alerts
@@ -80,7 +79,7 @@ public class UIMatchController : Singleton<UIMatchController>
                 // The starting column comes from the parity of our own rank, and rows then
                 // alternate. For example, rank 4 puts the first listed player on the right, the
                 // second on the left, and so on.
-                int myRank = MatchController.Instance.GetPlayerRank((string)Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.ID);
+                int myRank = MatchController.Instance.GetPlayerRank(Singleton<CharacterDataController>.Instance.currentCharacterDataInMatch.ID);
                 int column = 1;
                 if (myRank % 2 == 0)
                 {
@@ -343,17 +342,13 @@ public class UIMatchController : Singleton<UIMatchController>
     {
         // The root is activated before the alert is added under it.
         assignObjects.killedDeadAlertRoot.SetActive(true);
-        var alert = assignObjects.killedDeadAlertRoot.AddChild(assignObjects.killedEnemyAlert);
-        var alertController = alert.GetComponent<KilledEnemyAndDeadAlert>();
-        alertController.SetKilledEnemy(enemyName, expEarned, goldEarned);
+        assignObjects.killedDeadAlertRoot.AddChild(assignObjects.killedEnemyAlert).GetComponent<KilledEnemyAndDeadAlert>().SetKilledEnemy(enemyName, expEarned, goldEarned);
     }
 
     public void ShowWereKilledByEnemyAlert(string enemyName)
     {
         assignObjects.killedDeadAlertRoot.SetActive(true);
-        var alert = assignObjects.killedDeadAlertRoot.AddChild(assignObjects.wereKilledAlert);
-        var alertController = alert.GetComponent<KilledEnemyAndDeadAlert>();
-        alertController.SetDead(enemyName);
+        assignObjects.killedDeadAlertRoot.AddChild(assignObjects.wereKilledAlert).GetComponent<KilledEnemyAndDeadAlert>().SetDead(enemyName);
     }
 
     /// <summary>
@@ -366,7 +361,7 @@ public class UIMatchController : Singleton<UIMatchController>
             assignObjects.respawningRoot.GetComponent<Animator>().Play("ShowRespawning");
             assignObjects.respawningBar.fillAmount = 0;
             assignObjects.respawningRemainingTime.text = Singleton<MatchDataController>.Instance.baseData.PlayerRespawnTime.ToString();
-            currentRespawningTime = (int) Singleton<MatchDataController>.Instance.baseData.PlayerRespawnTime;
+            currentRespawningTime = Singleton<MatchDataController>.Instance.baseData.PlayerRespawnTime;
             // Cancelling first stops a repeated show from stacking a second tick, which would take
             // two seconds off per second.
             CancelInvoke("IntervalRespawning");

@@ -581,7 +581,7 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
     /// </summary>
     public void GetBaseDataOnServer(Action onComplete = null, Action onFail = null)
     {
-        Singleton<PlayFabManager>.Instance.GetTitleData("SecondWeaponBaseData_2.0", delegate(string json)
+        Singleton<PlayFabManager>.Instance.GetTitleData(KEYBASEDATAONSERVER, delegate(string json)
         {
             baseData = Extension.DeserializeObject<BaseData>(json);
             if (onComplete != null)
@@ -604,7 +604,7 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
     /// </summary>
     public void GetDataOnServer(Action onComplete = null, Action onFail = null)
     {
-        Singleton<PlayFabManager>.Instance.GetPlayerData("SecondWeapons_2.0", delegate(string res)
+        Singleton<PlayFabManager>.Instance.GetPlayerData(KEYDATAONSERVER, delegate(string res)
         {
             dataOnServer = Extension.DeserializeObject<DataOnServer>(res);
             if (onComplete != null)
@@ -680,7 +680,7 @@ public class SecondWeaponDataController : Singleton<SecondWeaponDataController>
     /// </summary>
     public void SaveDataOnServer(Action onComplete = null, Action onFail = null)
     {
-        Singleton<PlayFabManager>.Instance.SetPlayerData("SecondWeapons_2.0", Extension.SerializeObject(dataOnServer), delegate
+        Singleton<PlayFabManager>.Instance.SetPlayerData(KEYDATAONSERVER, Extension.SerializeObject(dataOnServer), delegate
         {
             if (onComplete != null)
             {

@@ -23,7 +23,7 @@ public class CharacterAIController : MonoBehaviour {
     public List<Vector3> postionsCanMoveTo = new List<Vector3>();
 
     public bool isStartScanEnemy;
-    public Path p;
+    public Path path;
     public List<Vector3> movementPositions = new List<Vector3>();
 
     public Vector3 goToPosition;
